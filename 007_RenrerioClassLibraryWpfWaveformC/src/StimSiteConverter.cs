@@ -9,7 +9,7 @@ namespace Renrerio.ClassLibrary.WpfWaveformChart
     public class StimSiteConverter : IValueConverter
     {
         /// <summary>
-        /// Shown in place of UNKNOWN. The two leading spaces are part of the displayed text.
+        /// Shown in place of None. The two leading spaces are part of the displayed text.
         /// </summary>
         private const string CNO_VALID_VALUE = "  --";
         private const char CUNDERLINE = '_';
@@ -23,7 +23,7 @@ namespace Renrerio.ClassLibrary.WpfWaveformChart
             
             // This is an unboxing cast, so a null or non-StimLocale value throws here instead of
             // reaching either branch.
-            if ((StimLocale)value == StimLocale.UNKNOWN)
+            if ((StimLocale)value == StimLocale.None)
             {
                 strValue = CNO_VALID_VALUE;
             }
@@ -46,7 +46,7 @@ namespace Renrerio.ClassLibrary.WpfWaveformChart
             // underscores before the lookup.
             string enumValue = value.ToString().Trim().Replace(CSPACE, CUNDERLINE).ToLower();
             StimLocale stimLocale; 
-            // Text that matches no defined name becomes UNKNOWN instead of raising an error.
+            // Text that matches no defined name becomes None instead of raising an error.
             if (Enum.IsDefined(typeof(StimLocale), enumValue))
             {
                 //success the convert the string
@@ -54,8 +54,8 @@ namespace Renrerio.ClassLibrary.WpfWaveformChart
             }
             else
             {
-                //invalid converstion default to UNKNOWN
-                stimLocale = StimLocale.UNKNOWN;
+                //invalid converstion default to None
+                stimLocale = StimLocale.None;
             }
 
             return stimLocale;
