@@ -294,8 +294,8 @@ namespace Renrerio.AppLib.SLReporter
             if (!result) return;
 
             StudyContainer ncsFullContainer = DataManager.FillStudyContainer(
-                                mmp: listItem.Map,
-                                isTemperatureCompensationOn: ((App)Application.Current).Settings.IsTemperatureCompensationEnabled);
+                                mapSL: listItem.Map,
+                                isTemperatureCompensationEnabled: ((App)Application.Current).Settings.IsTemperatureCompensationEnabled);
 
             ncsFullContainer.ExtData = listItem.Map;
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using Renrerio.ClassLibrary.DrawingChart;
 using System.Drawing;
 using System.Windows.Forms;
 

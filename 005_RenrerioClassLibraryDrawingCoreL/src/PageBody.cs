@@ -74,7 +74,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib {
                 Contents_.Add(drawItem);
                 retStatus = -1;
             } else {
-                retStatus = DocContainerBase.LayoutItem(grfx, drawItem, this);
+                retStatus = LayoutItem(grfx, drawItem, this);
                 // skip the item that caused the X/Y Overflow (later duplicate the header)
                 if (retStatus != -2) {
                     // An item that overflowed (-2) is left out so it can be laid out again on the

@@ -3,9 +3,6 @@ using System;
 
 using NLog;
 using Renrerio.ClassLibrary.SysCoreLib;
-using Renrerio.ClassLibrary.SysCoreLib.Configuration;
-using Renrerio.ClassLibrary.SysCoreLib.DataConfiguration;
-using hl7ServiceType;
 
 #endregion Using Directives
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 
 using Renrerio.DataContracts;
-using Renrerio.WcfStudyData;
 using Renrerio.ClassLibrary.SLPacketLib;
 using Renrerio.ClassLibrary.SysCoreLib;
 using Renrerio.ClassLibrary.StudyContainerLib;
@@ -159,8 +158,8 @@ namespace Renrerio.ClassLibrary.SLDataStore
 
 						// Status is recomputed only for tests that already reached one of these
 						// result states; other states keep their value.
-						if (map[j].TestStatus == TestStatus.CommitOk || map[j].TestStatus == TestStatus.SWProc ||
-                            map[j].TestStatus == TestStatus.ArtifactNoise || map[j].TestStatus == TestStatus.LowSig)
+						if (map[j].TestStatus == TestStatus.Ok || map[j].TestStatus == TestStatus.OkAmplitudeOnly ||
+                            map[j].TestStatus == TestStatus.ErrorNoise || map[j].TestStatus == TestStatus.OkNR)
 						{
 							AfterStatus(map, j);
 						}
@@ -185,18 +184,18 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 {
                     if (map[j].PktSwResults.AmpPkToPk < 1.5f)
                     {
-                        map[j].TestStatus = TestStatus.LowSig;
+                        map[j].TestStatus = TestStatus.OkNR;
                     }
                     else if (!Single.IsNaN(map[j].PktSwResults.CV) && map[j].PktSwResults.CV > 0.0f)
                     {
-                        if (map[j].TestStatus != TestStatus.CommitOk && map[j].TestStatus != TestStatus.ArtifactNoise)
+                        if (map[j].TestStatus != TestStatus.Ok && map[j].TestStatus != TestStatus.ErrorNoise)
                         {
-                            map[j].TestStatus = TestStatus.CommitOk;
+                            map[j].TestStatus = TestStatus.Ok;
                         }
 					}
                     else
                     {
-                        map[j].TestStatus = TestStatus.SWProc;
+                        map[j].TestStatus = TestStatus.OkAmplitudeOnly;
                         map[j].PktSwResults.CV = Single.NaN;
                     }
                 }
@@ -241,7 +240,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
             }
             else
             {   // use test 0 date
-				tmpExamRecord.TestDate = mapSL[0].TestDateTime.ToLocalTime();
+				tmpExamRecord.TestDate = UnixUtcTime.ToLocalTime(mapSL[0].TestDateTime);
             }
 			tmpExamRecord.TestPhysician = mapSL.PktSubject.Physician;
 			tmpExamRecord.NPINumber = mapSL.PktSubject.NPINumber;
@@ -253,13 +252,13 @@ namespace Renrerio.ClassLibrary.SLDataStore
 			tmpExamRecord.Timestamp = null;
 			DateTime now = DateTime.Now;
 			tmpExamRecord.Settings.DevUTCDiff = now.Subtract(now.ToUniversalTime()).Minutes;
-			tmpExamRecord.Settings.FwaveParams = AdvFwaveParamOptions.ToUCLodAsScalar;
+			tmpExamRecord.Settings.FwaveParams = AdvFwaveParamOptions.Null;
 			tmpExamRecord.Settings.FwaveTraceSpread = Single.NaN;
-			tmpExamRecord.Settings.HReflexParams = AdvHReflexParamOptions.ToUCLodAsScalar;
+			tmpExamRecord.Settings.HReflexParams = AdvHReflexParamOptions.Null;
 			tmpExamRecord.Settings.HReflexTraceSpread = Single.NaN;
-			tmpExamRecord.Settings.MotorParams = AdvMotorParamOptions.ToUCLodAsScalar;
+			tmpExamRecord.Settings.MotorParams = AdvMotorParamOptions.Null;
 			tmpExamRecord.Settings.Parent = tmpExamRecord;
-			tmpExamRecord.Settings.ResultsTableStyle = ResultsTableStyles.Simple;
+			tmpExamRecord.Settings.ResultsTableStyle = ResultsTableStyles.Standard;
 			tmpExamRecord.Settings.StudyId = tmpExamRecord.StudyId;
 			tmpExamRecord.Settings.Timestamp = null;
 			// The device and the workstation offsets are both set from this machine's clock.
@@ -286,7 +285,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 }
                 else
                 {
-                    tmpExamRecord.Settings.SensoryParams |= AdvSensoryParamOptions.DisplayRawCV;
+                    tmpExamRecord.Settings.SensoryParams |= AdvSensoryParamOptions.TemperatureCompensationOff;
                 }
             }
             else
@@ -297,7 +296,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 tmpExamRecord.Settings.PracticeAddress1 = string.Empty;
                 tmpExamRecord.Settings.PraticeAddress2 = string.Empty;
                 tmpExamRecord.Settings.LocaleId = 1033;
-                tmpExamRecord.Settings.MeasureUnits = MeasureUnits.English;
+                tmpExamRecord.Settings.MeasureUnits = MeasureUnits.US;
                 tmpExamRecord.Settings.SensoryParams = 0;
             }
 
@@ -322,7 +321,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
             foreach (PktTest pktTest in mapSL)
             {
                 StudyNctSegmentRecord test = new StudyNctSegmentRecord();
-                test.ElectrodeType = ElectrodeType.Adhesive;
+                test.ElectrodeType = ElectrodeType.Sural;
                 test.FwaveRecord = null;
                 test.FwMajorRev = pktTest.PktDevice.FwRevMajor;
                 test.FwMinorRev = pktTest.PktDevice.FwRevMinor;
@@ -338,7 +337,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 test.TestNbr = ++segmentNbr;
                 // Tid is the key UpdateSensoryCollection uses to find this test again.
                 test.Tid = (UInt64)(pktTest.PktDevice.Odometer1 + pktTest.PktDevice.Odometer2);
-				test.LimbSide = (pktTest.Limb == (byte)Limb.RIGHT) ? LimbSide.RIGHT : LimbSide.LEFT;
+				test.LimbSide = (pktTest.Limb == (byte)Limb.Right) ? LimbSide.RightLeg : LimbSide.LeftLeg;
 				test.Nerve = (Nerve)pktTest.Nerve;
 
 				if (pktTest.PktLocation != null)
@@ -366,7 +365,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 test.SensoryRecord.Tid = test.Tid;
                 test.SensoryRecord.Timestamp = null;
                 test.SensoryRecord.ToStimLocation = StimLocale.None;
-                test.SensoryRecord.TestDate = pktTest.TestDateTime.ToLocalTime();
+                test.SensoryRecord.TestDate = UnixUtcTime.ToLocalTime(pktTest.TestDateTime);
 
 
                 StudyWaveformRecord wave = new StudyWaveformRecord();
@@ -388,7 +387,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 wave.CursorX3 = test.SensoryRecord.PositivePeak;
                 wave.DetectLocation = test.SensoryRecord.DetectLocation;
                 wave.Index = 0;
-                wave.Limb = (test.LimbSide == LimbSide.RIGHT) ? Limb.RIGHT : Limb.LEFT;
+                wave.Limb = (test.LimbSide == LimbSide.RightLeg) ? Limb.Right : Limb.Left;
                 wave.MuscleId = 0;
                 wave.Nerve = test.Nerve;
                 wave.ObservationNbr = 0;
@@ -397,7 +396,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 wave.StimLocation = test.SensoryRecord.StimLocation;
                 wave.StudyId = test.SensoryRecord.StudyId;
                 wave.Tid = test.SensoryRecord.Tid;
-                wave.Type = StudyWaveformRecord.WaveformType.SensoryTestWave;
+                wave.Type = StudyWaveformRecord.WaveformType.Sensory;
             }
 		}
 		private static void StudyWaveformResultNull(StudyNctSegmentRecord test, StudyWaveformRecord wave)
@@ -409,8 +408,8 @@ namespace Renrerio.ClassLibrary.SLDataStore
 			test.SensoryRecord.NegativePeak = Single.NaN;
 			test.SensoryRecord.Onset = Single.NaN;
 			test.SensoryRecord.PositivePeak = Single.NaN;
-			test.SensoryRecord.WaveResultStatus = WaveResultsStatus.NotRun;
-			wave.UsageState = StudyWaveformRecord.States.Displayable;
+			test.SensoryRecord.WaveResultStatus = WaveResultsStatus.NotValid;
+			wave.UsageState = StudyWaveformRecord.States.Normal;
 			wave.YSamples = null;
 			wave.XSamples = null;
 
@@ -477,7 +476,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
             test.SensoryRecord.WaveResultStatus = pktTest.WaveResultStatus;
 			// Only this branch adds a waveform to the list, so tests without results get segments
 			// but no waveform entries.
-			wave.UsageState = StudyWaveformRecord.States.NoData;
+			wave.UsageState = StudyWaveformRecord.States.NotUsable;
 
 			if (pktTest.PktSwResults.VoltageSamples != null)
 			{
@@ -494,7 +493,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
 
 				for (int k = startwaveNbr; k < pktTest.PktSwResults.VoltageSamples.Length; k++)
 				{
-					wave.YSamples[x] = pktTest.PktSwResults.VoltageSamples[x + cshunt];
+					wave.YSamples[x] = pktTest.PktSwResults.VoltageSamples[k];
 					wave.XSamples[x] = pktTest.PktSwResults.StartTime + pktTest.PktSwResults.SamplingPeriod * (k + cshunt);
 					x++;
 				}

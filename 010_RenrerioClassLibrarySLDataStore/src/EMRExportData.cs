@@ -5,8 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using Renrerio.ClassLibrary.SLDataStore.Annotations;
-using Renrerio.ClassLibrary.SLDataStore.External;
 using Renrerio.ClassLibrary.SLPacketLib;
 using Renrerio.ClassLibrary.SysCoreLib;
 using Renrerio.ClassLibrary.SysCoreLib.Helpers;
@@ -198,7 +196,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                         }
                         else if(test[1].TestDateTime < t.TestDateTime)
                         {
-                            if(t.WaveResultStatus != WaveResultsStatus.NotTested || test[1].WaveResultStatus == WaveResultsStatus.NotTested)
+                            if(t.WaveResultStatus != WaveResultsStatus.NotValid || test[1].WaveResultStatus == WaveResultsStatus.NotValid)
                             {
                                 test[1] = t;
                             }
@@ -212,7 +210,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                         }
                         else if(test[0].TestDateTime < t.TestDateTime)
                         {
-                            if (t.WaveResultStatus != WaveResultsStatus.NotTested || test[0].WaveResultStatus == WaveResultsStatus.NotTested)
+                            if (t.WaveResultStatus != WaveResultsStatus.NotValid || test[0].WaveResultStatus == WaveResultsStatus.NotValid)
                             {
                                 test[0] = t;
                             }
@@ -243,12 +241,12 @@ namespace Renrerio.ClassLibrary.SLDataStore
             {
                 // Legs with no test, or whose chosen test is NotTested, produce no observation.
                 // The list can therefore hold zero, one or two entries.
-                if (test[i] != null && test[i].WaveResultStatus != WaveResultsStatus.NotTested)
+                if (test[i] != null && test[i].WaveResultStatus != WaveResultsStatus.NotValid)
                 {
                     Observation observation = new Observation { Method = DPNCHECK, Site = (Limb)test[i].Limb, Date = UnixUtcTime.ToLocalTime(test[i].TestDateTime) };
-                    // Both not-detected statuses report an amplitude of 0 microvolts and no
+                    // A not-detected (Absent) status reports an amplitude of 0 microvolts and no
                     // conduction velocity. The measured values are not read in this case.
-                    if (test[i].WaveResultStatus == WaveResultsStatus.NotDetectedMinCVorHigh || test[i].WaveResultStatus == WaveResultsStatus.NotDetectedHighAmpCVorMin)
+                    if (test[i].WaveResultStatus == WaveResultsStatus.Absent)
                     {
                         observation.Status = UNDETECTED;
                         observation.Amplitude = new ParamResult(AMPLITUDE, 0.ToString("0"), @"microvolts");
@@ -260,7 +258,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                         observation.Amplitude = new ParamResult(AMPLITUDE, test[i].PktSwResults.AmpPkToPk.ToString("0"), @"microvolts");
                         // A detected but inconclusive test still reports its amplitude but gives
                         // N/A for conduction velocity, with empty units.
-                        if(test[i].TestStatus == TestStatus.Inconclusive)
+                        if(test[i].TestStatus == TestStatus.OkAmplitudeOnly)
                         {
                             // return N/A for incomclusive test type
                             observation.CV = new ParamResult(CONDUCTIONVELOCITY, "N/A", string.Empty);
@@ -326,7 +324,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
             DOB = null;
             Gender = Gender.Unspecified;
             Observations = new List<Observation>();
-            Interpretation = ClinicalInterpretation.Unspecified;
+            Interpretation = ClinicalInterpretation.Null;
             Comments = string.Empty;
             Reviewer = new Source();
         }
@@ -948,7 +946,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 xw.WriteStartElement(INTERPRETATION);
                 // Unspecified is written as an empty element. On reading, empty text leaves
                 // Interpretation at Unspecified.
-                if(Interpretation != ClinicalInterpretation.Unspecified)
+                if(Interpretation != ClinicalInterpretation.Null)
                 {
                     xw.WriteValue(Interpretation.ToString());
                 }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using hl7ServiceType;
 using Renrerio.ClassLibrary.SysCoreLib;
 using Renrerio.ClassLibrary.SysCoreLib.Helpers;
 

@@ -93,7 +93,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 normalLimitOption == NormalLimitsOption.UseMonographs || 
                 normalLimitOption == NormalLimitsOption.UseMonographsAgeOnly ) 
                 {
-                return ((getGenDevice == GenDevice.Micromate || fwMajorRev >= 2) ? nd2Amp : nd1Amp);
+                return ((getGenDevice == GenDevice.Two || fwMajorRev >= 2) ? nd2Amp : nd1Amp);
                 }
             // UseCustom returns whatever UserDefinedAmplitude holds, which is null on an instance
             // built with the parameterless constructor.
@@ -122,7 +122,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 // nd2CV depends on the option as it stood at the last Update_nd2CV call. Changing
                 // UseRecommended alone does not refresh it until Save runs, so the age-only and
                 // age-and-height CV can be stale here.
-                return ((genDevice == GenDevice.Micromate || fwMajorRev >= 2) ? nd2CV : nd1CV);
+                return ((genDevice == GenDevice.Two || fwMajorRev >= 2) ? nd2CV : nd1CV);
             }
             if (normalLimitOption == NormalLimitsOption.UseCustom) return UserDefinedCV;
             if (normalLimitOption == NormalLimitsOption.UseStandardized) return stdCV;

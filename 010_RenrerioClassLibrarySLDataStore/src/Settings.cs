@@ -192,11 +192,11 @@ namespace Renrerio.ClassLibrary.SLDataStore
         /// </summary>
         private static readonly Dictionary<string, AdvSensoryParamOptions> SensoryParamsRbs = new Dictionary<string, AdvSensoryParamOptions>
         {
-            { "onset latency", AdvSensoryParamOptions.OnsetLAT },
-            { "peak latency", AdvSensoryParamOptions.PeakLAT },
-            { "amp pk-pk", AdvSensoryParamOptions.AmpPkPk },
-            { "amp base-pk", AdvSensoryParamOptions.AmpBasePk },
-            { "duration", AdvSensoryParamOptions.Duration },
+            { "onset latency", AdvSensoryParamOptions.OnsetLatency },
+            { "peak latency", AdvSensoryParamOptions.PeakLatency },
+            { "amp pk-pk", AdvSensoryParamOptions.PkToPkAmp },
+            { "amp base-pk", AdvSensoryParamOptions.BasetoPkAmp },
+            { "duration", AdvSensoryParamOptions.SnapDur },
             { string.Empty, AdvSensoryParamOptions.None}
         };
 
@@ -207,8 +207,8 @@ namespace Renrerio.ClassLibrary.SLDataStore
         /// </summary>
         private static readonly Dictionary < string, HistoryPeriod > HistoryPeriodRbs = new Dictionary < string, HistoryPeriod>
         {
-            { "10", HistoryPeriod.Ten },
-            { "30", HistoryPeriod.Thirty },
+            { "10", HistoryPeriod.Last10Days },
+            { "30", HistoryPeriod.Last30Days },
             { "all", HistoryPeriod.All }
         };
         #endregion
@@ -555,7 +555,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
             {
                 // The getter lowercases the stored text, so the loader's "US" and "Metric" both
                 // match. Any other text reads as None.
-                return measure.ToLower() == "metric" ? MeasureUnits.Metric : measure.ToLower() == "us" ? MeasureUnits.US : MeasureUnits.None;
+                return measure.ToLower() == "metric" ? MeasureUnits.Metric : measure.ToLower() == "us" ? MeasureUnits.US : MeasureUnits.Null;
             }
             set
             {
@@ -621,13 +621,13 @@ namespace Renrerio.ClassLibrary.SLDataStore
                     // OnsCVel. With neither latency present, "cv" adds nothing.
                     if (bzADcombo)
                     {
-                        if ((options & AdvSensoryParamOptions.OnsetLAT) == AdvSensoryParamOptions.OnsetLAT)
+                        if ((options & AdvSensoryParamOptions.OnsetLatency) == AdvSensoryParamOptions.OnsetLatency)
                         {
-                            options |= AdvSensoryParamOptions.OnsCVel;
+                            options |= AdvSensoryParamOptions.OnsetCV;
                         }
-                        else if((options & AdvSensoryParamOptions.PeakLAT) == AdvSensoryParamOptions.PeakLAT)
+                        else if((options & AdvSensoryParamOptions.PeakLatency) == AdvSensoryParamOptions.PeakLatency)
                         {
-                            options |= AdvSensoryParamOptions.PkCVel;
+                            options |= AdvSensoryParamOptions.PeakCV;
                         }
                     }
                 }
@@ -640,7 +640,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                     // Words are written in a fixed order, and either velocity flag collapses to
                     // the single word "cv". Which velocity flag comes back on reading depends only
                     // on the latencies present.
-                    if ((value & AdvSensoryParamOptions.OnsetLAT) == AdvSensoryParamOptions.OnsetLAT)
+                    if ((value & AdvSensoryParamOptions.OnsetLatency) == AdvSensoryParamOptions.OnsetLatency)
                     {
                         swparams = "onset latency" + '|';
                     }
@@ -648,23 +648,23 @@ namespace Renrerio.ClassLibrary.SLDataStore
                     {
                         swparams = string.Empty;
                     }
-                    if ((value & AdvSensoryParamOptions.PeakLAT) == AdvSensoryParamOptions.PeakLAT)
+                    if ((value & AdvSensoryParamOptions.PeakLatency) == AdvSensoryParamOptions.PeakLatency)
                     {
                         swparams += "peak latency" + '|';
                     }
-                    if ((value & AdvSensoryParamOptions.AmpPkPk) == AdvSensoryParamOptions.AmpPkPk)
+                    if ((value & AdvSensoryParamOptions.PkToPkAmp) == AdvSensoryParamOptions.PkToPkAmp)
                     {
                         swparams += "amp pk-pk" + '|';
                     }
-                    if ((value & AdvSensoryParamOptions.AmpBasePk) == AdvSensoryParamOptions.AmpBasePk)
+                    if ((value & AdvSensoryParamOptions.BasetoPkAmp) == AdvSensoryParamOptions.BasetoPkAmp)
                     {
                         swparams += "amp base-pk" + '|';
                     }
-                    if ((value & AdvSensoryParamOptions.Duration) == AdvSensoryParamOptions.Duration)
+                    if ((value & AdvSensoryParamOptions.SnapDur) == AdvSensoryParamOptions.SnapDur)
                     {
                         swparams += "duration" + '|';
                     }
-                    if (((value & AdvSensoryParamOptions.OnsCVel) == AdvSensoryParamOptions.OnsCVel) || ((value & AdvSensoryParamOptions.PkCVel) == AdvSensoryParamOptions.PkCVel))
+                    if (((value & AdvSensoryParamOptions.OnsetCV) == AdvSensoryParamOptions.OnsetCV) || ((value & AdvSensoryParamOptions.PeakCV) == AdvSensoryParamOptions.PeakCV))
                     {
                         swparams += "cv";
                     }

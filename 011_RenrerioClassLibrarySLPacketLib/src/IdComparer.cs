@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Renrerio.ClassLibrary.WCFServiceLib;
 
 namespace Renrerio.ClassLibrary.SLPacketLib
 {

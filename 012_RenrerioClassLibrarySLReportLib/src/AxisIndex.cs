@@ -1,4 +1,3 @@
-using DrawingChart;
 using Renrerio.ClassLibrary.SLReportLib.Resources.Localization;
 
 namespace Renrerio.ClassLibrary.SLReportLib

@@ -32,7 +32,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
             this.isX_axis = isXaxis;
             titleAlignementText = StringAlignment.Center;
             titleRotate = false;
-            titlesStyle = TitleStyle.NOTHING;
+            titlesStyle = TitleStyle.Normal;
             // A negative major tick count is treated as zero; labels, when supplied, override the
             // count.
             this.nbrMajorTicks = nbrMajorTicks <= 0 ? 0 : nbrMajorTicks;
@@ -75,7 +75,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
             titleRotate = false;
         }
 
-        public bool TitleRotate { get { return this.Style == TitleStyle.ROTATE; } }
+        public bool TitleRotate { get { return this.Style == TitleStyle.Rotated; } }
 
         public string[] MajorTickLabels { 
             get { return eachMajorTickLabels; } 
@@ -128,8 +128,8 @@ namespace Renrerio.ClassLibrary.SLReportLib {
             titleSizeText.Width = tickLabelSize.Width = 0.0f;
             titleSizeText.Height = tickLabelSize.Height = 0.0f;
 
-            if (titlesStyle == TitleStyle.MULTILINE) {
-                if (AxisOrientation != AxisOrientations.BOTTOM) {
+            if (titlesStyle == TitleStyle.UnitPerDiv) {
+                if (AxisOrientation != AxisOrientations.Bottom) {
                     DrawTitle = axisTitle.Replace("&", unitsPerDivision.ToString() + " " + unitsScales);
                 }
             } else {
@@ -158,25 +158,25 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                 }
             }
             //
-            if (AxisOrientation == AxisOrientations.TOP || AxisOrientation == AxisOrientations.BOTTOM) {
+            if (AxisOrientation == AxisOrientations.Top || AxisOrientation == AxisOrientations.Bottom) {
                 drawRectangle.Height = TitleSize.Height + tickLabelSize.Height + majorTickSpace;
-                if (AxisOrientation == AxisOrientations.TOP) {
+                if (AxisOrientation == AxisOrientations.Top) {
                     newRect.Y = DrawRect.Top + DrawRect.Height;
                 } else {
                     drawRectangle.Y = drawRect.Y + drawRect.Height - DrawRect.Height;
                     newRect.Height = newRect.Height - DrawRect.Height;
                 }
-            } else if (AxisOrientation == AxisOrientations.LEFT || AxisOrientation == AxisOrientations.RIGHT) {
+            } else if (AxisOrientation == AxisOrientations.Left || AxisOrientation == AxisOrientations.Right) {
                 float width = 0.0f;
                 // A rotated title only needs its text height across a vertical axis; a multiline
                 // title reserves no width.
-                if (titleRotate || titlesStyle == TitleStyle.ROTATE) {
+                if (titleRotate || titlesStyle == TitleStyle.Rotated) {
                     width = TitleSize.Height;
-                } else if (titlesStyle != TitleStyle.MULTILINE) {
+                } else if (titlesStyle != TitleStyle.UnitPerDiv) {
                     width = TitleSize.Width;
                 }
                 drawRectangle.Width = width + tickLabelSize.Width + majorTickSpace;
-                if (AxisOrientation == AxisOrientations.LEFT) {
+                if (AxisOrientation == AxisOrientations.Left) {
                     newRect.X = DrawRect.X + DrawRect.Width;
                 } else {
                     drawRectangle.X = drawRect.X + drawRect.Width - DrawRect.Width;
@@ -190,8 +190,8 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                 eachMajorTickLabels.Length : 2;
             TmLoc = new PointF[nbrTicks];
             PointF ptLoc = new PointF(plotRect.X, plotRect.Y);
-            if (AxisOrientation == AxisOrientations.TOP || AxisOrientation == AxisOrientations.BOTTOM) {
-                if (AxisOrientation == AxisOrientations.BOTTOM)
+            if (AxisOrientation == AxisOrientations.Top || AxisOrientation == AxisOrientations.Bottom) {
+                if (AxisOrientation == AxisOrientations.Bottom)
                     ptLoc.Y += 5.0f;
                 // Fewer than two labels give a divisor of zero or less, so the gap becomes
                 // infinite or negative.
@@ -200,8 +200,8 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                     TmLoc[i] = ptLoc;
                     ptLoc.X += MajorTickGap.Width;
                 }
-            } else if (AxisOrientation == AxisOrientations.LEFT || AxisOrientation == AxisOrientations.RIGHT) {
-                if (AxisOrientation == AxisOrientations.LEFT)
+            } else if (AxisOrientation == AxisOrientations.Left || AxisOrientation == AxisOrientations.Right) {
+                if (AxisOrientation == AxisOrientations.Left)
                     ptLoc.X -= 5.0f;
                 // The first and last gaps on a vertical axis are half the size of the others, so
                 // the first tick sits half a gap below the second; with 4 ticks there are 5
@@ -229,9 +229,9 @@ namespace Renrerio.ClassLibrary.SLReportLib {
         /// </summary>
         internal void DrawTickSize(RectangleF plotRect) {
             int nbrTicks = eachMajorTickLabels.Length != 0 ? eachMajorTickLabels.Length : 2;
-            if (AxisOrientation == AxisOrientations.TOP || AxisOrientation == AxisOrientations.BOTTOM) {
+            if (AxisOrientation == AxisOrientations.Top || AxisOrientation == AxisOrientations.Bottom) {
                 float y;
-                if (AxisOrientation == AxisOrientations.BOTTOM)
+                if (AxisOrientation == AxisOrientations.Bottom)
                     y = plotRect.Y + plotRect.Height;
                 else
                     y = plotRect.Y;
@@ -242,10 +242,10 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                     TmLoc[i] = ptLoc;
                     ptLoc.X += MajorTickGap.Width;
                 }
-            } else if (AxisOrientation == AxisOrientations.LEFT || AxisOrientation == AxisOrientations.RIGHT) {
+            } else if (AxisOrientation == AxisOrientations.Left || AxisOrientation == AxisOrientations.Right) {
                 // x floats depending on side (left/right) of axis
                 float x;
-                if (AxisOrientation == AxisOrientations.RIGHT)
+                if (AxisOrientation == AxisOrientations.Right)
                     x = plotRect.X + plotRect.Width;
                 else
                     x = plotRect.X;
@@ -266,7 +266,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
             // label, so GetTickMarkLocations or DrawTickSize must run before this.
             if (eachMajorTickLabels != null && TmLoc != null && eachMajorTickLabels.Length == TmLoc.Length) {
                 bool useLog;
-                if (AxisOrientation == AxisOrientations.LEFT || AxisOrientation == AxisOrientations.RIGHT) {
+                if (AxisOrientation == AxisOrientations.Left || AxisOrientation == AxisOrientations.Right) {
                     // Vertical axes map values on a log2 scale, so a sample must be positive; a
                     // value of 4 becomes 2.0 and falls between ticks labelled 2 and 8 at one third
                     // of the gap.
@@ -296,7 +296,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                         // Fraction of the way from the lower tick to the upper one; with ticks 10
                         // and 20 and a sample of 15 it is 0.5.
                         float per = (sample - majorList[ix - 1]) / majgap;
-                        if (AxisOrientation == AxisOrientations.TOP || AxisOrientation == AxisOrientations.BOTTOM) {
+                        if (AxisOrientation == AxisOrientations.Top || AxisOrientation == AxisOrientations.Bottom) {
                             tickLocs.Y = this.TmLoc[ix].Y;
                             tickLocs.X = TmLoc[ix - 1].X + (TmLoc[ix].X - TmLoc[ix - 1].X) * per;
                             break;
@@ -348,13 +348,13 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                 }
             }
 
-            if (AxisOrientation == AxisOrientations.TOP)
+            if (AxisOrientation == AxisOrientations.Top)
                 DrawTopAxis(grfx, drawRect, idxNormalLimit);
-            else if (AxisOrientation == AxisOrientations.LEFT)
+            else if (AxisOrientation == AxisOrientations.Left)
                 DrawLeftAxis(grfx, drawRect);
-            else if (AxisOrientation == AxisOrientations.BOTTOM)
+            else if (AxisOrientation == AxisOrientations.Bottom)
                 DrawBottomAxis(grfx, drawRect);
-            else if (AxisOrientation == AxisOrientations.RIGHT)
+            else if (AxisOrientation == AxisOrientations.Right)
                 DrawRightAxis(grfx, drawRect, idxNormalLimit);
             // The brush is created for each call that has a limit and released after drawing; it
             // is not cleared, so a later call with no limit disposes it again.
@@ -402,7 +402,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                 rectTitle = new RectangleF(DrawRect.X, DrawRect.Y - DrawRect.Height, TitleSize.Width, TitleSize.Height);
             }
             if (!string.IsNullOrEmpty(DrawTitle)) {
-                if (titlesStyle == TitleStyle.MULTILINE) {
+                if (titlesStyle == TitleStyle.UnitPerDiv) {
                     TitleSize = grfx.MeasureString(DrawTitle, TitleFont);
                     formatString.Alignment = StringAlignment.Near;
                     grfx.DrawString(DrawTitle, TitleFont, TitleBrush, rectTitle, formatString);
@@ -481,7 +481,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
             }
 
             if (!string.IsNullOrEmpty(DrawTitle)) {
-                if (titlesStyle == TitleStyle.MULTILINE) {
+                if (titlesStyle == TitleStyle.UnitPerDiv) {
                      rectTitle = new RectangleF(EndPoint.X + MajorTickGap.Width + tickLabelSize.Width,
                         EndPoint.Y, TitleSize.Width, EndPoint.Y - OriginPoint.Y);
                     formatString.Alignment = StringAlignment.Far;
@@ -527,7 +527,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
         internal float GetWidth(Graphics grfx) {
             PrepareDecor(grfx);
             float width = 0.0f;
-            if (AxisOrientation == AxisOrientations.LEFT || AxisOrientation == AxisOrientations.RIGHT) {
+            if (AxisOrientation == AxisOrientations.Left || AxisOrientation == AxisOrientations.Right) {
                 width += majorTickLength + tickLabelSize.Width;
                 width += axisLabelSize.Width;
             }
@@ -537,7 +537,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
         internal float GetHeight(Graphics grfx) {
             PrepareDecor(grfx);
             float height = 0.0f;
-            if (AxisOrientation == AxisOrientations.TOP || AxisOrientation == AxisOrientations.BOTTOM) {
+            if (AxisOrientation == AxisOrientations.Top || AxisOrientation == AxisOrientations.Bottom) {
                 height += majorTickLength + tickLabelSize.Height + axisLabelSize.Height;
             }
             return height;
@@ -581,7 +581,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
             } else {
                 rectTitle = new RectangleF(DrawRect.X, DrawRect.Y, DrawRect.Width, axisLabelSize.Height);
             }
-            if (titlesStyle != TitleStyle.MULTILINE && !string.IsNullOrEmpty(DrawTitle)) {
+            if (titlesStyle != TitleStyle.UnitPerDiv && !string.IsNullOrEmpty(DrawTitle)) {
                 formatString.Alignment = formatString.LineAlignment = titleAlignementText;
                 grfx.DrawString(DrawTitle, TitleFont, TitleBrush, rectTitle, formatString);
             }
@@ -630,7 +630,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
             } else {
                 rectTitle = new RectangleF(DrawRect.X, drawRect.Y - axisLabelSize.Height, DrawRect.Width, axisLabelSize.Height);
             }
-            if (titlesStyle != TitleStyle.MULTILINE && !string.IsNullOrEmpty(DrawTitle)) {
+            if (titlesStyle != TitleStyle.UnitPerDiv && !string.IsNullOrEmpty(DrawTitle)) {
                 formatString.Alignment = formatString.LineAlignment = titleAlignementText;
                 grfx.DrawString(DrawTitle, TitleFont, TitleBrush, rectTitle, formatString);
             }

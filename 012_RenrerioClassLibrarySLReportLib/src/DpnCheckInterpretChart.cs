@@ -206,7 +206,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 ForeColor = AxisX1.ForeColor,
                 Pen = AxisX1.Pen,
                 TitleFont = AxisX1.TitleFont,
-                Style = AxisChart.TitleStyle.Vertical
+                Style = AxisChart.TitleStyle.Rotated
             };
             Axes.Add(AxisY1);
 

@@ -96,7 +96,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
             AxisX1.TitleFont = new Font(fontFace, fontSizeBottomTitle, FontStyle.Regular);
             // Both sample arrays are read by index in step, so they are expected to have the same
             // length.
-            if (sensory.WaveResultStatus != WaveResultsStatus.NoWaveResponse && sensory.VoltSamples != null && sensory.TimeSamples != null) {
+            if (sensory.WaveResultStatus != WaveResultsStatus.Absent && sensory.VoltSamples != null && sensory.TimeSamples != null) {
 
                 // Fixed ±20 µV window in volts; the trace is rescaled to fit rather than widening
                 // the axis.
@@ -110,7 +110,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                 float nPeak; 		                // Negtaive peak in ms
                 float pPeak;		                // Positive peak in ms
 
-                if (sensory.WaveResultStatus != WaveResultsStatus.NoWaveResponse && sensory.WaveResultStatus != WaveResultsStatus.TestFailed) {
+                if (sensory.WaveResultStatus != WaveResultsStatus.Absent && sensory.WaveResultStatus != WaveResultsStatus.NotValid) {
                     // The onset cursor is only drawn when CvOnset is positive and a number;
                     // otherwise NaN suppresses the marker.
                     onset = sensory.CvOnset > 0 && !float.IsNaN(sensory.CvOnset) ? sensory.Onset : float.NaN;
@@ -130,7 +130,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                 string[] yTrueTicks = { "-20", "-15", "-10", "-5", "0", "5", "10", "15", "20" };
                 AxisY1.Minimum = AxisY2.Minimum = min_y;
                 AxisY1.Maximum = AxisY2.Maximum = max_y;
-                AxisY1.Style = AxisChart.TitleStyle.Left;
+                AxisY1.Style = AxisChart.TitleStyle.Normal;
                 AxisY1.UnitsScale = uMicroSign;
                 AxisY1.MajorTickLabels = yTrueTicks;
                 AxisY1.Title = string.Empty;
@@ -139,7 +139,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                 string[] xTrueTicks = {"0", "2", "4", "6", "8", "10"};
                 AxisX1.Minimum = AxisX2.Minimum = min_x;
                 AxisX1.Maximum = AxisX2.Maximum = max_x;
-                AxisX2.Style = AxisChart.TitleStyle.Left;
+                AxisX2.Style = AxisChart.TitleStyle.Normal;
                 AxisX2.Title = string.Empty;
 
                 // Throws exception if we don't have at least 1 label on left axis and 1 on bottom x
@@ -181,15 +181,15 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                 plot.Pen = new Pen(this.PlotColor, chartLineThickness);
 
                 if (!float.IsNaN(onset)) {
-                    plot.CursorMarkers.AddX(onset, CursorMarkerStyle.VerticalLine, this.onsetCursor);
+                    plot.CursorMarkers.AddX(onset, CursorMarkerStyle.Vline, this.onsetCursor);
                 }
 
                 if (!float.IsNaN(nPeak)) {
-                    plot.CursorMarkers.AddX(nPeak, CursorMarkerStyle.VerticalLine, this.negPeakCursor);
+                    plot.CursorMarkers.AddX(nPeak, CursorMarkerStyle.Vline, this.negPeakCursor);
                 }
 
                 if (!float.IsNaN(pPeak)) {
-                    plot.CursorMarkers.AddX(pPeak, CursorMarkerStyle.VerticalLine, this.posPeakCursor);
+                    plot.CursorMarkers.AddX(pPeak, CursorMarkerStyle.Vline, this.posPeakCursor);
                 }
 
                 return true;

@@ -64,7 +64,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
             SubjectDob = null;
             SubjectGender = string.Empty;
             SignatureText = string.Empty;
-            ReportChartOption = ReportChartOption.Chart;
+            ReportChartOption = ReportChartOption.InterpretationGuide;
         }
 
         public PdfReportGenerator(StudyContainer study, List<StudyLongitudinalRecord> history, Settings settings, string pdfFolder, string fontFamily = "Arial") : this()
@@ -81,7 +81,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
             History = history;
             LeftTest = null;
             RightTest = null;
-            ReportChartOption = ReportChartOption.Chart;
+            ReportChartOption = ReportChartOption.InterpretationGuide;
             if (study != null)
             {
                 Clinician = study.TestPhysician.Trim();
@@ -102,16 +102,16 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 // The file name ends with the local time as yyyyMMddHHmmss, appended directly
                 // after the study id with no separator. For example, study 12 at 09:05:03 on 2
                 // March 2024 gives "...ID1220240302090503.pdf".
-                fileName = pdfFolder + @"\" + Language.s_DPNCheckReport + "_" + "ID" + StudyContainer.StudyId + DateTime.Now.Year + DateTime.Now.Month.ToString("00") + DateTime.Now.Day.ToString("00") + DateTime.Now.Hour.ToString("00") + DateTime.Now.Minute.ToString("00") + DateTime.Now.Second.ToString("00") + ".pdf";
+                fileName = Path.Combine(pdfFolder, Language.s_DPNCheckReport + "_" + "ID" + StudyContainer.StudyId + DateTime.Now.Year + DateTime.Now.Month.ToString("00") + DateTime.Now.Day.ToString("00") + DateTime.Now.Hour.ToString("00") + DateTime.Now.Minute.ToString("00") + DateTime.Now.Second.ToString("00") + ".pdf");
                 // If there is more than one usable sensory result for a limb, the last one in the
                 // collection wins.
                 foreach (var sensory in StudyContainer.SensoryCollection)
                 {
-                    if (sensory.Limb == Limb.Left && sensory.WaveResultStatus != WaveResultsStatus.TooMuchShockResponse)
+                    if (sensory.Limb == Limb.Left && sensory.WaveResultStatus != WaveResultsStatus.NotValid)
                     {
                         LeftTest = sensory;
                     }
-                    else if (sensory.Limb == Limb.Right && sensory.WaveResultStatus != WaveResultsStatus.TooMuchShockResponse)
+                    else if (sensory.Limb == Limb.Right && sensory.WaveResultStatus != WaveResultsStatus.NotValid)
                     {
                         RightTest = sensory;
                     }
@@ -167,7 +167,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
 
         public string Note
         {
-            get { return note; }
+            get { return notes; }
             set { notes = value.Trim(); }
         }
 
@@ -213,8 +213,8 @@ namespace Renrerio.ClassLibrary.SLReportLib
         {
             // A report needs at least one limb whose result is not a too-much-shock response.
             // Otherwise it throws before any file is created.
-            bool hasResult = LeftTest != null && LeftTest.WaveResultStatus != WaveResultsStatus.TooMuchShockResponse ||
-                             RightTest != null && RightTest.WaveResultStatus != WaveResultsStatus.TooMuchShockResponse;
+            bool hasResult = LeftTest != null && LeftTest.WaveResultStatus != WaveResultsStatus.NotValid ||
+                             RightTest != null && RightTest.WaveResultStatus != WaveResultsStatus.NotValid;
 
             try
             {
@@ -318,7 +318,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
             {
                 foreach (StudyLongitudinalRecord record in history)
                 {
-                    if (record.Limb == limb && record.ResultStatus != WaveResultsStatus.TooMuchShockResponse)
+                    if (record.Limb == limb && record.ResultStatus != WaveResultsStatus.NotValid)
                     {
                         if (study.TestDate > record.TestDate)
                         {
@@ -658,12 +658,12 @@ namespace Renrerio.ClassLibrary.SLReportLib
             SensoryContainer leftTest = LeftTest;
             // Too-much-shock results are dropped locally, so they add no columns to the results
             // table.
-            if (leftTest != null && leftTest.WaveResultStatus == WaveResultsStatus.TooMuchShockResponse)
+            if (leftTest != null && leftTest.WaveResultStatus == WaveResultsStatus.NotValid)
             {
                 leftTest = null;
             }
             SensoryContainer rightTest = RightTest;
-            if (rightTest != null && rightTest.WaveResultStatus == WaveResultsStatus.TooMuchShockResponse)
+            if (rightTest != null && rightTest.WaveResultStatus == WaveResultsStatus.NotValid)
             {
                 rightTest = null;
             }
@@ -694,7 +694,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
             // A normal-limit column is appended when a CV limit exists, or when an amplitude limit
             // exists under non-default limit options. An empty cell keeps the amplitude and CV
             // rows the same length.
-            if (((NormalLimitsOption != NormalLimitsOption.Default) && (pktMemoryMap.PktResults.AmpNormalLimit > 0))
+            if (((NormalLimitsOption != NormalLimitsOption.Null) && (pktMemoryMap.PktResults.AmpNormalLimit > 0))
                 || pktMemoryMap.PktResults.CVNormalLimit > 0)
             {
                 if (pktMemoryMap.PktResults.AmpNormalLimit > 0)
@@ -718,7 +718,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
             // later label is copied into an earlier slot so the labels stay packed to the left.
             string[] header = { Language.s_Left, Language.s_Right, Language.s_NormalLimit, Language.s_Symmetrical };
             int headerColumns;
-            if ((pktMemoryMap.PktResults.Flags & TestResultFlags.BilateralResult) == TestResultFlags.BilateralResult)
+            if ((pktMemoryMap.PktResults.Flags & ResultsFlags.IsBilateral) == ResultsFlags.IsBilateral)
             {
                 headerColumns = 3;
                 if ((pktMemoryMap.PktResults.AmpNormalLimit > 0) || (pktMemoryMap.PktResults.CVNormalLimit > 0))
@@ -749,7 +749,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 {
                     header[0] = header[1];
                 }
-                if ((NormalLimitsOption != NormalLimitsOption.Default)
+                if ((NormalLimitsOption != NormalLimitsOption.Null)
                     && ((pktMemoryMap.PktResults.AmpNormalLimit > 0) || (pktMemoryMap.PktResults.CVNormalLimit > 0)))
                 {
                     headerColumns++;
@@ -895,18 +895,18 @@ namespace Renrerio.ClassLibrary.SLReportLib
 
             string firstExtraData = string.Empty;
             string secondExtraData = string.Empty;
-            if ((leftTest != null && (leftTest.GetStudyPktTest()?.TestStatus == TestStatus.NoCvNormalCheckTimeout || leftTest.GetStudyPktTest()?.TestStatus == TestStatus.TooMuchShock)) &&
-                    (rightTest != null && (rightTest.GetStudyPktTest()?.TestStatus == TestStatus.NoCvNormalCheckTimeout || rightTest.GetStudyPktTest()?.TestStatus == TestStatus.TooMuchShock)))
+            if ((leftTest != null && (leftTest.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly || leftTest.GetStudyPktTest()?.TestStatus == TestStatus.ErrorNoise)) &&
+                    (rightTest != null && (rightTest.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly || rightTest.GetStudyPktTest()?.TestStatus == TestStatus.ErrorNoise)))
             {
                 firstExtraData = Language.s_NoRightAndLeftConductionVelocity;
                 secondExtraData = Language.s_UseRightAndLeftAmplitudeResult;
             }
-            else if (leftTest != null && (leftTest.GetStudyPktTest()?.TestStatus == TestStatus.NoCvNormalCheckTimeout || leftTest.GetStudyPktTest()?.TestStatus == TestStatus.TooMuchShock))
+            else if (leftTest != null && (leftTest.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly || leftTest.GetStudyPktTest()?.TestStatus == TestStatus.ErrorNoise))
             {
                 firstExtraData = Language.s_NoLeftConductionVelocity;
                 secondExtraData = Language.s_UseLeftAmplitudeResult;
             }
-            else if (rightTest != null && (rightTest.GetStudyPktTest()?.TestStatus == TestStatus.NoCvNormalCheckTimeout || rightTest.GetStudyPktTest()?.TestStatus == TestStatus.TooMuchShock))
+            else if (rightTest != null && (rightTest.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly || rightTest.GetStudyPktTest()?.TestStatus == TestStatus.ErrorNoise))
             {
                 firstExtraData = Language.s_NoRightConductionVelocity;
                 secondExtraData = Language.s_UseRightAmplitudeResult;
@@ -942,11 +942,11 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 bodyTopDataTablePos = ReportBodyTopScale.ExtraDataPosY2;
             }
 
-            if (settings.ReportChartOptionSelected == ReportChartOption.Table)
+            if (settings.ReportChartOptionSelected == ReportChartOption.SeverityChart)
             {
                 RenderSeverityScaleTable(page, contents);
             }
-            else if (settings.ReportChartOptionSelected == ReportChartOption.Chart)
+            else if (settings.ReportChartOptionSelected == ReportChartOption.InterpretationGuide)
             {
                 DrawReportChart(page, contents, pktMemoryMap);
                 // In chart mode, the next section starts below the chart's fixed block, whatever
@@ -995,7 +995,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
             table.Close();
 
             bool hasTest = false;
-            if (LeftTest != null && (LeftTest.WaveResultStatus != WaveResultsStatus.TooMuchShockResponse))
+            if (LeftTest != null && (LeftTest.WaveResultStatus != WaveResultsStatus.NotValid))
             {
                 string waveFormLabel = Language.s_Left;
                 hasTest = true;
@@ -1004,7 +1004,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 // was drawn. Otherwise it takes the left slot.
                 waveformBodyLeft += waveformWidth;
             }
-            if (RightTest != null && (RightTest.WaveResultStatus != WaveResultsStatus.TooMuchShockResponse))
+            if (RightTest != null && (RightTest.WaveResultStatus != WaveResultsStatus.NotValid))
             {
                 string waveFormLabel = Language.s_Right;
                 DrawWaveform(RightTest, page, waveFormLabel, contents, waveformWidth, maxWaveFormWidth, waveformBodyLeft, maxWaveFormHeight);
@@ -1154,7 +1154,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
         {
             // Parsing ignores case. Text that cannot be parsed is shown as it is, and any parsed
             // value other than Male or Female shows as unknown.
-            var parsedGender = Gender.Unknown;
+            var parsedGender = Gender.Unspecified;
             string result = genderName;
             if (Enum.TryParse(genderName, true, out parsedGender))
             {
@@ -1447,14 +1447,14 @@ namespace Renrerio.ClassLibrary.SLReportLib
         private void FillChartByTests(SensoryContainer leftTest, ref DpnCheckInterpretChart iChart,
                                       SensoryContainer rightTest)
         {
-            if (leftTest != null && leftTest.WaveResultStatus != WaveResultsStatus.TooMuchShockResponse)
+            if (leftTest != null && leftTest.WaveResultStatus != WaveResultsStatus.NotValid)
             {
-                if (leftTest.WaveResultStatus == WaveResultsStatus.UndetectableResult)
+                if (leftTest.WaveResultStatus == WaveResultsStatus.Absent)
                 {
                     // -1 is used for both axes to mark an undetectable result on the chart.
                     iChart.AmpLeft = iChart.CvLeft = -1;
                 }
-                else if(leftTest.GetStudyPktTest().TestStatus != TestStatus.NoCvNormalCheckTimeout)
+                else if(leftTest.GetStudyPktTest().TestStatus != TestStatus.OkAmplitudeOnly)
                 {
                     iChart.AmpLeft = leftTest.AmpPeakToPeak;
                     iChart.CvLeft = leftTest.ReportCV;
@@ -1468,20 +1468,20 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 }
                 // This check runs after the branches above, so a too-much-shock test status always
                 // forces CV to 0 even when a measured CV was set.
-                if (leftTest.GetStudyPktTest().TestStatus == TestStatus.TooMuchShock)
+                if (leftTest.GetStudyPktTest().TestStatus == TestStatus.ErrorNoise)
                 {
                     iChart.CvLeft = 0;
                 }
                
 
             }
-            if (rightTest != null && rightTest.WaveResultStatus != WaveResultsStatus.TooMuchShockResponse)
+            if (rightTest != null && rightTest.WaveResultStatus != WaveResultsStatus.NotValid)
             {
-                if (rightTest.WaveResultStatus == WaveResultsStatus.UndetectableResult)
+                if (rightTest.WaveResultStatus == WaveResultsStatus.Absent)
                 {
                     iChart.AmpRight = iChart.CvRight = -1;
                 }
-                else if (rightTest.GetStudyPktTest().TestStatus != TestStatus.NoCvNormalCheckTimeout)
+                else if (rightTest.GetStudyPktTest().TestStatus != TestStatus.OkAmplitudeOnly)
                 {
                     iChart.AmpRight = rightTest.AmpPeakToPeak;
                     iChart.CvRight = rightTest.ReportCV;
@@ -1491,7 +1491,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                     iChart.AmpRight = rightTest.AmpPeakToPeak;
                     iChart.CvRight = 20;
                 }
-                if (rightTest.GetStudyPktTest().TestStatus == TestStatus.TooMuchShock)
+                if (rightTest.GetStudyPktTest().TestStatus == TestStatus.ErrorNoise)
                 {
                     iChart.CvRight = 0;
                 }
@@ -1539,7 +1539,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 float amp;
                 // An undetectable wave counts as zero amplitude, so a prior positive value of P
                 // gives a down arrow whenever 0 < P/2, which holds for any positive P.
-                if (test.WaveResultStatus == WaveResultsStatus.UndetectableResult)
+                if (test.WaveResultStatus == WaveResultsStatus.Absent)
                 {
                     amp = 0;
                 }
@@ -1554,9 +1554,9 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 // cell.
                 foreach( var recs in longData )
                 {
-                    if( recs.ParamCode == ParamCode.StmlNormAvgPtoP )
+                    if( recs.ParamCode == ParamCode.SNAP_P2P_Amplitude )
                     {
-                        if (recs.ResultStatus == WaveResultsStatus.UndetectableResult)
+                        if (recs.ResultStatus == WaveResultsStatus.Absent)
                         {
                             prevAmp = 0;
                         }
@@ -1569,7 +1569,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                         {
                             hasSymbol = true;
                         }
-                        if(recs.ResultStatus == WaveResultsStatus.Success)
+                        if(recs.ResultStatus == WaveResultsStatus.Valid)
                         {
                             if (!float.IsNaN(recs.ParamValue))
                             {
@@ -1580,7 +1580,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                                 prevAmpValue = NO_VALUE_LABEL;
                             }
                         }
-                        else if (recs.ResultStatus == WaveResultsStatus.UndetectableResult)
+                        else if (recs.ResultStatus == WaveResultsStatus.Absent)
                         {
                             prevAmpValue = (map.PktResults.AmpNormalLimit > 0) ? failedToGetCondition : "0";
                         }
@@ -1590,7 +1590,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 prevAmpRow.Add(prevAmpValue);
                 var firstSymbol = string.Empty;
                 float currCv;
-                if (test.WaveResultStatus == WaveResultsStatus.UndetectableResult)
+                if (test.WaveResultStatus == WaveResultsStatus.Absent)
                 {
                     currCv = 0;
                 }
@@ -1607,9 +1607,9 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 // that arrow.
                 foreach (var recs in longData)
                 {
-                    if (recs.ParamCode == ParamCode.StmlNormAvgCv)
+                    if (recs.ParamCode == ParamCode.Conduction_Velocity_Onset)
                     {
-                        if (recs.ResultStatus == WaveResultsStatus.UndetectableResult)
+                        if (recs.ResultStatus == WaveResultsStatus.Absent)
                         {
                             prevCv = 0;
                         }
@@ -1622,7 +1622,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                         {
                             hasSymbol = true;
                         }
-                        if (recs.ParamCode == ParamCode.StmlNormAvgCv && recs.ResultStatus == WaveResultsStatus.Success)
+                        if (recs.ParamCode == ParamCode.Conduction_Velocity_Onset && recs.ResultStatus == WaveResultsStatus.Valid)
                         {
                             if (!float.IsNaN(recs.ParamValue))
                             {
@@ -1637,7 +1637,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                     }
                 }
                 prevCvRow.Add(prevAmpValue);
-                if (test.WaveResultStatus == WaveResultsStatus.Success)
+                if (test.WaveResultStatus == WaveResultsStatus.Valid)
                 {
 
 
@@ -1680,7 +1680,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                         cvRow.Add(NO_VALUE_LABEL);
                     }
                 }
-                else if (test.WaveResultStatus == WaveResultsStatus.UndetectableResult)
+                else if (test.WaveResultStatus == WaveResultsStatus.Absent)
                 {
                     // An undetectable result shows the localized undetectable label when an
                     // amplitude limit exists, and "0" otherwise. CV always shows the no-value

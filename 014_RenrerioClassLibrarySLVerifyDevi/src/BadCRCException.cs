@@ -1,5 +1,4 @@
 using System;
-using SLPacketLib;
 using System.Security.Permissions;
 using CommonLibrary;
 

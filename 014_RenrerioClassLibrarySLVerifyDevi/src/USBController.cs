@@ -795,7 +795,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
 
             // For the second generation a running sum of zero counts as valid whatever the stored
             // CRC holds.
-            if ((modelDevice == ModelDevice.DPNCheckG2) && (checkSumCalc == 0))
+            if ((modelDevice == ModelDevice.SecondGenerationDevice) && (checkSumCalc == 0))
             {
                 return true;
             }
@@ -814,7 +814,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
             // Reads of two bytes or fewer are not checked and count as valid.
             if (bufferReadBytes > 2)
             {
-                ModelDevice devGen = ModelDevice.DPNCheckG1;
+                ModelDevice devGen = ModelDevice.FirstGenerationDevice;
                 int indexPacketStart = 0;
                 int indexPacketCRC = 0;
        
@@ -826,7 +826,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
 
                 isCRCValid = ValidateCRCCurrentPacket(BufferRead, devGen, indexPacketStart, indexPacketCRC);
 
-                if (isCRCValid && (devGen == ModelDevice.DPNCheckG2))
+                if (isCRCValid && (devGen == ModelDevice.SecondGenerationDevice))
                 {
                     // The second generation carries a second packet that starts right after the
                     // first two-byte CRC and ends with its own CRC in the last two bytes. For
@@ -884,6 +884,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
                                 SignalDevice("COMAPP2");
                             }
 
+                            bufferRead.Clear(); // a retry replaces the refused read
                             WaitForRXBuffer(expectedBytes);
                             // A read that returns nothing leaves the loop with isCRCValid still
                             // set from the previous try, which is true on the first pass.

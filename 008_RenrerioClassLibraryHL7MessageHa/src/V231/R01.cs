@@ -183,16 +183,16 @@ namespace Renrerio.ClassLibrary.HL7MessageHandler.V231
             // Any value not listed, including an unset one, is reported as "no normal limits."
             switch (EMRDataObject.Data.NormalLimitsType)
             {
-                case NormalLimitsType.ageAndHeightAdjusted:
+                case NormalLimitsType.Age_and_Height_Corrected:
                     result_norm_limits += NORM_LIMITS_AGE_HT_CORR;
                     break;
-                case NormalLimitsType.ageAdjusted:
+                case NormalLimitsType.Age_Corrected:
                     result_norm_limits += NORM_LIMITS_AGE_CORR;
                     break;
-                case NormalLimitsType.heightAdjusted:
+                case NormalLimitsType.Height_Corrected:
                     result_norm_limits += NORM_LIMITS_HT_CORR;
                     break;
-                case NormalLimitsType.generic:
+                case NormalLimitsType.Standard:
                     result_norm_limits += NORM_LIMITS_GENERIC;
                     break;
                 default:
@@ -222,13 +222,13 @@ namespace Renrerio.ClassLibrary.HL7MessageHandler.V231
                 case ClinicalInterpretation.Normal:
                     result_interpretation += INTERPRET_NORMAL;
                     break;
-                case ClinicalInterpretation.Mild:
+                case ClinicalInterpretation.MildDPN:
                     result_interpretation += INTERPRET_MILD;
                     break;
-                case ClinicalInterpretation.Moderate:
+                case ClinicalInterpretation.ModerateDPN:
                     result_interpretation += INTERPRET_MODERATE;
                     break;
-                case ClinicalInterpretation.Severe:
+                case ClinicalInterpretation.SevereDPN:
                     result_interpretation += INTERPRET_SEVERE;
                     break;
                 case ClinicalInterpretation.Other:

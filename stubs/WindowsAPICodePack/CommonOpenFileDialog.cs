@@ -1,0 +1,44 @@
+// Stand-in for Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog (Windows API Code Pack):
+// only the members 003 calls, shown with the framework's own folder and file dialogs.
+using System;
+
+namespace Microsoft.WindowsAPICodePack.Dialogs
+{
+    public enum CommonFileDialogResult
+    {
+        None,
+        Ok,
+        Cancel
+    }
+
+    public class CommonOpenFileDialog : IDisposable
+    {
+        public bool IsFolderPicker { get; set; }
+        public bool EnsurePathExists { get; set; }
+        public string Title { get; set; }
+        public string InitialDirectory { get; set; }
+        public string FileName { get; private set; }
+
+        public CommonFileDialogResult ShowDialog()
+        {
+            if (IsFolderPicker)
+            {
+                using var dlg = new System.Windows.Forms.FolderBrowserDialog { Description = Title, SelectedPath = InitialDirectory ?? string.Empty, ShowNewFolderButton = !EnsurePathExists };
+                if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return CommonFileDialogResult.Cancel;
+                FileName = dlg.SelectedPath;
+                return CommonFileDialogResult.Ok;
+            }
+
+            var fileDlg = new Microsoft.Win32.OpenFileDialog { Title = Title, InitialDirectory = InitialDirectory, CheckPathExists = EnsurePathExists };
+            if (fileDlg.ShowDialog() != true)
+                return CommonFileDialogResult.Cancel;
+            FileName = fileDlg.FileName;
+            return CommonFileDialogResult.Ok;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
