@@ -29,10 +29,15 @@ namespace DPNCheck.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void UsbReadIsHandedOnOnlyWhenItsCrcPasses(bool corrupt)
+        public void UsbReadFailingItsCrcIsRefusedAndOneThatPassesIsHandedOn(bool corrupt)
         {
-            byte[] usb = { 1, 2, 3, 4, 5, 15, 0 };
-            if (corrupt) usb[2]++;
+            // product, device, test, noise, S wave and stim cycle sections (ids 0-5), then the 2-byte sum
+            byte[] usb = new byte[61];
+            int[] sizes = { 4, 13, 31, 3, 7, 1 };
+            for (int id = 0, at = 0; id < sizes.Length; at += sizes[id++]) usb[at] = (byte)id;
+            usb[3] = 1; // product byte 3 > 0: the short test section
+            usb[59] = 16; // sum of the bytes before it
+            if (corrupt) usb[20]++;
             const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
             var controller = typeof(USBController);
             ((List<byte[]>)controller.GetField("bufferRead", flags).GetValue(null)).Add(usb);

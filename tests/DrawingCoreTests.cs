@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.Linq;
 using System.Reflection;
@@ -22,13 +21,13 @@ namespace DPNCheck.Tests
             return doc;
         }
 
+        // libgdiplus ignores PageScale when it fills or strokes shapes, so pages are drawn on a
+        // 100 dpi bitmap in pixels: the same space as the hundredths of an inch the layout uses.
         static Graphics PageGraphics(Bitmap bmp)
         {
             bmp.SetResolution(100, 100);
             Graphics g = Graphics.FromImage(bmp);
             g.Clear(Color.White);
-            g.PageUnit = GraphicsUnit.Inch;
-            g.PageScale = 0.01f;
             return g;
         }
 
@@ -45,7 +44,7 @@ namespace DPNCheck.Tests
         public void Document_FlowsTextOverPagesThenTableAndField_AndDrawsEachItem()
         {
             Document doc = NewDocument(50);
-            var text = new TextItem(string.Join(" ", Enumerable.Repeat("The nerve conduction study was normal.", 180)));
+            var text = new TextItem(string.Join(" ", Enumerable.Repeat("The nerve conduction study was normal.", 190)) + "<br>");
             doc.Add(text);
             var table = new Table(new DesignLocation(DesignUnit.InchesCurrent, 0, DesignUnit.InchesCurrent, 10),
                 new DesignSize(DesignUnit.Percentage, 60, DesignUnit.Inch, 0));
@@ -58,6 +57,7 @@ namespace DPNCheck.Tests
             doc.Add(table);
             var field = new DataField(new DesignLocation(DesignUnit.Inch, 0, DesignUnit.InchesCurrent, 10),
                 new DesignSize(DesignUnit.Percentage, 50, DesignUnit.Inch, 0), "Dr. Smith");
+            field.Border.Top = field.Border.Left = field.Border.Right = false;
             doc.Add(field);
 
             using (var bmp = new Bitmap(850, 1100))
@@ -74,14 +74,31 @@ namespace DPNCheck.Tests
                     Assert.True(Ink(bmp, header), $"header, page {page}");
                     if (page == 1)
                     {
-                        Console.WriteLine("text " + Rect(text)); bmp.Save("/tmp/draw-tests/page1.png");
                         Assert.True(Rect(text).Top >= header.Bottom && Ink(bmp, Rect(text)), "text, page 1");
                         continue;
                     }
-                    foreach (var c in cells) Console.WriteLine("cell " + Rect(c) + " " + Ink(bmp, Rect(c)));
-                    Console.WriteLine("field " + Rect(field) + " " + Ink(bmp, Rect(field)));
-                    bmp.Save("/tmp/draw-tests/page2.png");
+                    // The rest of the text tops page 2, then the table and the field below it.
+                    float tableTop = Rect(cells[0]).Top;
+                    Assert.True(tableTop > header.Bottom && Ink(bmp, RectangleF.FromLTRB(100, header.Bottom, 750, tableTop)), "text, page 2");
+                    foreach (TableCell cell in cells)
+                        Assert.True(Rect(cell).Top >= tableTop && Ink(bmp, Rect(cell)), $"cell {cell.Value}");
+                    Assert.True(Rect(field).Top > Rect(cells[3]).Bottom && Ink(bmp, Rect(field)), "field");
                 }
+        }
+
+        [Fact]
+        public void NegativeCellSpacingAndTooTallHeader_AreRefused()
+        {
+            var table = new Table(new DesignLocation(), new DesignSize());
+            Exception e = Assert.Throws<Exception>(() => table.CellSpacing = -1);
+            Assert.Contains("cell spacing", e.Message);
+
+            Document doc = NewDocument(1000);
+            doc.Add(new TextItem("Text"));
+            using (var bmp = new Bitmap(85, 110))
+            using (Graphics g = PageGraphics(bmp))
+                e = Assert.Throws<Exception>(() => doc.Layout(g));
+            Assert.Contains("header height", e.Message);
         }
     }
 }

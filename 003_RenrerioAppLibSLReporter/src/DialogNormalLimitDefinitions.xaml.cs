@@ -136,7 +136,7 @@ public partial class DialogNormalLimitDefinitions : Window
         ParameterNormalLimit ampDef = normalLimits.UserDefinedAmplitude;
         ParameterNormalLimit cvDef = normalLimits.UserDefinedCV;
 
-        normalLimits.UseRecommended = NormalLimitsOption.D20;
+        normalLimits.UseRecommended = NormalLimitsOption.UseCustom;
 
         ampLLN.BilateralDiffPercent = ampDef.BilateralDiffPercent;
         normalLimits.UserDefinedAmplitude = ampLLN;

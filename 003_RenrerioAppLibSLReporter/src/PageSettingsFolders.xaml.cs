@@ -66,7 +66,7 @@ namespace Renrerio.AppLib.SLReporter
 
                 // A network export destination forces both sharing options off and locks them, and
                 // this writes false back into the settings on load.
-                if (settings.ExportDestination == ExportDestination.Network)
+                if (settings.ExportDestination == ExportDestination.ToEHR)
                 {
                     rbReportsNo.IsChecked = rbExportNo.IsChecked = true;
 

@@ -17,8 +17,8 @@ namespace Renrerio.AppLib.SLReporter
         /// </summary>
         private static readonly IDictionary<string, HistoryPeriod> HistoryPeriodsRbs = new Dictionary<string, HistoryPeriod>
         {
-            { "rbLast10", HistoryPeriod.Last10 },
-            { "rbLast30", HistoryPeriod.Last30 },
+            { "rbLast10", HistoryPeriod.Last10Days },
+            { "rbLast30", HistoryPeriod.Last30Days },
             { "rbAll", HistoryPeriod.All },
         };
 
@@ -40,10 +40,10 @@ namespace Renrerio.AppLib.SLReporter
 
             switch (settings.HistoryPeriod)
             {
-                case HistoryPeriod.Last10:
+                case HistoryPeriod.Last10Days:
                     rbLast10.IsChecked = true;
                     break;
-                case HistoryPeriod.Last30:
+                case HistoryPeriod.Last30Days:
                     rbLast30.IsChecked = true;
                     break;
                 case HistoryPeriod.All:

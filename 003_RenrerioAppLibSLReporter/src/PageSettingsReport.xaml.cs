@@ -223,15 +223,15 @@ namespace Renrerio.AppLib.SLReporter
             {
                 if (rbSeverityScale.IsChecked == true)
                 {
-                    settings.ReportChartOptionSelected = ReportChartOption.ScaleBoth;
+                    settings.ReportChartOptionSelected = ReportChartOption.SeverityChart;
                 }
                 else if (rbNeitherChart.IsChecked == true)
                 {
-                    settings.ReportChartOptionSelected = ReportChartOption.NoChart;
+                    settings.ReportChartOptionSelected = ReportChartOption.None;
                 }
                 else // the default is rbInterpretationGuide.IsChecked == true
                 {
-                    settings.ReportChartOptionSelected = ReportChartOption.InterpretGuide;
+                    settings.ReportChartOptionSelected = ReportChartOption.InterpretationGuide;
                 }
             }
         }
@@ -285,8 +285,8 @@ namespace Renrerio.AppLib.SLReporter
             // handler's else branch.
             self.rbInterpretationGuide.IsEnabled = self.rbNeitherChart.IsEnabled = scaleRb.IsEnabled = false;
 
-            if (settings.ReportChartOptionSelected == ReportChartOption.ScaleBoth) self.rbSeverityScale.IsChecked = true;
-            else if (settings.ReportChartOptionSelected == ReportChartOption.NoChart) self.rbNeitherChart.IsChecked = true;
+            if (settings.ReportChartOptionSelected == ReportChartOption.SeverityChart) self.rbSeverityScale.IsChecked = true;
+            else if (settings.ReportChartOptionSelected == ReportChartOption.None) self.rbNeitherChart.IsChecked = true;
             else self.rbInterpretationGuide.IsChecked = true;
 
             self.rbSeverityScale.IsEnabled = scaleRb.IsEnabled = self.rbInterpretationGuide.IsEnabled = self.rbNeitherChart.IsEnabled = guideRb.IsEnabled = neitherRb.IsEnabled = true;

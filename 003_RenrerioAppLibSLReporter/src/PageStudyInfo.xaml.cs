@@ -121,7 +121,7 @@ namespace Renrerio.AppLib.SLReporter
                 this.cmbPhysician.SelectionChanged += this.CmbPhysician_SelectionChanged;
                 this.cmbTechnician.SelectionChanged += this.CmbTechnician_SelectionChanged;
 
-                if (app.Settings.ReportChartOptionSelected == ReportChartOption.Interpretation)
+                if (app.Settings.ReportChartOptionSelected == ReportChartOption.SeverityChart)
                 {
                     this.SeverityScale.Visibility = Visibility.Visible;
                 }
@@ -391,7 +391,7 @@ namespace Renrerio.AppLib.SLReporter
             TextBlock firstLegColumn = null, secondLegColumn = null;
             TextBox ampFirstLegColumn, cvFirstLegColumn, ampSecondLegColumn = null, cvSecondLegColumn = null;
 
-            if ((this.map.PktResults.Flags & ResultsParamFlags.F_BothLimbs) == ResultsParamFlags.F_BothLimbs)
+            if ((this.map.PktResults.Flags & ResultsFlags.IsBilateral) == ResultsFlags.IsBilateral)
             {
                 firstLegColumn = this.lblCol2;
                 ampFirstLegColumn = this.txtAmpCol2;
@@ -429,11 +429,11 @@ namespace Renrerio.AppLib.SLReporter
             // When several records exist for the same limb, the last reportable one wins.
             foreach (SensoryContainer sensoryRecord in this.study.SensoryCollection)
             {
-                if (sensoryRecord.Limb == Limb.Left && sensoryRecord.WaveResultStatus != WaveResultsStatus.ResultsNoReport)
+                if (sensoryRecord.Limb == Limb.Left && sensoryRecord.WaveResultStatus != WaveResultsStatus.NotValid)
                 {
                     leftSensoryRecord = sensoryRecord;
                 }
-                else if (sensoryRecord.Limb == Limb.Right && sensoryRecord.WaveResultStatus != WaveResultsStatus.ResultsNoReport)
+                else if (sensoryRecord.Limb == Limb.Right && sensoryRecord.WaveResultStatus != WaveResultsStatus.NotValid)
                 {
                     rightSensoryRecord = sensoryRecord;
                 }
@@ -451,7 +451,7 @@ namespace Renrerio.AppLib.SLReporter
                 return;
             }
 
-            if (app.Settings.ReportChartOptionSelected == ReportChartOption.CvConduction)
+            if (app.Settings.ReportChartOptionSelected == ReportChartOption.InterpretationGuide)
             {
                 // The chart needs both limits; when either is missing, a hint about which patient
                 // data is required is shown instead, unless the limits are automatic.
@@ -465,7 +465,7 @@ namespace Renrerio.AppLib.SLReporter
                     this.imterpretChartBorder.Visibility = Visibility.Collapsed;
 
                     // minimal reqd fileds for LLN and interpretation chart
-                    if (app.Settings.NormalLimits.NormalLimitsType == NormalLimitsType.Automatic)
+                    if (app.Settings.NormalLimits.NormalLimitsType == NormalLimitsType.Standard)
                     {
                         this.reqdFieldsWarningMsgs.Visibility = Visibility.Collapsed;
                     }
@@ -474,19 +474,19 @@ namespace Renrerio.AppLib.SLReporter
                         this.reqdFieldsWarningMsgs.Visibility = Visibility.Visible;
                     }
 
-                    if (app.Settings.NormalLimits.NormalLimitsType == NormalLimitsType.AgeAndHeight)
+                    if (app.Settings.NormalLimits.NormalLimitsType == NormalLimitsType.Age_and_Height_Corrected)
                     {
                         this.needAgeAndHeight.Visibility = Visibility.Visible;
                         this.needAge.Visibility = Visibility.Collapsed;
                         this.needHeight.Visibility = Visibility.Collapsed;
                     }
-                    else if (app.Settings.NormalLimits.NormalLimitsType == NormalLimitsType.Age)
+                    else if (app.Settings.NormalLimits.NormalLimitsType == NormalLimitsType.Age_Corrected)
                     {
                         this.needAge.Visibility = Visibility.Visible;
                         this.needAgeAndHeight.Visibility = Visibility.Collapsed;
                         this.needHeight.Visibility = Visibility.Collapsed;
                     }
-                    else if (app.Settings.NormalLimits.NormalLimitsType == NormalLimitsType.Height)
+                    else if (app.Settings.NormalLimits.NormalLimitsType == NormalLimitsType.Height_Corrected)
                     {
                         this.needHeight.Visibility = Visibility.Visible;
                         this.needAgeAndHeight.Visibility = Visibility.Collapsed;
@@ -509,7 +509,7 @@ namespace Renrerio.AppLib.SLReporter
                 // Left is filled before right, and the right-side message replaces the left one,
                 // so when both sides lack a conduction velocity the combined message is shown.
                 showCvLLN = this.PopulateLeftLegColumn(showCvLLN);
-                if (leftSensoryRecord != null && (leftSensoryRecord.GetStudyPktTest()?.TestStatus == TestStatus.CompletedNoSignal || leftSensoryRecord.GetStudyPktTest()?.TestStatus == TestStatus.CompletedAmpOnly))
+                if (leftSensoryRecord != null && (leftSensoryRecord.GetStudyPktTest()?.TestStatus == TestStatus.OkNR || leftSensoryRecord.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly))
                 {
                     this.noConductionVelocity.Text = Renrerio.ClassLibrary.SLReportLib.Resources.Localization.Language.s_NoLeftConductionVelocity;
                     this.noConductionVelocity.Text += " " + Renrerio.ClassLibrary.SLReportLib.Resources.Localization.Language.s_UseLeftAmplitudeResult;
@@ -519,12 +519,12 @@ namespace Renrerio.AppLib.SLReporter
             if (!float.IsNaN(this.map.PktResults.AmpRight))
             {
                 showCvLLN = this.PopulateRightLegColumn(firstLegColumn, ampFirstLegColumn, cvFirstLegColumn, showCvLLN);
-                if (rightSensoryRecord != null && (rightSensoryRecord.GetStudyPktTest()?.TestStatus == TestStatus.CompletedNoSignal || rightSensoryRecord.GetStudyPktTest()?.TestStatus == TestStatus.CompletedAmpOnly))
+                if (rightSensoryRecord != null && (rightSensoryRecord.GetStudyPktTest()?.TestStatus == TestStatus.OkNR || rightSensoryRecord.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly))
                 {
                     this.noConductionVelocity.Text = Renrerio.ClassLibrary.SLReportLib.Resources.Localization.Language.s_NoRightConductionVelocity;
                     this.noConductionVelocity.Text += " " + Renrerio.ClassLibrary.SLReportLib.Resources.Localization.Language.s_UseRightAmplitudeResult;
 
-                    if (leftSensoryRecord != null && (leftSensoryRecord.GetStudyPktTest()?.TestStatus == TestStatus.CompletedNoSignal || leftSensoryRecord.GetStudyPktTest()?.TestStatus == TestStatus.CompletedAmpOnly))
+                    if (leftSensoryRecord != null && (leftSensoryRecord.GetStudyPktTest()?.TestStatus == TestStatus.OkNR || leftSensoryRecord.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly))
                     {
                         this.noConductionVelocity.Text = Renrerio.ClassLibrary.SLReportLib.Resources.Localization.Language.s_NoRightAndLeftConductionVelocity;
                         this.noConductionVelocity.Text += " " + Renrerio.ClassLibrary.SLReportLib.Resources.Localization.Language.s_UseRightAndLeftAmplitudeResult;
@@ -572,13 +572,13 @@ namespace Renrerio.AppLib.SLReporter
                 case ClinicalInterpretation.Normal:
                     this.rbNormal.IsChecked = true;
                     break;
-                case ClinicalInterpretation.Mild:
+                case ClinicalInterpretation.MildDPN:
                     this.rbMild.IsChecked = true;
                     break;
-                case ClinicalInterpretation.Moderate:
+                case ClinicalInterpretation.ModerateDPN:
                     this.rbModerate.IsChecked = true;
                     break;
-                case ClinicalInterpretation.Severe:
+                case ClinicalInterpretation.SevereDPN:
                     this.rbSevere.IsChecked = true;
                     break;
                 case ClinicalInterpretation.Other:
@@ -604,7 +604,7 @@ namespace Renrerio.AppLib.SLReporter
             string ampCabnormalTag = this.map.PktResults.AmpNormalLimit > 0 && this.map.PktResults.AmpRight < this.map.PktResults.AmpNormalLimit ? CABNORMALTAG : string.Empty;
             string cvCabnormalTag = this.map.PktResults.CVNormalLimit > 0 && this.map.PktResults.CVRight < this.map.PktResults.CVNormalLimit ? CABNORMALTAG : string.Empty;
 
-            if ((this.map.PktResults.Flags & ResultsParamFlags.F_CVNoVal) == ResultsParamFlags.F_CVNoVal)
+            if ((this.map.PktResults.Flags & ResultsFlags.IsAbsentRight) == ResultsFlags.IsAbsentRight)
             {
                 // The undetected mark "0*" is used only when a limit exists to compare against;
                 // otherwise a plain "0" is shown.
@@ -639,7 +639,7 @@ namespace Renrerio.AppLib.SLReporter
             string ampCabnormalTag = this.map.PktResults.AmpNormalLimit > 0 && this.map.PktResults.AmpLeft < this.map.PktResults.AmpNormalLimit ? CABNORMALTAG : string.Empty;
             string cvCabnormalTag = this.map.PktResults.CVNormalLimit > 0 && this.map.PktResults.CVLeft < this.map.PktResults.CVNormalLimit ? CABNORMALTAG : string.Empty;
 
-            if ((this.map.PktResults.Flags & ResultsParamFlags.F_AmpNoVal) == ResultsParamFlags.F_AmpNoVal)
+            if ((this.map.PktResults.Flags & ResultsFlags.IsAbsentLeft) == ResultsFlags.IsAbsentLeft)
             {
                 this.txtAmpCol1.Text = (this.map.PktResults.AmpNormalLimit > 0) ? UNDETECTED : "0";
                 this.txtCvCol1.Text = NO_VALUE_LABEL;
@@ -669,12 +669,12 @@ namespace Renrerio.AppLib.SLReporter
 
             // An absent value flag plots the point at the origin, with amplitude and velocity both
             // 0.
-            if ((this.map.PktResults.Flags & ResultsParamFlags.F_AmpNoVal) == ResultsParamFlags.F_AmpNoVal)
+            if ((this.map.PktResults.Flags & ResultsFlags.IsAbsentLeft) == ResultsFlags.IsAbsentLeft)
             {
                 leftAmp = 0;
                 leftCv = 0;
             }
-            else if (leftLimb != null && leftLimb.GetStudyPktTest().TestStatus == TestStatus.CompletedAmpOnly)
+            else if (leftLimb != null && leftLimb.GetStudyPktTest().TestStatus == TestStatus.OkAmplitudeOnly)
             {
                 // An amplitude-only test has no measured velocity, so a fixed velocity of 20 is
                 // used to place the point on the chart.
@@ -687,12 +687,12 @@ namespace Renrerio.AppLib.SLReporter
                 leftCv = leftLimb.ReportCV;
             }
 
-            if ((this.map.PktResults.Flags & ResultsParamFlags.F_CVNoVal) == ResultsParamFlags.F_CVNoVal)
+            if ((this.map.PktResults.Flags & ResultsFlags.IsAbsentRight) == ResultsFlags.IsAbsentRight)
             {
                 rightAmp = 0;
                 rightCv = 0;
             }
-            else if (rightLimb != null && rightLimb.GetStudyPktTest().TestStatus == TestStatus.CompletedAmpOnly)
+            else if (rightLimb != null && rightLimb.GetStudyPktTest().TestStatus == TestStatus.OkAmplitudeOnly)
             {
                 rightCv = 20;
                 rightAmp = rightLimb.AmpPeakToPeak;
@@ -1050,7 +1050,7 @@ namespace Renrerio.AppLib.SLReporter
         private static readonly Dictionary<string, ClinicalInterpretation> ClinicalInterpretationsRbs =
             new Dictionary<string, ClinicalInterpretation>
             {
-                { "rbNormal", ClinicalInterpretation.Normal }, { "rbMild", ClinicalInterpretation.Mild }, { "rbModerate", ClinicalInterpretation.Moderate }, { "rbSevere", ClinicalInterpretation.Severe }, { "rbOther", ClinicalInterpretation.Other }
+                { "rbNormal", ClinicalInterpretation.Normal }, { "rbMild", ClinicalInterpretation.MildDPN }, { "rbModerate", ClinicalInterpretation.ModerateDPN }, { "rbSevere", ClinicalInterpretation.SevereDPN }, { "rbOther", ClinicalInterpretation.Other }
             };
 
         private void Rb_Click(object sender, RoutedEventArgs e)
@@ -1072,8 +1072,8 @@ namespace Renrerio.AppLib.SLReporter
                     this.checkedButton = rb;
                 }
 
-                // A cleared choice is stored as ClinicalInterpretation.None.
-                ClinicalInterpretation code = this.checkedButton != null ? ClinicalInterpretationsRbs[rb.Name] : ClinicalInterpretation.None;
+                // A cleared choice is stored as ClinicalInterpretation.Null.
+                ClinicalInterpretation code = this.checkedButton != null ? ClinicalInterpretationsRbs[rb.Name] : ClinicalInterpretation.Null;
 
                 if ((int)code != this.study.InterpretationCode)
                 {
@@ -1125,11 +1125,11 @@ namespace Renrerio.AppLib.SLReporter
 
             foreach (SensoryContainer sensoryRecord in this.study.SensoryCollection)
             {
-                if (sensoryRecord.Limb == Limb.Left && sensoryRecord.WaveResultStatus != WaveResultsStatus.ResultsNoReport)
+                if (sensoryRecord.Limb == Limb.Left && sensoryRecord.WaveResultStatus != WaveResultsStatus.NotValid)
                 {
                     leftLimb = sensoryRecord;
                 }
-                else if (sensoryRecord.Limb == Limb.Right && sensoryRecord.WaveResultStatus != WaveResultsStatus.ResultsNoReport)
+                else if (sensoryRecord.Limb == Limb.Right && sensoryRecord.WaveResultStatus != WaveResultsStatus.NotValid)
                 {
                     rightLimb = sensoryRecord;
                 }

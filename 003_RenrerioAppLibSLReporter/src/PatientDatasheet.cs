@@ -88,7 +88,7 @@ namespace Renrerio.AppLib.SLReporter
         {
             Graphics grfx = e.Graphics;
             // With PageUnit Inch and PageScale 0.01, one drawing unit is a hundredth of an inch,
-            // which is the unit the DesignUnit.Inches coordinates below are written in (for
+            // which is the unit the DesignUnit.Inch coordinates below are written in (for
             // example 230 means 2.3 inches down).
             grfx.PageUnit = GraphicsUnit.Inch;
             grfx.PageScale = 0.01f;
@@ -236,14 +236,14 @@ namespace Renrerio.AppLib.SLReporter
         /// </summary>
         private void RenderSignature()
         {
-            DataField doctorSignature = new DataField( new DesignLocation( DesignUnit.Percent, 0, DesignUnit.Points, 65 ), new DesignSize( DesignUnit.Percent, 50, DesignUnit.Points, 0 ), "" );
+            DataField doctorSignature = new DataField( new DesignLocation( DesignUnit.Percentage, 0, DesignUnit.InchesCurrent, 65 ), new DesignSize( DesignUnit.Percentage, 50, DesignUnit.InchesCurrent, 0 ), "" );
             doctorSignature.Border.Top = doctorSignature.Border.Right = doctorSignature.Border.Left = false;
             // WantLF false keeps the date line on the same row as the signature line; the second
             // line sets WantLF to end the row.
             doctorSignature.WantLF = false;
             doc.Add( doctorSignature );
 
-            doctorSignature = new DataField( new DesignLocation( DesignUnit.Percent, 70, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 25, DesignUnit.Points, 0 ), "" );
+            doctorSignature = new DataField( new DesignLocation( DesignUnit.Percentage, 70, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 25, DesignUnit.InchesCurrent, 0 ), "" );
             doctorSignature.Border.Top = doctorSignature.Border.Right = doctorSignature.Border.Left = false;
             doctorSignature.WantLF = true;
             doc.Add( doctorSignature );
@@ -261,23 +261,23 @@ namespace Renrerio.AppLib.SLReporter
                 doctorLabel = studyContent.PktSubject.Physician;
             }
 
-            TextItem text = new TextItem( new DesignLocation( DesignUnit.Percent, 0, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 50, DesignUnit.Points, 0 ), doctorLabel );
+            TextItem text = new TextItem( new DesignLocation( DesignUnit.Percentage, 0, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 50, DesignUnit.InchesCurrent, 0 ), doctorLabel );
             text.Halign = Halign.Left;
             doc.Add( text );
 
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, 70, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 50, DesignUnit.Points, 0 ), Application.Current.FindResource("m_Date").ToString() );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, 70, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 50, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_Date").ToString() );
             text.Halign = Halign.Left;
             doc.Add( text );
         }
 
         private void RenderOther()
         {
-            TextItem text = new TextItem( new DesignLocation( DesignUnit.Percent, 1, DesignUnit.Points, 15 ), new DesignSize( DesignUnit.Percent, 9, DesignUnit.Points, 0 ), "<b>" + Application.Current.FindResource("m_Other").ToString() + "</b>" );
+            TextItem text = new TextItem( new DesignLocation( DesignUnit.Percentage, 1, DesignUnit.InchesCurrent, 15 ), new DesignSize( DesignUnit.Percentage, 9, DesignUnit.InchesCurrent, 0 ), "<b>" + Application.Current.FindResource("m_Other").ToString() + "</b>" );
             text.FontSize = 12;
             text.Halign = Halign.Left;
             doc.Add( text );
 
-            DataField myComments = new DataField( new DesignLocation( DesignUnit.Percent, 11, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 86, DesignUnit.Points, 0 ), treatment.Other );
+            DataField myComments = new DataField( new DesignLocation( DesignUnit.Percentage, 11, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 86, DesignUnit.InchesCurrent, 0 ), treatment.Other );
             myComments.Border.Top = myComments.Border.Left = myComments.Border.Right = false;
             doc.Add( myComments );
         }
@@ -288,7 +288,7 @@ namespace Renrerio.AppLib.SLReporter
         /// </summary>
         private void RenderReferrals()
         {
-            TextItem text = new TextItem( new DesignLocation( DesignUnit.Percent, 1, DesignUnit.Points, 13 ), new DesignSize( DesignUnit.Percent, 100, DesignUnit.Points, 0 ), "<b>" + Application.Current.FindResource("m_Referral").ToString() + "</b><br>" );
+            TextItem text = new TextItem( new DesignLocation( DesignUnit.Percentage, 1, DesignUnit.InchesCurrent, 13 ), new DesignSize( DesignUnit.Percentage, 100, DesignUnit.InchesCurrent, 0 ), "<b>" + Application.Current.FindResource("m_Referral").ToString() + "</b><br>" );
             text.FontSize = 12;
             text.Halign = Halign.Left;
             doc.Add( text );
@@ -327,20 +327,20 @@ namespace Renrerio.AppLib.SLReporter
 
                     // The box is ticked only when the referral has a non-blank name; Name must not
                     // be null because Trim is called on it.
-                    CheckBoxItem referralCheckBox = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xStartColoring, DesignUnit.Points, yCoordinate ), new DesignSize( DesignUnit.Percent, classmarkLength, DesignUnit.Points, 0 ), referralName[i], !string.IsNullOrEmpty( referral.Name.Trim() ) );
+                    CheckBoxItem referralCheckBox = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xStartColoring, DesignUnit.InchesCurrent, yCoordinate ), new DesignSize( DesignUnit.Percentage, classmarkLength, DesignUnit.InchesCurrent, 0 ), referralName[i], !string.IsNullOrEmpty( referral.Name.Trim() ) );
                     doc.Add( referralCheckBox );
 
-                    DataField referralField = new DataField( new DesignLocation( DesignUnit.Percent, xCheckBoxes, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, textLength, DesignUnit.Points, 0 ), referral.Name );
+                    DataField referralField = new DataField( new DesignLocation( DesignUnit.Percentage, xCheckBoxes, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, textLength, DesignUnit.InchesCurrent, 0 ), referral.Name );
                     referralField.Border.Top = referralField.Border.Left = referralField.Border.Right = false;
                     referralField.WantLF = true;
                     doc.Add( referralField );
                 }
                 else
                 {
-                    CheckBoxItem referralCheckBox = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xStartColoring, DesignUnit.Points, yCoordinate ), new DesignSize( DesignUnit.Percent, classmarkLength, DesignUnit.Points, 0 ), referralName[i], false );
+                    CheckBoxItem referralCheckBox = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xStartColoring, DesignUnit.InchesCurrent, yCoordinate ), new DesignSize( DesignUnit.Percentage, classmarkLength, DesignUnit.InchesCurrent, 0 ), referralName[i], false );
                     doc.Add( referralCheckBox );
 
-                    DataField referralField = new DataField( new DesignLocation( DesignUnit.Percent, xCheckBoxes, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, textLength, DesignUnit.Points, 0 ), "" );
+                    DataField referralField = new DataField( new DesignLocation( DesignUnit.Percentage, xCheckBoxes, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, textLength, DesignUnit.InchesCurrent, 0 ), "" );
                     referralField.Border.Top = referralField.Border.Left = referralField.Border.Right = false;
                     referralField.WantLF = true;
                     doc.Add( referralField );
@@ -354,14 +354,14 @@ namespace Renrerio.AppLib.SLReporter
         /// </summary>
         private void RenderMedTherapy()
         {
-            TextItem text = new TextItem( new DesignLocation( DesignUnit.Percent, 1, DesignUnit.Points, 10 ), new DesignSize( DesignUnit.Percent, 100, DesignUnit.Points, 0 ), "<b>" + Application.Current.FindResource("m_MedicationTherapy").ToString( )+ "</b><br>" );
+            TextItem text = new TextItem( new DesignLocation( DesignUnit.Percentage, 1, DesignUnit.InchesCurrent, 10 ), new DesignSize( DesignUnit.Percentage, 100, DesignUnit.InchesCurrent, 0 ), "<b>" + Application.Current.FindResource("m_MedicationTherapy").ToString( )+ "</b><br>" );
             text.FontSize = 12;
             text.Halign = Halign.Left;
             doc.Add( text );
 
             string medParagraph = Application.Current.FindResource("m_UsePainManagementTherapiesTakeTedication").ToString() + "<br>";
 
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, 1, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 100, DesignUnit.Points, 0 ), medParagraph );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, 1, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 100, DesignUnit.InchesCurrent, 0 ), medParagraph );
             doc.Add( text );
 
 
@@ -377,13 +377,13 @@ namespace Renrerio.AppLib.SLReporter
             float directionsLength = 97 - xDirections;
 
             //Properties for header
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStartColoring, DesignUnit.Points, 10 ), new DesignSize( DesignUnit.Percent, nameLength, DesignUnit.Points, 0 ), "<b>" + Application.Current.FindResource("m_Name")?.ToString() + "</b>" );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStartColoring, DesignUnit.InchesCurrent, 10 ), new DesignSize( DesignUnit.Percentage, nameLength, DesignUnit.InchesCurrent, 0 ), "<b>" + Application.Current.FindResource("m_Name")?.ToString() + "</b>" );
             doc.Add( text );
 
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xDose, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, doseLength, DesignUnit.Points, 0 ), "<b>" + Application.Current.FindResource("m_Dose").ToString() + "</b>" );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xDose, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, doseLength, DesignUnit.InchesCurrent, 0 ), "<b>" + Application.Current.FindResource("m_Dose").ToString() + "</b>" );
             doc.Add( text );
 
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xDirections, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, directionsLength, DesignUnit.Points, 0 ), "<b>" + Application.Current.FindResource("m_Directions").ToString() + "</b><br>" );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xDirections, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, directionsLength, DesignUnit.InchesCurrent, 0 ), "<b>" + Application.Current.FindResource("m_Directions").ToString() + "</b><br>" );
             doc.Add( text );
 
 
@@ -395,16 +395,16 @@ namespace Renrerio.AppLib.SLReporter
                 {
                     MedicationTheraphy medicationTheraphy = treatment.MedTheraphies[i];
                     //Properties for content
-                    DataField name = new DataField( new DesignLocation( DesignUnit.Percent, xStartColoring, DesignUnit.Points, yCoordinate ), new DesignSize( DesignUnit.Percent, nameLength, DesignUnit.Points, 0 ), medicationTheraphy.Name );
+                    DataField name = new DataField( new DesignLocation( DesignUnit.Percentage, xStartColoring, DesignUnit.InchesCurrent, yCoordinate ), new DesignSize( DesignUnit.Percentage, nameLength, DesignUnit.InchesCurrent, 0 ), medicationTheraphy.Name );
                     name.Border.Top = name.Border.Left = name.Border.Right = false;
                     doc.Add( name );
 
 
-                    DataField dose = new DataField( new DesignLocation( DesignUnit.Percent, xDose, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, doseLength, DesignUnit.Points, 0 ), medicationTheraphy.Dose );
+                    DataField dose = new DataField( new DesignLocation( DesignUnit.Percentage, xDose, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, doseLength, DesignUnit.InchesCurrent, 0 ), medicationTheraphy.Dose );
                     dose.Border.Top = dose.Border.Left = dose.Border.Right = false;
                     doc.Add( dose );
 
-                    DataField directions = new DataField( new DesignLocation( DesignUnit.Percent, xDirections, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, directionsLength, DesignUnit.Points, 0 ), medicationTheraphy.Directions );
+                    DataField directions = new DataField( new DesignLocation( DesignUnit.Percentage, xDirections, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, directionsLength, DesignUnit.InchesCurrent, 0 ), medicationTheraphy.Directions );
                     directions.Border.Top = directions.Border.Left = directions.Border.Right = false;
                     // WantLF on the last column ends the row so the next medication starts on a
                     // new line.
@@ -414,16 +414,16 @@ namespace Renrerio.AppLib.SLReporter
                 }
                 else
                 {
-                    DataField name = new DataField( new DesignLocation( DesignUnit.Percent, xStartColoring, DesignUnit.Points, yCoordinate ), new DesignSize( DesignUnit.Percent, nameLength, DesignUnit.Points, 0 ), "" );
+                    DataField name = new DataField( new DesignLocation( DesignUnit.Percentage, xStartColoring, DesignUnit.InchesCurrent, yCoordinate ), new DesignSize( DesignUnit.Percentage, nameLength, DesignUnit.InchesCurrent, 0 ), "" );
                     name.Border.Top = name.Border.Left = name.Border.Right = false;
                     doc.Add( name );
 
 
-                    DataField dose = new DataField( new DesignLocation( DesignUnit.Percent, xDose, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, doseLength, DesignUnit.Points, 0 ), "" );
+                    DataField dose = new DataField( new DesignLocation( DesignUnit.Percentage, xDose, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, doseLength, DesignUnit.InchesCurrent, 0 ), "" );
                     dose.Border.Top = dose.Border.Left = dose.Border.Right = false;
                     doc.Add( dose );
 
-                    DataField directions = new DataField( new DesignLocation( DesignUnit.Percent, xDirections, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, directionsLength, DesignUnit.Points, 0 ), "" );
+                    DataField directions = new DataField( new DesignLocation( DesignUnit.Percentage, xDirections, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, directionsLength, DesignUnit.InchesCurrent, 0 ), "" );
                     directions.Border.Top = directions.Border.Left = directions.Border.Right = false;
                     directions.WantLF = true;
                     doc.Add( directions );
@@ -438,11 +438,11 @@ namespace Renrerio.AppLib.SLReporter
         /// </summary>
         private void RenderTreatmentPlan()
         {
-            DataField myPlanBackground = new DataField( new DesignLocation( DesignUnit.Inches, 0, DesignUnit.Inches, 230 ), new DesignSize( DesignUnit.Percent, 100, DesignUnit.Inches, 560 ), String.Empty );
+            DataField myPlanBackground = new DataField( new DesignLocation( DesignUnit.Inch, 0, DesignUnit.Inch, 230 ), new DesignSize( DesignUnit.Percentage, 100, DesignUnit.Inch, 560 ), String.Empty );
             myPlanBackground.Border.Background = SystemColors.Control;
             doc.Add( myPlanBackground );
 
-            TextItem text = new TextItem( new DesignLocation( DesignUnit.Inches, 0, DesignUnit.Inches, 240 ), new DesignSize( DesignUnit.Percent, 100, DesignUnit.Points, 0 ), "<b>" + Application.Current.FindResource("m_YourDPNTreatmentPlan").ToString() + "</b><br>" );
+            TextItem text = new TextItem( new DesignLocation( DesignUnit.Inch, 0, DesignUnit.Inch, 240 ), new DesignSize( DesignUnit.Percentage, 100, DesignUnit.InchesCurrent, 0 ), "<b>" + Application.Current.FindResource("m_YourDPNTreatmentPlan").ToString() + "</b><br>" );
             text.FontSize = 14;
             text.Halign = Halign.Center;
             doc.Add( text );
@@ -453,15 +453,15 @@ namespace Renrerio.AppLib.SLReporter
 
             // The Status heading is centred over both columns, from 35 to 75 percent, while the
             // two sub headings below are each 20 percent wide.
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStatus, DesignUnit.Points, 10 ), new DesignSize( DesignUnit.Percent, 40, DesignUnit.Points, 0 ), "<b>" + Application.Current.FindResource("m_Status").ToString() + "</b><br>" );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStatus, DesignUnit.InchesCurrent, 10 ), new DesignSize( DesignUnit.Percentage, 40, DesignUnit.InchesCurrent, 0 ), "<b>" + Application.Current.FindResource("m_Status").ToString() + "</b><br>" );
             text.Halign = Halign.Center;
             doc.Add( text );
 
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStatus, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "<b>" + Application.Current.FindResource("m_AchievingGoal").ToString() + "</b>" );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStatus, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "<b>" + Application.Current.FindResource("m_AchievingGoal").ToString() + "</b>" );
             text.Halign = Halign.Center;
             doc.Add( text );
 
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xGoal, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "<b>" + Application.Current.FindResource("m_NeedsImprovement").ToString() + "</b><br>"  );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xGoal, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "<b>" + Application.Current.FindResource("m_NeedsImprovement").ToString() + "</b><br>"  );
             text.Halign = Halign.Center;
             doc.Add( text );
 
@@ -470,17 +470,17 @@ namespace Renrerio.AppLib.SLReporter
             float xLength = 35;
 
             //A1c
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStart, DesignUnit.Points, 4 ), new DesignSize( DesignUnit.Percent, xLength, DesignUnit.Points, 0 ), Application.Current.FindResource("m_LowerA1c").ToString() );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStart, DesignUnit.InchesCurrent, 4 ), new DesignSize( DesignUnit.Percentage, xLength, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_LowerA1c").ToString() );
             text.Halign = Halign.Left;
             doc.Add( text );
             
             // Each goal has two boxes, one per state; a goal in any other state leaves both
             // unticked.
-            CheckBoxItem targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xStatus, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.LowerA1c == PtTreatmentGoal.Achieved );
+            CheckBoxItem targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xStatus, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.LowerA1c == PtTreatmentGoal.Achieving );
             targetModelRadioButton.Halign = Halign.Center;
             doc.Add( targetModelRadioButton );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xGoal, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.LowerA1c == PtTreatmentGoal.NeedsImprovement);
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xGoal, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.LowerA1c == PtTreatmentGoal.NeedsImprovement);
             targetModelRadioButton.Halign = Halign.Center;
             // WantCR and WantLF on the second box end the goal's row so the next goal starts at
             // the left margin.
@@ -489,135 +489,135 @@ namespace Renrerio.AppLib.SLReporter
 
 
             //Trig
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStart, DesignUnit.Points, 2 ), new DesignSize( DesignUnit.Percent, xLength, DesignUnit.Points, 0 ), Application.Current.FindResource("m_LowerTriglycerides").ToString() );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStart, DesignUnit.InchesCurrent, 2 ), new DesignSize( DesignUnit.Percentage, xLength, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_LowerTriglycerides").ToString() );
             text.Halign = Halign.Left;
             doc.Add( text );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xStatus, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.LowerTriglycerides == PtTreatmentGoal.Achieved );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xStatus, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.LowerTriglycerides == PtTreatmentGoal.Achieving );
             targetModelRadioButton.Halign = Halign.Center;
             doc.Add( targetModelRadioButton );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xGoal, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.LowerTriglycerides == PtTreatmentGoal.NeedsImprovement);
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xGoal, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.LowerTriglycerides == PtTreatmentGoal.NeedsImprovement);
             targetModelRadioButton.Halign = Halign.Center;
             targetModelRadioButton.WantCR = targetModelRadioButton.WantLF = true;
             doc.Add( targetModelRadioButton );
 
 
             //Weight
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStart, DesignUnit.Points, 2 ), new DesignSize( DesignUnit.Percent, xLength, DesignUnit.Points, 0 ), Application.Current.FindResource("m_LowerWeight").ToString() );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStart, DesignUnit.InchesCurrent, 2 ), new DesignSize( DesignUnit.Percentage, xLength, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_LowerWeight").ToString() );
             text.Halign = Halign.Left;
             doc.Add( text );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xStatus, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.LoseWeight == PtTreatmentGoal.Achieved );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xStatus, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.LoseWeight == PtTreatmentGoal.Achieving );
             targetModelRadioButton.Halign = Halign.Center;
             doc.Add( targetModelRadioButton );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xGoal, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.LoseWeight == PtTreatmentGoal.NeedsImprovement );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xGoal, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.LoseWeight == PtTreatmentGoal.NeedsImprovement );
             targetModelRadioButton.Halign = Halign.Center;
             targetModelRadioButton.WantCR = targetModelRadioButton.WantLF = true;
             doc.Add( targetModelRadioButton );
 
 
             //Blood pressure
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStart, DesignUnit.Points, 2 ), new DesignSize( DesignUnit.Percent, xLength, DesignUnit.Points, 0 ), Application.Current.FindResource("m_LowerBloodPressure").ToString() );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStart, DesignUnit.InchesCurrent, 2 ), new DesignSize( DesignUnit.Percentage, xLength, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_LowerBloodPressure").ToString() );
             text.Halign = Halign.Left;
             doc.Add( text );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xStatus, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.LowerBP == PtTreatmentGoal.Achieved );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xStatus, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.LowerBP == PtTreatmentGoal.Achieving );
             targetModelRadioButton.Halign = Halign.Center;
             doc.Add( targetModelRadioButton );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xGoal, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.LowerBP == PtTreatmentGoal.NeedsImprovement );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xGoal, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.LowerBP == PtTreatmentGoal.NeedsImprovement );
             targetModelRadioButton.Halign = Halign.Center;
             targetModelRadioButton.WantCR = targetModelRadioButton.WantLF = true;
             doc.Add( targetModelRadioButton );
 
 
             //Smoke
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStart, DesignUnit.Points, 2 ), new DesignSize( DesignUnit.Percent, xLength, DesignUnit.Points, 0 ), Application.Current.FindResource("m_NoSmoking").ToString() );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStart, DesignUnit.InchesCurrent, 2 ), new DesignSize( DesignUnit.Percentage, xLength, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_NoSmoking").ToString() );
             text.Halign = Halign.Left;
             doc.Add( text );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xStatus, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.NoSmoking == PtTreatmentGoal.Achieved );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xStatus, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.NoSmoking == PtTreatmentGoal.Achieving );
             targetModelRadioButton.Halign = Halign.Center;
             doc.Add( targetModelRadioButton );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xGoal, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.NoSmoking == PtTreatmentGoal.NeedsImprovement );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xGoal, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.NoSmoking == PtTreatmentGoal.NeedsImprovement );
             targetModelRadioButton.Halign = Halign.Center;
             targetModelRadioButton.WantCR = targetModelRadioButton.WantLF = true;
             doc.Add( targetModelRadioButton );
 
 
             //ProtectFeet
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStart, DesignUnit.Points, 2 ), new DesignSize( DesignUnit.Percent, xLength, DesignUnit.Points, 0 ), Application.Current.FindResource("m_ProtectYourFeet").ToString() );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStart, DesignUnit.InchesCurrent, 2 ), new DesignSize( DesignUnit.Percentage, xLength, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_ProtectYourFeet").ToString() );
             text.Halign = Halign.Left;
             doc.Add( text );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xStatus, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.ProtectFeet == PtTreatmentGoal.Achieved );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xStatus, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.ProtectFeet == PtTreatmentGoal.Achieving );
             targetModelRadioButton.Halign = Halign.Center;
             doc.Add( targetModelRadioButton );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xGoal, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.ProtectFeet == PtTreatmentGoal.NeedsImprovement );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xGoal, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.ProtectFeet == PtTreatmentGoal.NeedsImprovement );
             targetModelRadioButton.Halign = Halign.Center;
             targetModelRadioButton.WantCR = targetModelRadioButton.WantLF = true;
             doc.Add( targetModelRadioButton );
 
 
             //Check
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStart, DesignUnit.Points, 2 ), new DesignSize( DesignUnit.Percent, xLength, DesignUnit.Points, 0 ), Application.Current.FindResource("m_CheckFeetTwiceDaily").ToString() );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStart, DesignUnit.InchesCurrent, 2 ), new DesignSize( DesignUnit.Percentage, xLength, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_CheckFeetTwiceDaily").ToString() );
             text.Halign = Halign.Left;
             doc.Add( text );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xStatus, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.CheckFeet == PtTreatmentGoal.Achieved );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xStatus, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.CheckFeet == PtTreatmentGoal.Achieving );
             targetModelRadioButton.Halign = Halign.Center;
             doc.Add( targetModelRadioButton );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xGoal, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.CheckFeet == PtTreatmentGoal.NeedsImprovement );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xGoal, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.CheckFeet == PtTreatmentGoal.NeedsImprovement );
             targetModelRadioButton.Halign = Halign.Center;
             targetModelRadioButton.WantCR = targetModelRadioButton.WantLF = true;
             doc.Add( targetModelRadioButton );
 
 
             //Footwear
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStart, DesignUnit.Points, 2 ), new DesignSize( DesignUnit.Percent, xLength, DesignUnit.Points, 0 ), Application.Current.FindResource("m_WearWellFittingFootwear").ToString() );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStart, DesignUnit.InchesCurrent, 2 ), new DesignSize( DesignUnit.Percentage, xLength, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_WearWellFittingFootwear").ToString() );
             text.Halign = Halign.Left;
             doc.Add( text );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xStatus, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.Footwear == PtTreatmentGoal.Achieved );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xStatus, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.Footwear == PtTreatmentGoal.Achieving );
             targetModelRadioButton.Halign = Halign.Center;
             doc.Add( targetModelRadioButton );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xGoal, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.Footwear == PtTreatmentGoal.NeedsImprovement );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xGoal, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.Footwear == PtTreatmentGoal.NeedsImprovement );
             targetModelRadioButton.Halign = Halign.Center;
             targetModelRadioButton.WantCR = targetModelRadioButton.WantLF = true;
             doc.Add( targetModelRadioButton );
 
 
             //Clean
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStart, DesignUnit.Points, 2 ), new DesignSize( DesignUnit.Percent, xLength, DesignUnit.Points, 0 ), Application.Current.FindResource("m_KeepFeetCleanDry").ToString() );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStart, DesignUnit.InchesCurrent, 2 ), new DesignSize( DesignUnit.Percentage, xLength, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_KeepFeetCleanDry").ToString() );
             text.Halign = Halign.Left;
             doc.Add( text );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xStatus, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.CleanFeet == PtTreatmentGoal.Achieved );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xStatus, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.CleanFeet == PtTreatmentGoal.Achieving );
             targetModelRadioButton.Halign = Halign.Center;
             doc.Add( targetModelRadioButton );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xGoal, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.CleanFeet == PtTreatmentGoal.NeedsImprovement );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xGoal, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.CleanFeet == PtTreatmentGoal.NeedsImprovement );
             targetModelRadioButton.Halign = Halign.Center;
             targetModelRadioButton.WantCR = targetModelRadioButton.WantLF = true;
             doc.Add( targetModelRadioButton );
 
 
             //Moist
-            text = new TextItem( new DesignLocation( DesignUnit.Percent, xStart, DesignUnit.Points, 2 ), new DesignSize( DesignUnit.Percent, xLength, DesignUnit.Points, 0 ), Application.Current.FindResource("m_UseSkinMoisturizer").ToString() );
+            text = new TextItem( new DesignLocation( DesignUnit.Percentage, xStart, DesignUnit.InchesCurrent, 2 ), new DesignSize( DesignUnit.Percentage, xLength, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_UseSkinMoisturizer").ToString() );
             text.Halign = Halign.Left;
             doc.Add( text );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xStatus, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.SkinMoisterizer == PtTreatmentGoal.Achieved );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xStatus, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.SkinMoisterizer == PtTreatmentGoal.Achieving );
             targetModelRadioButton.Halign = Halign.Center;
             doc.Add( targetModelRadioButton );
 
-            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percent, xGoal, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 20, DesignUnit.Points, 0 ), "", treatment.SkinMoisterizer == PtTreatmentGoal.NeedsImprovement );
+            targetModelRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Percentage, xGoal, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 20, DesignUnit.InchesCurrent, 0 ), "", treatment.SkinMoisterizer == PtTreatmentGoal.NeedsImprovement );
             targetModelRadioButton.Halign = Halign.Center;
             targetModelRadioButton.WantCR = targetModelRadioButton.WantLF = true;
             doc.Add( targetModelRadioButton );
@@ -646,10 +646,10 @@ namespace Renrerio.AppLib.SLReporter
                 lastTestDateValue = CONTENT_NA;
             }
 
-            CaptionItem lastTestDate = new CaptionItem( new DesignLocation( DesignUnit.Inches, 0, DesignUnit.Inches, 130 ), new DesignSize( DesignUnit.Points, 0, DesignUnit.Points, 0 ), Application.Current.FindResource("m_LastTestDate").ToString() );
+            CaptionItem lastTestDate = new CaptionItem( new DesignLocation( DesignUnit.Inch, 0, DesignUnit.Inch, 130 ), new DesignSize( DesignUnit.InchesCurrent, 0, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_LastTestDate").ToString() );
             doc.Add( lastTestDate );
 
-            DataField lastTestDateContent = new DataField( new DesignLocation( DesignUnit.Points, 0, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Inches, 120, DesignUnit.Points, 0 ), lastTestDateValue );
+            DataField lastTestDateContent = new DataField( new DesignLocation( DesignUnit.InchesCurrent, 0, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Inch, 120, DesignUnit.InchesCurrent, 0 ), lastTestDateValue );
             lastTestDateContent.Border.Top = lastTestDateContent.Border.Left = lastTestDateContent.Border.Right = false;
 
             // The value here is always either a date or N/A, so the bottom border is always turned
@@ -661,34 +661,34 @@ namespace Renrerio.AppLib.SLReporter
 
             // The comparison block is placed 2.5 inches across at the same height as the date so
             // the two share a row; its boxes are indented to 2.6 inches.
-            TextItem comparisonResultText = new TextItem( new DesignLocation( DesignUnit.Inches, 250, DesignUnit.Inches, 130 ), new DesignSize( DesignUnit.Percent, 25, DesignUnit.Points, 0 ), Application.Current.FindResource("m_TodaysIsResults").ToString() + "<br>" );
+            TextItem comparisonResultText = new TextItem( new DesignLocation( DesignUnit.Inch, 250, DesignUnit.Inch, 130 ), new DesignSize( DesignUnit.Percentage, 25, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_TodaysIsResults").ToString() + "<br>" );
             doc.Add( comparisonResultText );
 
-            CheckBoxItem sameRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Inches, 260, DesignUnit.Points, 2 ), new DesignSize( DesignUnit.Percent, 25, DesignUnit.Points, 0 ), Application.Current.FindResource("m_Same").ToString(), treatment.ResultsChange == PtDPNResultsChange.Same );
+            CheckBoxItem sameRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Inch, 260, DesignUnit.InchesCurrent, 2 ), new DesignSize( DesignUnit.Percentage, 25, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_Same").ToString(), treatment.ResultsChange == PtDPNResultsChange.Same );
             sameRadioButton.WantLF = sameRadioButton.WantCR = true;
             doc.Add( sameRadioButton );
 
-            CheckBoxItem improveRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Inches, 260, DesignUnit.Points, 2 ), new DesignSize( DesignUnit.Percent, 25, DesignUnit.Points, 0 ), Application.Current.FindResource("m_Improved").ToString(), treatment.ResultsChange == PtDPNResultsChange.Better );
+            CheckBoxItem improveRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Inch, 260, DesignUnit.InchesCurrent, 2 ), new DesignSize( DesignUnit.Percentage, 25, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_Improved").ToString(), treatment.ResultsChange == PtDPNResultsChange.Improved );
             improveRadioButton.WantLF = improveRadioButton.WantCR = true;
             doc.Add( improveRadioButton );
 
-            CheckBoxItem worseRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Inches, 260, DesignUnit.Points, 2 ), new DesignSize( DesignUnit.Percent, 25, DesignUnit.Points, 0 ), Application.Current.FindResource("m_Worse").ToString(), treatment.ResultsChange == PtDPNResultsChange.Worse );
+            CheckBoxItem worseRadioButton = new CheckBoxItem( new DesignLocation( DesignUnit.Inch, 260, DesignUnit.InchesCurrent, 2 ), new DesignSize( DesignUnit.Percentage, 25, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_Worse").ToString(), treatment.ResultsChange == PtDPNResultsChange.Worse );
             worseRadioButton.WantLF = worseRadioButton.WantCR = true;
             doc.Add( worseRadioButton );
         }
 
         /// <summary>
-        /// Exactly one box is ticked when the result is Negative (normal) or Positive (abnormal);
+        /// Exactly one box is ticked when the result is Normal or Abnormal;
         /// any other result leaves both blank.
         /// </summary>
         private void RenderResultObservation()
         {
-            CheckBoxItem normalResult = new CheckBoxItem( new DesignLocation( DesignUnit.Inches, 0, DesignUnit.Inches, 75 ), new DesignSize( DesignUnit.Percent, 50, DesignUnit.Points, 0 ), Application.Current.FindResource("m_TestResultsNormal").ToString(), treatment.DPNCheckResults == PtDPNCheckupResults.Negative );
+            CheckBoxItem normalResult = new CheckBoxItem( new DesignLocation( DesignUnit.Inch, 0, DesignUnit.Inch, 75 ), new DesignSize( DesignUnit.Percentage, 50, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_TestResultsNormal").ToString(), treatment.DPNCheckResults == PtDPNCheckupResults.Normal );
             normalResult.WantCR = normalResult.WantLF = true;
             doc.Add( normalResult );
 
 
-            CheckBoxItem moderateResult = new CheckBoxItem( new DesignLocation( DesignUnit.Inches, 0, DesignUnit.Points, 4 ), new DesignSize( DesignUnit.Percent, 100, DesignUnit.Points, 0 ), Application.Current.FindResource("m_TestResultsAbnormalDiabetic").ToString(), treatment.DPNCheckResults == PtDPNCheckupResults.Positive );
+            CheckBoxItem moderateResult = new CheckBoxItem( new DesignLocation( DesignUnit.Inch, 0, DesignUnit.InchesCurrent, 4 ), new DesignSize( DesignUnit.Percentage, 100, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_TestResultsAbnormalDiabetic").ToString(), treatment.DPNCheckResults == PtDPNCheckupResults.Abnormal );
             // This sets WantLF on normalResult again rather than on moderateResult, so only WantCR
             // changes on moderateResult.
             moderateResult.WantCR = normalResult.WantLF = true;
@@ -701,12 +701,12 @@ namespace Renrerio.AppLib.SLReporter
         /// </summary>
         private void RenderResultsParamCommon( PktTest reportTest, string legLabel, float labelsXCoordinate )
         {
-            CaptionItem legLabelValue = new CaptionItem( new DesignLocation( DesignUnit.Inches, labelsXCoordinate, DesignUnit.Inches, 5 ), new DesignSize( DesignUnit.Percent, 25, DesignUnit.Points, 0 ), legLabel );
+            CaptionItem legLabelValue = new CaptionItem( new DesignLocation( DesignUnit.Inch, labelsXCoordinate, DesignUnit.Inch, 5 ), new DesignSize( DesignUnit.Percentage, 25, DesignUnit.InchesCurrent, 0 ), legLabel );
             legLabelValue.WantCR = legLabelValue.WantLF = true;
             legLabelValue.FontStyle = FontStyle.Bold;
             doc.Add( legLabelValue );
 
-            CaptionItem amplitudeCaption = new CaptionItem( new DesignLocation( DesignUnit.Inches, labelsXCoordinate, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Points, 100, DesignUnit.Points, 0 ), Application.Current.FindResource("m_Amplitude").ToString() + ": " );
+            CaptionItem amplitudeCaption = new CaptionItem( new DesignLocation( DesignUnit.Inch, labelsXCoordinate, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.InchesCurrent, 100, DesignUnit.InchesCurrent, 0 ), Application.Current.FindResource("m_Amplitude").ToString() + ": " );
             amplitudeCaption.Halign = Halign.Right;
             doc.Add( amplitudeCaption );
 
@@ -714,7 +714,7 @@ namespace Renrerio.AppLib.SLReporter
 
             // An undetected wave shows only the undetected text for amplitude and blanks out the
             // velocity row, keeping the row spacing the same for both legs.
-            if( reportTest.WaveResultStatus == WaveResultsStatus.Undetected )
+            if( reportTest.WaveResultStatus == WaveResultsStatus.Absent )
             {
                 onAverageContent = Application.Current.FindResource("m_Undetected").ToString();
 
@@ -739,15 +739,15 @@ namespace Renrerio.AppLib.SLReporter
                 velocityCaptionContent = Application.Current.FindResource("m_Velocity").ToString() + ": ";
             }
 
-            CaptionItem aveAmpContent = new CaptionItem( new DesignLocation( DesignUnit.Points, 0, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Points, 100, DesignUnit.Points, 0 ), onAverageContent );
+            CaptionItem aveAmpContent = new CaptionItem( new DesignLocation( DesignUnit.InchesCurrent, 0, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.InchesCurrent, 100, DesignUnit.InchesCurrent, 0 ), onAverageContent );
             aveAmpContent.WantCR = aveAmpContent.WantLF = true;
             doc.Add( aveAmpContent );
 
-            CaptionItem velocityCaption = new CaptionItem( new DesignLocation( DesignUnit.Inches, labelsXCoordinate, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Points, 100, DesignUnit.Points, 0 ), velocityCaptionContent );
+            CaptionItem velocityCaption = new CaptionItem( new DesignLocation( DesignUnit.Inch, labelsXCoordinate, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.InchesCurrent, 100, DesignUnit.InchesCurrent, 0 ), velocityCaptionContent );
             velocityCaption.Halign = Halign.Right;
             doc.Add( velocityCaption );
 
-            CaptionItem velocityValue = new CaptionItem( new DesignLocation( DesignUnit.Points, 0, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Points, 100, DesignUnit.Points, 0 ), velocityContent );
+            CaptionItem velocityValue = new CaptionItem( new DesignLocation( DesignUnit.InchesCurrent, 0, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.InchesCurrent, 100, DesignUnit.InchesCurrent, 0 ), velocityContent );
             velocityValue.WantCR = velocityValue.WantLF = true;
             doc.Add( velocityValue );
         }
@@ -798,13 +798,13 @@ namespace Renrerio.AppLib.SLReporter
             float myHeaderHeight = 90;
             float productNameHeight = 12;
 
-            PageHeader pageHeader = new PageHeader( doc, new DesignSize( DesignUnit.Percent, 100, DesignUnit.Inches, myHeaderHeight ) );
+            PageHeader pageHeader = new PageHeader( doc, new DesignSize( DesignUnit.Percentage, 100, DesignUnit.Inch, myHeaderHeight ) );
             doc.HeaderPage1 = pageHeader;
 
             pageHeader.Border = new BorderObject( false, false, false, true );
 
             //properties for all pages header
-            doc.HeaderPages = new PageHeader( doc, new DesignSize( DesignUnit.Percent, 100, DesignUnit.Inches, myHeaderHeight ) );
+            doc.HeaderPages = new PageHeader( doc, new DesignSize( DesignUnit.Percentage, 100, DesignUnit.Inch, myHeaderHeight ) );
             doc.HeaderPages.Border = new BorderObject( false, false, false, true );
 
 
@@ -813,13 +813,13 @@ namespace Renrerio.AppLib.SLReporter
 
             // The label width is a percentage taken from the text length, so a 14 character label
             // gets 15.4 percent of the page width.
-            CaptionItem nameLabel = new CaptionItem( new DesignLocation( DesignUnit.Inches, 0, DesignUnit.Points, 3 ), new DesignSize( DesignUnit.Percent, patientNameLabel.Length * 1.1f, DesignUnit.Inches, 0 ), patientNameLabel );
+            CaptionItem nameLabel = new CaptionItem( new DesignLocation( DesignUnit.Inch, 0, DesignUnit.InchesCurrent, 3 ), new DesignSize( DesignUnit.Percentage, patientNameLabel.Length * 1.1f, DesignUnit.Inch, 0 ), patientNameLabel );
             nameLabel.Halign = Halign.Right;
             nameLabel.FontSize = 12;
             pageHeader.Add( nameLabel );
             doc.HeaderPages.Add( nameLabel );
 
-            DataField patientName = new DataField( new DesignLocation( DesignUnit.Points, 0, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 40, DesignUnit.Inches, 0 ), nameField );
+            DataField patientName = new DataField( new DesignLocation( DesignUnit.InchesCurrent, 0, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 40, DesignUnit.Inch, 0 ), nameField );
             patientName.Border.Top = patientName.Border.Right = patientName.Border.Left = false;
             patientName.FontSize = 12;
 
@@ -835,12 +835,12 @@ namespace Renrerio.AppLib.SLReporter
             doc.HeaderPages.Add( patientName );
 
             //date caption
-            CaptionItem captionDate = new CaptionItem( new DesignLocation( DesignUnit.Inches, 0, DesignUnit.Points, 3 ), new DesignSize( DesignUnit.Percent, 14, DesignUnit.Inches, 0 ), Application.Current.FindResource("m_Date_label").ToString() + ": " );
+            CaptionItem captionDate = new CaptionItem( new DesignLocation( DesignUnit.Inch, 0, DesignUnit.InchesCurrent, 3 ), new DesignSize( DesignUnit.Percentage, 14, DesignUnit.Inch, 0 ), Application.Current.FindResource("m_Date_label").ToString() + ": " );
             captionDate.Halign = Halign.Right;
             pageHeader.Add( captionDate );
             doc.HeaderPages.Add( captionDate );
 
-            DataField datefield = new DataField( new DesignLocation( DesignUnit.Points, 0, DesignUnit.Points, 0 ), new DesignSize( DesignUnit.Percent, 25, DesignUnit.Inches, 0 ), DateTime.Now.ToShortDateString() );
+            DataField datefield = new DataField( new DesignLocation( DesignUnit.InchesCurrent, 0, DesignUnit.InchesCurrent, 0 ), new DesignSize( DesignUnit.Percentage, 25, DesignUnit.Inch, 0 ), DateTime.Now.ToShortDateString() );
             datefield.Border.Top = datefield.Border.Right = datefield.Border.Bottom = datefield.Border.Left = false;
             datefield.WantLF = true;
             pageHeader.Add( datefield );
@@ -848,7 +848,7 @@ namespace Renrerio.AppLib.SLReporter
 
 
             //product name caption
-            CaptionItem captionDpnCheck = new CaptionItem( new DesignLocation( DesignUnit.Inches, 0, DesignUnit.Points, productNameHeight ), new DesignSize( DesignUnit.Percent, 100, DesignUnit.Inches, 0 ), PRODUCT_NAME_HEADER_COLUMN );
+            CaptionItem captionDpnCheck = new CaptionItem( new DesignLocation( DesignUnit.Inch, 0, DesignUnit.InchesCurrent, productNameHeight ), new DesignSize( DesignUnit.Percentage, 100, DesignUnit.Inch, 0 ), PRODUCT_NAME_HEADER_COLUMN );
             captionDpnCheck.FontSize = 14;
             captionDpnCheck.Halign = Halign.Center;
             pageHeader.Add( captionDpnCheck );
@@ -861,12 +861,12 @@ namespace Renrerio.AppLib.SLReporter
         /// </summary>
         private void RenderFooters()
         {
-            PageFooter pageFooterOdd = new PageFooter( doc, new DesignLocation( DesignUnit.Inches, 0, DesignUnit.Percent, 0 ), new DesignSize( DesignUnit.Percent, 100, DesignUnit.Points, 30 ) );
+            PageFooter pageFooterOdd = new PageFooter( doc, new DesignLocation( DesignUnit.Inch, 0, DesignUnit.Percentage, 0 ), new DesignSize( DesignUnit.Percentage, 100, DesignUnit.InchesCurrent, 30 ) );
             doc.FooterPages = pageFooterOdd;
 
             string myHeaderOddPageAdditionalText = Application.Current.FindResource("m_LearnMore").ToString() + "<br>" + RegTradeMark + Application.Current.FindResource("m_AllReghtsReserved").ToString();
 
-            TextItem myOddPageFooter = new TextItem( new DesignLocation( DesignUnit.Inches, 0, DesignUnit.Inches, 0 ), new DesignSize( DesignUnit.Percent, 100, DesignUnit.Points, 0 ), myHeaderOddPageAdditionalText );
+            TextItem myOddPageFooter = new TextItem( new DesignLocation( DesignUnit.Inch, 0, DesignUnit.Inch, 0 ), new DesignSize( DesignUnit.Percentage, 100, DesignUnit.InchesCurrent, 0 ), myHeaderOddPageAdditionalText );
 
             myOddPageFooter.Halign = Halign.Center;
             myOddPageFooter.FontSize = 8;

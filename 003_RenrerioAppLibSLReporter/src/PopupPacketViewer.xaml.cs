@@ -30,6 +30,10 @@ namespace Renrerio.AppLib.SLReporter
         private const string TEMPERATURE_FORMAT = "0.00";
         private const string SAMPLE_VALUE_FORMAT = "0.0000";
         private const int ARRAY_INDEXING_ALIGNMENT = 1;
+        /// <summary>
+        /// Offset of the memory map revision byte (product section at the buffer start): 16 or 17 and up.
+        /// </summary>
+        private const int PKT_LEN = 3;
         private byte[] usbBuffer;
         private List<PacketField> packetMap = new List<PacketField>();
         private ushort stimCount;
@@ -44,12 +48,12 @@ namespace Renrerio.AppLib.SLReporter
         }
 
         /// <summary>
-        /// Decoding starts with ModelDevice.DPNCheck_1 as the model passed in, and pktStart at 0,
+        /// Decoding starts with ModelDevice.FirstGenerationDevice as the model passed in, and pktStart at 0,
         /// the start of the buffer.
         /// </summary>
         private void PopupPacketViewer_Loaded(object sender, RoutedEventArgs e)
         {
-            ModelDevice modelDevice = ModelDevice.DPNCheck_1;
+            ModelDevice modelDevice = ModelDevice.FirstGenerationDevice;
             int pktStart = 0;
             int[] pktIdx = MemoryMap.MapUsbBufferPktIndex(usbBuffer, ref modelDevice, ref pktStart);
 
@@ -58,7 +62,7 @@ namespace Renrerio.AppLib.SLReporter
             // The same modelDevice and pktStart variables go into the second call, so whatever the
             // first call left in them is where it starts. A second packet is decoded only when the
             // device is reported as DPNCheck_2 and bytes remain past pktStart + 1.
-            if ((modelDevice == ModelDevice.DPNCheck_2) && (usbBuffer.Length > (pktStart + 1)))
+            if ((modelDevice == ModelDevice.SecondGenerationDevice) && (usbBuffer.Length > (pktStart + 1)))
             {
                 pktIdx = MemoryMap.MapUsbBufferPktIndex(usbBuffer, ref modelDevice, ref pktStart);
 
@@ -78,17 +82,17 @@ namespace Renrerio.AppLib.SLReporter
         /// </summary>
         private void RenderPacket(int[] idxPktIds)
         {
-            PopulatePktProduct(idxPktIds[(int)MemoryMapSectionIndex.PKT_PRODUCT]);
-            PopulatePktDevice(idxPktIds[(int)MemoryMapSectionIndex.PKT_DEVICE]);
-            PopulatePktTest(idxPktIds[(int)MemoryMapSectionIndex.PKT_TEST]);
-            PopulatePktNoise(idxPktIds[(int)MemoryMapSectionIndex.PKT_NOISE]);
-            PopulatePktSNAP(idxPktIds[(int)MemoryMapSectionIndex.PKT_SNAP]);
-            PopulatePktStimCycle(idxPktIds[(int)MemoryMapSectionIndex.PKT_STIM_CYCLE]);
+            PopulatePktProduct(idxPktIds[(int)UsbPacketIndex.Product]);
+            PopulatePktDevice(idxPktIds[(int)UsbPacketIndex.Device]);
+            PopulatePktTest(idxPktIds[(int)UsbPacketIndex.Test]);
+            PopulatePktNoise(idxPktIds[(int)UsbPacketIndex.Noise]);
+            PopulatePktSNAP(idxPktIds[(int)UsbPacketIndex.Swave]);
+            PopulatePktStimCycle(idxPktIds[(int)UsbPacketIndex.StimCycle]);
             // The length byte is read at a fixed offset from the start of usbBuffer, not from the
             // packet's own start. A value of 17 or more adds the odometer section. A value of
             // exactly 16 puts the good and bad test counts inside the test section instead.
-            if (usbBuffer[(int)MemoryMapOffsetIndex.PKT_LEN] >= 17)
-                PopulatePktOdometers(idxPktIds[(int)MemoryMapSectionIndex.PKT_ODOMOETERS]);
+            if (usbBuffer[PKT_LEN] >= 17)
+                PopulatePktOdometers(idxPktIds[(int)UsbPacketIndex.Odometers]);
         }
 
         public void PopulatePktProduct(int pktIdx)
@@ -326,7 +330,7 @@ namespace Renrerio.AppLib.SLReporter
             // The good and bad counts (offsets 31 and 33) are listed here only when the length
             // byte is exactly 16. At 17 and above they appear in the odometer section, so they are
             // never listed twice.
-            if (usbBuffer[(int)MemoryMapOffsetIndex.PKT_LEN] == 16)
+            if (usbBuffer[PKT_LEN] == 16)
             {
                 packetField = new PacketField();
                 packetField.Index = (pktIdx + pos).ToString(INDEX_FORMAT);

@@ -74,10 +74,10 @@ namespace Renrerio.AppLib.SLReporter {
         /// </summary>
         private static PtTreatmentGoal GetGoal(CheckBox chk1, CheckBox chk2) {
             if (chk1.IsChecked == true)
-                return PtTreatmentGoal.Acheive;
+                return PtTreatmentGoal.Achieving;
             if (chk2.IsChecked == true)
-                return PtTreatmentGoal.ImproveResults;
-            return PtTreatmentGoal.NotApplicable;
+                return PtTreatmentGoal.NeedsImprovement;
+            return PtTreatmentGoal.Null;
         }
 
         private void BtnCancel_Click(object sender, RoutedEventArgs e) {
@@ -112,7 +112,7 @@ namespace Renrerio.AppLib.SLReporter {
                                 PtDPNCheckupResults.Normal :
                                 this.chkAbnormal.IsChecked == true ?
                                 PtDPNCheckupResults.Abnormal :
-                                PtDPNCheckupResults.NotApplicable;
+                                PtDPNCheckupResults.Null;
             // An empty or unparseable date both store -1, the same marker the load side treats as
             // no previous date. The "N/A" text shown on load fails to parse and so round-trips to
             // -1.
@@ -135,7 +135,7 @@ namespace Renrerio.AppLib.SLReporter {
                                     PtDPNResultsChange.Improved :
                                     this.chkWorse.IsChecked == true ?
                                     PtDPNResultsChange.Worse :
-                                    PtDPNResultsChange.NotApplicable;
+                                    PtDPNResultsChange.Null;
             // The lists are cleared and rebuilt so rows blanked by the user are removed rather
             // than kept.
             treatment.MedTheraphies.Clear();
@@ -215,7 +215,7 @@ namespace Renrerio.AppLib.SLReporter {
         /// velocity also shows "--". Values are rounded to whole numbers, e.g. 4.6 shows as 5.
         /// </summary>
         private void InitializeTestParamResultsAmpCv(PktTest test, TextBlock blkAmpVal, TextBlock blkCv, TextBlock blkCvVal) {
-            if (test.WaveResultStatus == Renrerio.DataContracts.WaveResultsStatus.Undetected) {
+            if (test.WaveResultStatus == Renrerio.DataContracts.WaveResultsStatus.Absent) {
                 blkAmpVal.Text = FindResource("m_Undetected").ToString();
                 blkCvVal.Text = VALUE_NOT_SET_DEFAULT_TEXT;
             }
@@ -237,26 +237,26 @@ namespace Renrerio.AppLib.SLReporter {
         private void InitializeTreatmentStatusSection() {
             if (this.map.PktTreatment != null) {
                 PktTreatment t = this.map.PktTreatment;
-                this.chk1chkfeet.IsChecked = t.CheckFeet == PtTreatmentGoal.Acheive;
-                this.chk2chkfeet.IsChecked = t.CheckFeet == PtTreatmentGoal.ImproveResults;
-                this.chk1dryfeet.IsChecked = t.CleanFeet == PtTreatmentGoal.Acheive;
-                this.chk2dryfeet.IsChecked = t.CleanFeet == PtTreatmentGoal.ImproveResults;
-                this.chk1footwear.IsChecked = t.Footwear == PtTreatmentGoal.Acheive;
-                this.chk2footwear.IsChecked = t.Footwear == PtTreatmentGoal.ImproveResults;
-                this.chk1weight.IsChecked = t.LoseWeight == PtTreatmentGoal.Acheive;
-                this.chk2weight.IsChecked = t.LoseWeight == PtTreatmentGoal.ImproveResults;
-                this.chk1LowerA1c.IsChecked = t.LowerA1c == PtTreatmentGoal.Acheive;
-                this.chk2LowerA1c.IsChecked = t.LowerA1c == PtTreatmentGoal.ImproveResults;
-                this.chk1bp.IsChecked = t.LowerBP == PtTreatmentGoal.Acheive;
-                this.chk2bp.IsChecked = t.LowerBP == PtTreatmentGoal.ImproveResults;
-                this.chk1triglycerides.IsChecked = t.LowerTriglycerides == PtTreatmentGoal.Acheive;
-                this.chk2triglycerides.IsChecked = t.LowerTriglycerides == PtTreatmentGoal.ImproveResults;
-                this.chk1profeet.IsChecked = t.ProtectFeet == PtTreatmentGoal.Acheive;
-                this.chk2profeet.IsChecked = t.ProtectFeet == PtTreatmentGoal.ImproveResults;
-                this.chk1smoking.IsChecked = t.NoSmoking == PtTreatmentGoal.Acheive;
-                this.chk2smoking.IsChecked = t.NoSmoking == PtTreatmentGoal.ImproveResults;
-                this.chk1moist.IsChecked = t.SkinMoisterizer == PtTreatmentGoal.Acheive;
-                this.chk2moist.IsChecked = t.SkinMoisterizer == PtTreatmentGoal.ImproveResults;
+                this.chk1chkfeet.IsChecked = t.CheckFeet == PtTreatmentGoal.Achieving;
+                this.chk2chkfeet.IsChecked = t.CheckFeet == PtTreatmentGoal.NeedsImprovement;
+                this.chk1dryfeet.IsChecked = t.CleanFeet == PtTreatmentGoal.Achieving;
+                this.chk2dryfeet.IsChecked = t.CleanFeet == PtTreatmentGoal.NeedsImprovement;
+                this.chk1footwear.IsChecked = t.Footwear == PtTreatmentGoal.Achieving;
+                this.chk2footwear.IsChecked = t.Footwear == PtTreatmentGoal.NeedsImprovement;
+                this.chk1weight.IsChecked = t.LoseWeight == PtTreatmentGoal.Achieving;
+                this.chk2weight.IsChecked = t.LoseWeight == PtTreatmentGoal.NeedsImprovement;
+                this.chk1LowerA1c.IsChecked = t.LowerA1c == PtTreatmentGoal.Achieving;
+                this.chk2LowerA1c.IsChecked = t.LowerA1c == PtTreatmentGoal.NeedsImprovement;
+                this.chk1bp.IsChecked = t.LowerBP == PtTreatmentGoal.Achieving;
+                this.chk2bp.IsChecked = t.LowerBP == PtTreatmentGoal.NeedsImprovement;
+                this.chk1triglycerides.IsChecked = t.LowerTriglycerides == PtTreatmentGoal.Achieving;
+                this.chk2triglycerides.IsChecked = t.LowerTriglycerides == PtTreatmentGoal.NeedsImprovement;
+                this.chk1profeet.IsChecked = t.ProtectFeet == PtTreatmentGoal.Achieving;
+                this.chk2profeet.IsChecked = t.ProtectFeet == PtTreatmentGoal.NeedsImprovement;
+                this.chk1smoking.IsChecked = t.NoSmoking == PtTreatmentGoal.Achieving;
+                this.chk2smoking.IsChecked = t.NoSmoking == PtTreatmentGoal.NeedsImprovement;
+                this.chk1moist.IsChecked = t.SkinMoisterizer == PtTreatmentGoal.Achieving;
+                this.chk2moist.IsChecked = t.SkinMoisterizer == PtTreatmentGoal.NeedsImprovement;
             }
             InitializeTreatmentStatusSectionHandlers();
         }

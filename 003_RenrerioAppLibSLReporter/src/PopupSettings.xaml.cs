@@ -1,4 +1,3 @@
-using Renrerio.AppLib.SLReporter.Controls;
 using Renrerio.AppLib.SLReporter.Helpers;
 using Renrerio.AppLib.SLReporter.Models;
 using Renrerio.AppLib.SLReporter.Pages;
@@ -105,9 +104,9 @@ namespace Renrerio.AppLib.SLReporter {
 
 			// EHR export needs a valid address and port; if either fails, export falls back to
 			// File without telling the user.
-			if (scratchPad.ExportDestination == ExportDestination.EHR) {
+			if (scratchPad.ExportDestination == ExportDestination.ToEHR) {
 				if (!isIpValid || !isPortNumberValid) {
-					scratchPad.ExportDestination = ExportDestination.File;
+					scratchPad.ExportDestination = ExportDestination.ToFile;
 				}
 			}
 
@@ -207,7 +206,7 @@ namespace Renrerio.AppLib.SLReporter {
 			}
 
 			if (settings.ExportDestination != scratchPad.ExportDestination) {
-				if (scratchPad.ExportDestination == ExportDestination.File) {
+				if (scratchPad.ExportDestination == ExportDestination.ToFile) {
 					defaultLogger.Info("Export Destination set to File");
 				}
 				else {

@@ -679,10 +679,10 @@ namespace Renrerio.AppLib.SLReporter
                 // four completed statuses count. The two filters must stay in step, or the combo
                 // box will offer values whose grid is empty.
                 var tests = map.Where(item => item.PktSwResults != null && (
-                                    item.TestStatus == TestStatus.COMPLETED_OK ||
-                                    item.TestStatus == TestStatus.COMPLETED_ARTIFACT ||
-                                    item.TestStatus == TestStatus.COMPLETED_DETECT_FAIL ||
-                                    item.TestStatus == TestStatus.COMPLETED_AMP_BELOW_THRESHOLD));
+                                    item.TestStatus == TestStatus.Ok ||
+                                    item.TestStatus == TestStatus.OkLowStimCount ||
+                                    item.TestStatus == TestStatus.OkAmplitudeOnly ||
+                                    item.TestStatus == TestStatus.OkNR));
 
                 var leftTest = tests.Where(item => item.Limb == 1).OrderByDescending(item => item.TestDateTime).FirstOrDefault();
                 var rightTest = tests.Where(item => item.Limb == 2).OrderByDescending(item => item.TestDateTime).FirstOrDefault();
@@ -727,10 +727,10 @@ namespace Renrerio.AppLib.SLReporter
                 MemoryMap map = listItem.StudyData.SourceMap;
 
                 var tests = map.Where(item => item.PktSwResults != null && (
-                                                item.TestStatus == TestStatus.COMPLETED_OK ||
-                                                item.TestStatus == TestStatus.COMPLETED_ARTIFACT ||
-                                                item.TestStatus == TestStatus.COMPLETED_DETECT_FAIL ||
-                                                item.TestStatus == TestStatus.COMPLETED_AMP_BELOW_THRESHOLD));
+                                                item.TestStatus == TestStatus.Ok ||
+                                                item.TestStatus == TestStatus.OkLowStimCount ||
+                                                item.TestStatus == TestStatus.OkAmplitudeOnly ||
+                                                item.TestStatus == TestStatus.OkNR));
 
                 var leftTest = tests.Where(item => item.Limb == 1).OrderByDescending(item => item.TestDateTime).FirstOrDefault();
                 var rightTest = tests.Where(item => item.Limb == 2).OrderByDescending(item => item.TestDateTime).FirstOrDefault();
@@ -863,7 +863,7 @@ namespace Renrerio.AppLib.SLReporter
                 // undetected, and velocity then shows the placeholder. With a DETECT_FAIL status
                 // the amplitude still shows but velocity stays empty. For example, 1.49 shows as
                 // undetected, while 1.5 shows as "1.5".
-                if (test.TestStatus == TestStatus.COMPLETED_AMP_BELOW_THRESHOLD ||
+                if (test.TestStatus == TestStatus.OkNR ||
                     float.IsNaN(swResult.AmpPkToPk) ||
                     swResult.AmpPkToPk < 1.5f)
                 {
@@ -874,7 +874,7 @@ namespace Renrerio.AppLib.SLReporter
                 {
                     setAmplitude(swResult.AmpPkToPk.ToString(AMP_CV_FORMAT));
 
-                    if (test.TestStatus != TestStatus.COMPLETED_DETECT_FAIL)
+                    if (test.TestStatus != TestStatus.OkAmplitudeOnly)
                     {
                         // Temperature compensation picks the compensated CV; otherwise the raw
                         // value is used. Both use one decimal, so 42.37 becomes "42.4".
@@ -913,22 +913,22 @@ namespace Renrerio.AppLib.SLReporter
 
             switch (ncsMap.PktSubject.ClinicianInterCode)
             {
-                case ClinicalInterpretation.NORMAL:
+                case ClinicalInterpretation.Normal:
 
                     result.Interpretation = (string)FindResource("m_None");
                     break;
 
-                case ClinicalInterpretation.MILDLY_ABNORMAL:
+                case ClinicalInterpretation.MildDPN:
 
                     result.Interpretation = isDHN ? (string)FindResource("m_MildDPN") : (string)FindResource("m_MildPN");
                     break;
 
-                case ClinicalInterpretation.MODERATELY_ABNORMAL:
+                case ClinicalInterpretation.ModerateDPN:
 
                     result.Interpretation = isDHN ? (string)FindResource("m_ModerateDPN") : (string)FindResource("m_ModeratePN");
                     break;
 
-                case ClinicalInterpretation.SEVERELY_ABNORMAL:
+                case ClinicalInterpretation.SevereDPN:
                     result.Interpretation = isDHN ? (string)FindResource("m_SevereDPN") : (string)FindResource("m_SeverePN");
                     break;
 

@@ -146,12 +146,12 @@ namespace Renrerio.AppLib.SLReporter
 
                 buffer = dpnCheckBuffers[0];
                 dpnCheckBuffers.RemoveAt(0);
-                ModelDevice modelDevice = ModelDevice.EvoDxPremium;
+                ModelDevice modelDevice = ModelDevice.FirstGenerationDevice;
                 int indexPacketEnd = 0;
                 string id = string.Empty;
                 var newTest = await studyService.CreateNewTestAsync(buffer, DateTime.Now, modelDevice, indexPacketEnd, id, studyServiceHelper).ConfigureAwait(false);
                 // if it is DPN Device and 2nd test is attached in 1st one
-                if (newTest.ModelDevice == ModelDevice.DPNCheck && buffer.Length > newTest.IndexPacketEnd + 1)
+                if (newTest.ModelDevice == ModelDevice.SecondGenerationDevice && buffer.Length > newTest.IndexPacketEnd + 1)
                 {
                     var newBuffer = GetTwoPaket(buffer, newTest.IndexPacketEnd);
                     newTest.IndexPacketEnd = 0;
@@ -223,7 +223,7 @@ namespace Renrerio.AppLib.SLReporter
             var app = (App)Application.Current;
             app.IsDeviceConnected = true;
 
-            if (e.Status == EventStatus.Success)
+            if (e.Status == EventStatus.Successfull)
             {
                 if (e.ByteLength > 0 && e.Buffer != null)
                 {

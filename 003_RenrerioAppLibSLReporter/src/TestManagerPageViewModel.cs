@@ -81,12 +81,12 @@ namespace Renrerio.AppLib.SLReporter
             {
                 switch (eventType)
                 {
-                    case ActionEventType.New:
-                    case ActionEventType.Modified:
+                    case ActionEventType.ItemAdded:
+                    case ActionEventType.ItemInserted:
                         //Add method
                         InsertItem(item, pendingItems);
                         break;
-                    case ActionEventType.Transferred:
+                    case ActionEventType.ItemRemoved:
                         RemoveItem(item, pendingItems);
                         break;
 

@@ -42,7 +42,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
             this.Exception = null;
             this.pktSize = 23;
             this.SerialNbr = String.Empty;
-            this.ProductLine = (Byte)SLPacketLib.ProductLine.StimLoc;
+            this.ProductLine = (Byte)MapProduct.SL;
             this.SwRevMajor = 0;
             this.SwRevMinor = 0;
             this.SwRevBuild = 0;
@@ -69,7 +69,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
 
             try {
                 this.pktSize = MemoryMap.GetPacketSize(buffer, index);
-                if (buffer[index] != (Byte)PacketIds.ClientPkt) throw new Exception(String.Format(Resources.Localization.Language.s_PacketExected, Resources.Localization.Language.s_Client));
+                if (buffer[index] != (Byte)PacketIds.ClientPkt) throw new Exception(String.Format(Resources.Localization.Language.s_PacketExected, Resources.Localization.Language.s_Client, buffer[index], index));
                 UInt32 serNbr = BitConverter.ToUInt32(buffer, index + 3);
                 this.SerialNbr = serNbr.ToString(SERIAL_NUMBER_FORMAT);
                 this.ProductLine = buffer[index + 7];

@@ -141,7 +141,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
                 this.pktSize = MemoryMap.GetPacketSize(buffer, index);
 
                 if(buffer[index] != 2 && buffer[index] != 130) {
-                    throw new Exception(string.Format(Language.s_PacketExected, Language.s_Device));
+                    throw new Exception(string.Format(Language.s_PacketExected, Language.s_Device, buffer[index], index));
                 }
 
                 uint serialNbr = BitConverter.ToUInt32(buffer, index + 3);

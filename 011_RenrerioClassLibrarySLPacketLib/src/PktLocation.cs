@@ -54,7 +54,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
                 pktSize = MemoryMap.GetPacketSize(buffer, index);
 
                 if(buffer[index] != 8) {
-                    throw new Exception(string.Format(Language.s_PacketExected, Language.s_Location));
+                    throw new Exception(string.Format(Language.s_PacketExected, Language.s_Location, buffer[index], index));
                 }
 
                 StimSite = buffer[index + 3];

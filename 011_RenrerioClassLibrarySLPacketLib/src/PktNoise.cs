@@ -51,11 +51,11 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
                 pktSize = MemoryMap.GetPacketSize(buffer, index);
 
                 if(buffer[index] != 9) {
-                    throw new Exception(string.Format(Language.s_PacketExected, Language.s_Noise));
+                    throw new Exception(string.Format(Language.s_PacketExected, Language.s_Noise, buffer[index], index));
                 }
 
                 //CRC check
-                CyclicRedundancyChecksum crcChecker = new CyclicRedundancyChecksum(buffer, index, pktSize);
+                CyclicRedundancyChecksum crcChecker = new CyclicRedundancyChecksum(buffer, index, pktSize - 2);
                 // The stored CRC sits in the last two bytes of the packet; it must match before
                 // any field is read.
                 ushort crc = BitConverter.ToUInt16(buffer, index + (pktSize - 2));

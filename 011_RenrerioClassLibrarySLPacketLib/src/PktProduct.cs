@@ -120,7 +120,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 				pktSize = MemoryMap.GetPacketSize(buffer, index);
 				if (buffer[index] != PacketId)
 				{
-					throw new Exception(String.Format(Resources.Localization.Language.s_PacketExected, Resources.Localization.Language.s_Product));
+					throw new Exception(String.Format(Resources.Localization.Language.s_PacketExected, Resources.Localization.Language.s_Product, buffer[index], index));
 				}
 
 				// Fields start at offset 3, after the id byte and the two-byte little-endian size.

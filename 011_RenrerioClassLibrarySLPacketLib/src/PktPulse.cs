@@ -211,7 +211,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 				pktSize = MemoryMap.GetPacketSize(buffer, index);
 				if (buffer[index] != 0xFD)
 				{
-					throw new Exception(String.Format(Resources.Localization.Language.s_PacketExected, Resources.Localization.Language.s_Pulse));
+					throw new Exception(String.Format(Resources.Localization.Language.s_PacketExected, Resources.Localization.Language.s_Pulse, buffer[index], index));
 				}
 
 				int indx = index + 3;

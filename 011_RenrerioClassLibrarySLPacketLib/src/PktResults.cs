@@ -128,7 +128,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 			pktSize = ConvertPacketToByteArray().Length;
 			MapIndex = -1;
 			Exception = null;
-			Gender = Gender.Unknown;
+			Gender = Gender.Unspecified;
 			Age = 0x00;
 			Height = 0x00;
 			Flags = ResultsFlags.None;
@@ -184,10 +184,11 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 				PktTest testRight;
 				map.GetReportTests(out testLeft, out testRight);
 
-				// Both calls set the same out variables, so the right test's limits replace the
-				// left's. When only the left test exists, the right call resets them to NaN.
+				// A limit the left test leaves unset is taken from the right test.
 				InitializeLeft(testLeft, cvLLN, out dUpperLimit, out dLowerLimit);
-				InitializeRight(testRight, cvLLN, out dUpperLimit, out dLowerLimit);
+				InitializeRight(testRight, cvLLN, out float rightUpperLimit, out float rightLowerLimit);
+				if (float.IsNaN(dUpperLimit)) dUpperLimit = rightUpperLimit;
+				if (float.IsNaN(dLowerLimit)) dLowerLimit = rightLowerLimit;
 				SetUpNormalLimits(ampLLN, cvLLN, dUpperLimit, dLowerLimit);
 
 				if (testLeft != null && testRight != null)
@@ -369,7 +370,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 				pktSize = MemoryMap.GetPacketSize(buffer, index);
 				if (buffer[index] != 0x2A)
 				{
-					throw new Exception(String.Format(Resources.Localization.Language.s_PacketExected, Resources.Localization.Language.s_Results));
+					throw new Exception(String.Format(Resources.Localization.Language.s_PacketExected, Resources.Localization.Language.s_Results, buffer[index], index));
 				}
 
 				Gender = (Gender)buffer[index + 3];

@@ -162,7 +162,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
                 // A wrong id is reported with the localised "packet expected" text and then
                 // wrapped again by the catch below.
                 if (buffer[index] != 0x029)
-                    throw new Exception(string.Format(Language.s_PacketExected, Language.s_Settings));
+                    throw new Exception(string.Format(Language.s_PacketExected, Language.s_Settings, buffer[index], index));
 
                 // Offset 3 skips the id byte and the 2-byte length.
                 UtcDifference = BitConverter.ToInt32(buffer, index + 3);

@@ -113,7 +113,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
             {
                 pktSize = MemoryMap.GetPacketSize(buffer, index);
                 if (buffer[index] != 0x15)
-                    throw new Exception(string.Format(Language.s_PacketExected, Language.s_StimCycle));
+                    throw new Exception(string.Format(Language.s_PacketExected, Language.s_StimCycle, buffer[index], index));
 
                 // In the standalone packet the currents are full 4-byte floats, unlike the pulse
                 // snap layout.

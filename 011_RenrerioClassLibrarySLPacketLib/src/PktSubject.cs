@@ -151,7 +151,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
             {
                 pktSize = MemoryMap.GetPacketSize(buffer, index);
                 if (buffer[index] != 0x04)
-                    throw new Exception(string.Format(Language.s_PacketExected, Language.s_Subject));
+                    throw new Exception(string.Format(Language.s_PacketExected, Language.s_Subject, buffer[index], index));
 
                 // Skip the id byte and the 2-byte length.
                 int curPos = 3;

@@ -141,7 +141,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
                     throw new Exception(Resources.Localization.Language.s_ExpectedSwResultsPacket);
 
                 // The checksum covers the packet up to, but not including, its last 2 bytes.
-                CyclicRedundancyChecksum crc = new CyclicRedundancyChecksum(buffer, index, pktSize);
+                CyclicRedundancyChecksum crc = new CyclicRedundancyChecksum(buffer, index, pktSize - 2);
                 if (BitConverter.ToUInt16(buffer, (index + pktSize - 2)) != crc.CRC)
                     throw new Exception(Resources.Localization.Language.s_PacketCRCError);
 

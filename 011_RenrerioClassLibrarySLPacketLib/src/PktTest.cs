@@ -69,7 +69,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
         /// consumed.
         /// </summary>
         public PktTest(Byte[] buffer, Int32 index) {
-            this.PktId = (Byte)PacketIds.TestResultsPkt;
+            this.PktId = (Byte)PacketIds.TestPkt;
             this.MapIndex = index;
             this.Exception = null;
 
@@ -78,8 +78,8 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
                 // The size comes from the packet header and is read before the id check, so the
                 // loop below starts right after the fixed fields.
                 this.pktSize = MemoryMap.GetPacketSize(buffer, index);
-                if (buffer[index] != (Byte)PacketIds.TestResultsPkt)
-                    throw new Exception(String.Format(Resources.Localization.Language.s_PacketExected, Resources.Localization.Language.s_Test));
+                if (buffer[index] != (Byte)PacketIds.TestPkt)
+                    throw new Exception(String.Format(Resources.Localization.Language.s_PacketExected, Resources.Localization.Language.s_Test, buffer[index], index));
                 // The fixed fields sit at set offsets after the id byte and the two length bytes,
                 // multi-byte values in the host's byte order as BitConverter reads them.
                 this.LimbValue = this.Limb = buffer[index + 3];
@@ -169,15 +169,15 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
             byte iDeviceBufferVersion = usbBuffer[3];
             Int32 indexTest = idxPktIds[2];
 
-            this.PktId = (Byte)PacketIds.TestResultsPkt;
+            this.PktId = (Byte)PacketIds.TestPkt;
             this.MapIndex = 0;
             this.Exception = null;
             // Only the fixed 32-byte part is counted here; the size of the sub-packets is not
             // added.
             this.pktSize = 32;
             // This buffer carries no limb, nerve or test type, so fixed defaults are set.
-            this.Limb = this.LimbValue = (Byte)SLPacketLib.Limb.Right;
-            this.Nerve = (byte)SLPacketLib.Nerve.Null;
+            this.Limb = this.LimbValue = (Byte)DataContracts.Limb.Right;
+            this.Nerve = (byte)DataContracts.Nerve.Unknown;
             this.TestType = (Byte)SLPacketLib.TestType.Left;
             this.TestStatus = (TestStatus)usbBuffer[indexTest + 1];
             this.SweepStatus = (SweepStatus)usbBuffer[indexTest + 2];
@@ -281,7 +281,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
                 Byte[] buffer = new Byte[32];
                 Int32 index = 0;
 
-                buffer[index++] = (Byte)PacketIds.TestResultsPkt;
+                buffer[index++] = (Byte)PacketIds.TestPkt;
                 index += 2; // leave room for length field
                 buffer[index++] = this.Limb;
                 buffer[index++] = this.Nerve;
@@ -421,7 +421,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
         /// </summary>
         public WaveResultsStatus WaveResultStatus {
             get {
-                var buttonResult = WaveResultsStatus.Yellow;
+                var buttonResult = WaveResultsStatus.NotValid;
                 // Only the low four bits of the minor are used and the shift is cut to a byte, so
                 // a major of 16 or more wraps around.
                 if ((Byte)((pktDevice.FwRevMajor << 4) | (pktDevice.FwRevMinor & 0x0F)) <= 0x14 &&
@@ -430,21 +430,21 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
                     // rating at Yellow; otherwise 1.5 or more is Green.
                     if (pktSwResults != null && !float.IsNaN(PktSwResults.AmpPkToPk)) {
                         if (PktSwResults.AmpPkToPk >= 1.5) {
-                            buttonResult = WaveResultsStatus.Green;
+                            buttonResult = WaveResultsStatus.Valid;
                         } else {
-                                buttonResult = WaveResultsStatus.Red;
+                                buttonResult = WaveResultsStatus.Absent;
                         }
                     }
                 } else {
                     // On newer firmware an OK status alone is Green; an OkNR status is judged on
                     // amplitude, and any other status stays Yellow.
                     if (TestStatus == TestStatus.Ok || TestStatus == TestStatus.OkLowStimCount || TestStatus == TestStatus.OkAmplitudeOnly) {
-                        buttonResult = WaveResultsStatus.Green;
+                        buttonResult = WaveResultsStatus.Valid;
                     } else if (TestStatus == TestStatus.OkNR) {
                         if (pktSwResults != null && !float.IsNaN(PktSwResults.AmpPkToPk) && PktSwResults.AmpPkToPk >= 1.5) {
-                            buttonResult = WaveResultsStatus.Green;
+                            buttonResult = WaveResultsStatus.Valid;
                         } else {
-                            buttonResult = WaveResultsStatus.Red;
+                            buttonResult = WaveResultsStatus.Absent;
                         }
                     }
                 }

@@ -92,13 +92,11 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
             this.Other = pktTreatment.Other;
         }
         public PktTreatment(byte[] buffer, Int32 index) : this() {
-            // The id is set to EndTreatmentPkt although the id byte is checked against
-            // TreatmentPkt.
-            this.PktId = (byte)PacketIds.EndTreatmentPkt;
+            this.PktId = (byte)PacketIds.TreatmentPkt;
             this.MapIndex = index;
             try {
                 this.pktSize = MemoryMap.GetPacketSize(buffer, index);
-                if (buffer[index] != (Byte)PacketIds.TreatmentPkt) throw new Exception(String.Format(Language.s_PacketExected, Language.s_Treatment));
+                if (buffer[index] != (Byte)PacketIds.TreatmentPkt) throw new Exception(String.Format(Language.s_PacketExected, Language.s_Treatment, buffer[index], index));
                 this.PrevTestDate = BitConverter.ToInt32(buffer, index + 3);
 
                 // Offset 7 skips the id byte, two length bytes and the four-byte date.

@@ -280,6 +280,8 @@ namespace Renrerio.ClassLibrary.SLReportLib {
             // The first bitmap only supplies the device resolution; it is replaced by the image
             // from MakeImage.
             bitmapImage = new Bitmap(size.Width, size.Height);
+            // Mono gives a new bitmap no resolution (0); the screen's 96 dpi is set, as DpnCheckInterpretChart does.
+            bitmapImage.SetResolution(96, 96);
             Graphics g = Graphics.FromImage(bitmapImage);
             g.PageUnit = GraphicsUnit.Inch;
             // With PageUnit in inches and PageScale 1/100, size is treated as hundredths of an

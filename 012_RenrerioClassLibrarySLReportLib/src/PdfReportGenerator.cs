@@ -895,18 +895,18 @@ namespace Renrerio.ClassLibrary.SLReportLib
 
             string firstExtraData = string.Empty;
             string secondExtraData = string.Empty;
-            if ((leftTest != null && (leftTest.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly || leftTest.GetStudyPktTest()?.TestStatus == TestStatus.ErrorNoise)) &&
-                    (rightTest != null && (rightTest.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly || rightTest.GetStudyPktTest()?.TestStatus == TestStatus.ErrorNoise)))
+            if ((leftTest != null && (leftTest.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly || leftTest.GetStudyPktTest()?.TestStatus == TestStatus.OkNR)) &&
+                    (rightTest != null && (rightTest.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly || rightTest.GetStudyPktTest()?.TestStatus == TestStatus.OkNR)))
             {
                 firstExtraData = Language.s_NoRightAndLeftConductionVelocity;
                 secondExtraData = Language.s_UseRightAndLeftAmplitudeResult;
             }
-            else if (leftTest != null && (leftTest.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly || leftTest.GetStudyPktTest()?.TestStatus == TestStatus.ErrorNoise))
+            else if (leftTest != null && (leftTest.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly || leftTest.GetStudyPktTest()?.TestStatus == TestStatus.OkNR))
             {
                 firstExtraData = Language.s_NoLeftConductionVelocity;
                 secondExtraData = Language.s_UseLeftAmplitudeResult;
             }
-            else if (rightTest != null && (rightTest.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly || rightTest.GetStudyPktTest()?.TestStatus == TestStatus.ErrorNoise))
+            else if (rightTest != null && (rightTest.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly || rightTest.GetStudyPktTest()?.TestStatus == TestStatus.OkNR))
             {
                 firstExtraData = Language.s_NoRightConductionVelocity;
                 secondExtraData = Language.s_UseRightAmplitudeResult;
@@ -1468,7 +1468,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 }
                 // This check runs after the branches above, so a too-much-shock test status always
                 // forces CV to 0 even when a measured CV was set.
-                if (leftTest.GetStudyPktTest().TestStatus == TestStatus.ErrorNoise)
+                if (leftTest.GetStudyPktTest().TestStatus == TestStatus.OkNR)
                 {
                     iChart.CvLeft = 0;
                 }
@@ -1491,7 +1491,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                     iChart.AmpRight = rightTest.AmpPeakToPeak;
                     iChart.CvRight = 20;
                 }
-                if (rightTest.GetStudyPktTest().TestStatus == TestStatus.ErrorNoise)
+                if (rightTest.GetStudyPktTest().TestStatus == TestStatus.OkNR)
                 {
                     iChart.CvRight = 0;
                 }

@@ -223,7 +223,7 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
                                 // The Valid bit mirrors the usage state. It is set for ACTIVE and
                                 // cleared otherwise; the check before the XOR keeps the XOR from
                                 // turning the bit on.
-                                if ((waveRecords[wvi].UsageState == StudyWaveformRecord.States.ACTIVE))
+                                if ((waveRecords[wvi].UsageState == StudyWaveformRecord.States.Normal))
                                 {
                                     wvSamples.Flags |= FwaveFlags.Valid;
                                 }

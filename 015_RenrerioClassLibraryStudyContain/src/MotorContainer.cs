@@ -68,14 +68,14 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
             testDate = source.Parent.Parent.TestDate;
             nerve = source.Parent.Nerve;
 
-            // Only the side is kept: LL and UL map to Left, LR and UR map to Right. Any other
+            // Only the side is kept: left leg and arm map to Left, right leg and arm to Right. Any other
             // value defaults to Left.
             switch (source.Parent.LimbSide)
             {
-                case LimbSide.LL: limb = Limb.Left; break;
-                case LimbSide.UL: limb = Limb.Left; break;
-                case LimbSide.LR: limb = Limb.Right; break;
-                case LimbSide.UR: limb = Limb.Right; break;
+                case LimbSide.LeftLeg: limb = Limb.Left; break;
+                case LimbSide.LeftArm: limb = Limb.Left; break;
+                case LimbSide.RightLeg: limb = Limb.Right; break;
+                case LimbSide.RightArm: limb = Limb.Right; break;
                 default: limb = Limb.Left; break;
             }
 
@@ -91,7 +91,7 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
                 waveRecord.XSamples.CopyTo(wvSamples.Msec, 0);
                 // The Valid bit mirrors the usage state. The check before the XOR keeps the XOR
                 // from turning the bit on.
-                if ((waveRecord.UsageState == StudyWaveformRecord.States.ACTIVE))
+                if ((waveRecord.UsageState == StudyWaveformRecord.States.Normal))
                 {
                     wvSamples.Flags |= FwaveFlags.Valid;
                 }

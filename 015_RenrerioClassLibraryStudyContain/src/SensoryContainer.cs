@@ -248,10 +248,10 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
                 Nerve myNerve = Nerve;
 
                 // look for relevant tests
-                if (myLimb == Limb.LEFT)
-                    myLimb = Limb.RIGHT;
+                if (myLimb == Limb.Left)
+                    myLimb = Limb.Right;
                 else
-                    myLimb = Limb.LEFT;
+                    myLimb = Limb.Left;
                 return (FindBestTest(myNerve, myLimb, myStimSite, myRecordSite));
             }
         }
@@ -279,11 +279,11 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
         /// <summary>
         /// The guard stays set for the whole pass, so any change notification raised by the writes
         /// below cannot start a nested pass. Nothing is recomputed while the status is
-        /// ACTION_REQUIRED.
+        /// NotValid.
         /// </summary>
         private void UpdateParams()
         {
-            if (!isUpdatingParams && WaveResultStatus != WaveResultsStatus.ACTION_REQUIRED)
+            if (!isUpdatingParams && WaveResultStatus != WaveResultsStatus.NotValid)
             {
                 isUpdatingParams = true;
 
@@ -292,16 +292,16 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
                 UpdateCv();
                 UpdateSegmentalCv();
 
-                // Screening check: a peak-to-peak amplitude below 1.5 marks the test FAILURE. An
-                // amplitude at or above 1.5, or NaN, turns an earlier FAILURE back to SUCCESS.
-                if (Parent.IsDPNCheck && WaveResultStatus != WaveResultsStatus.ACTION_REQUIRED)
+                // Screening check: a peak-to-peak amplitude below 1.5 marks the test Absent. An
+                // amplitude at or above 1.5, or NaN, turns an earlier Absent back to Valid.
+                if (Parent.IsDPNCheck && WaveResultStatus != WaveResultsStatus.NotValid)
                 {
                     if (!Double.IsNaN(AmpPeakToPeak) && (AmpPeakToPeak < 1.5))
-                        WaveResultStatus = WaveResultsStatus.FAILURE;
+                        WaveResultStatus = WaveResultsStatus.Absent;
                     else
                     {
-                        if (WaveResultStatus == WaveResultsStatus.FAILURE)
-                            WaveResultStatus = WaveResultsStatus.SUCCESS;
+                        if (WaveResultStatus == WaveResultsStatus.Absent)
+                            WaveResultStatus = WaveResultsStatus.Valid;
                     }
                 }
 
@@ -774,13 +774,13 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
                     if (null == resultTest)        // first one
                         resultTest = test;
 
-                    else if ((resultTest.Flags & StudySensoryRecord.StimFlags.SupramaximalAmplitude)
-                                        != (StudySensoryRecord.StimFlags.SupramaximalAmplitude)
-                            && (test.Flags & StudySensoryRecord.StimFlags.SupramaximalAmplitude)
-                                        != (StudySensoryRecord.StimFlags.SupramaximalAmplitude))
+                    else if ((resultTest.Flags & EndUsersFlags.SupramaximalAmplitude)
+                                        != (EndUsersFlags.SupramaximalAmplitude)
+                            && (test.Flags & EndUsersFlags.SupramaximalAmplitude)
+                                        != (EndUsersFlags.SupramaximalAmplitude))
                         resultTest = test;
-                    else if ((resultTest.Flags & StudySensoryRecord.StimFlags.SupramaximalAmplitude)
-                                        == (StudySensoryRecord.StimFlags.SupramaximalAmplitude))
+                    else if ((resultTest.Flags & EndUsersFlags.SupramaximalAmplitude)
+                                        == (EndUsersFlags.SupramaximalAmplitude))
                         resultTest = test;
                 }
             }

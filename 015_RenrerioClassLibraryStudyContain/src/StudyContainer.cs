@@ -73,6 +73,34 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
         {
         }
 
+        /// <summary>
+        /// Copies the exam and builds one container per sensory, motor and F-wave record of its
+        /// segments, each with its waveform(s) from waveForms matched by tid, sites and type.
+        /// </summary>
+        public StudyContainer(StudyExamRecord examRecord, List<StudyWaveformRecord> waveForms, bool isDPNCheck)
+        {
+            Copy(examRecord, this);
+            this.isDPNCheck = isDPNCheck;
+            sourceWvforms = waveForms;
+            motors = new List<MotorContainer>();
+            fwaves = new List<FwaveContainer>();
+            sensories = new List<SensoryContainer>();
+            foreach (StudyNctSegmentRecord segment in NctSegments ?? new List<StudyNctSegmentRecord>())
+            {
+                StudySensoryRecord s = segment.SensoryRecord;
+                if (s != null)
+                    sensories.Add(new SensoryContainer(s, GetResultWave(s.Tid, s.StimLocation, s.DetectLocation, StudyWaveformRecord.WaveformType.Sensory), this));
+                StudyMotorRecord m = segment.MotorRecord;
+                if (m != null)
+                    motors.Add(new MotorContainer(m, GetResultWave(m.Tid, m.StimLocation, m.DetectLocation, StudyWaveformRecord.WaveformType.Motor), this));
+                StudyFwaveRecord f = segment.FwaveRecord;
+                if (f != null)
+                    fwaves.Add(new FwaveContainer(f, GetResultWaves(f.Tid, f.StimLocation, f.DetectLocation, StudyWaveformRecord.WaveformType.Fwave), this));
+            }
+            base.PropertyChanged += Study_PropertyChanged;
+            isDirty = false;
+        }
+
 
         // aggregated of tests and waveforms for the study
         private List<MotorContainer> motors;

@@ -628,7 +628,8 @@ namespace Renrerio.DataContracts
     public enum States : byte
     {
       Normal = 0,
-      NotUsable = 1
+      NotUsable = 1,
+      EDITED = 2
     }
 
     #endregion

@@ -22,7 +22,7 @@ namespace Renrerio.AppLib.SLReporter.Models
 
             // The value read here is the current state, so the setter's guard leaves the
             // destination unchanged.
-            this.IsExportToEHROn = (this.settings.ExportDestination == ExportDestination.EMR);
+            this.IsExportToEHROn = (this.settings.ExportDestination == ExportDestination.ToEHR);
             // Trimmed text is written back into settings if it differs, and null stays null. The
             // port is kept as text and is not checked to be numeric here.
             this.IpAddress = this.settings.IpAddress?.Trim();
@@ -36,17 +36,17 @@ namespace Renrerio.AppLib.SLReporter.Models
         {
             get
             {
-                return (settings.ExportDestination == ExportDestination.EMR);
+                return (settings.ExportDestination == ExportDestination.ToEHR);
             }
 
             set
             {
-                if (value != (settings.ExportDestination == ExportDestination.EMR))
+                if (value != (settings.ExportDestination == ExportDestination.ToEHR))
                 {
                     // Off always means File. On always means EMR, replacing File or any other
                     // destination.
-                    if (value) settings.ExportDestination = ExportDestination.EMR;
-                    else settings.ExportDestination = ExportDestination.File;
+                    if (value) settings.ExportDestination = ExportDestination.ToEHR;
+                    else settings.ExportDestination = ExportDestination.ToFile;
 
                     OnPropertyChanged();
                     // IsExportToEHREnabled reads the destination, so its bound fields must be
@@ -63,7 +63,7 @@ namespace Renrerio.AppLib.SLReporter.Models
         {
             get
             {
-                return (settings.ExportDestination == ExportDestination.File);
+                return (settings.ExportDestination == ExportDestination.ToFile);
             }
         }
 
@@ -86,7 +86,7 @@ namespace Renrerio.AppLib.SLReporter.Models
         {
             // True only when the destination is unlocked and set to EMR. A File destination, or a
             // locked secure install, gives false.
-            get { return (IsExportDestinationEnabled && settings.ExportDestination == ExportDestination.EMR); }
+            get { return (IsExportDestinationEnabled && settings.ExportDestination == ExportDestination.ToEHR); }
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace Renrerio.AppLib.SLReporter.Services
             return new PhyProfiles(this.applicationService.GetCurrentSettings().PathPhysicianProfiles).Where(p => p.Name.ToLower() == physicianName.ToLower() && p.PracticeName.ToLower() == practiceName.ToLower()).FirstOrDefault();
         }
 
-        public (string addr1, string addr2, string addr3) ExtractAddressInfo(string addr3)
+        public (string, string, string) ExtractAddressInfo(string addr3)
         {
             if (string.IsNullOrWhiteSpace(addr3))
             {

@@ -79,7 +79,7 @@ namespace Renrerio.AppLib.SLReporter.Services
             // buffer.
             var buffer = this.PrepareInputDataBuffer(image);
 
-            if (modelDevice == ModelDevice.MODEL_DPN_CHECK)
+            if (modelDevice == ModelDevice.FirstGenerationDevice)
             {
                 // Only the DPN Check model can be cancelled from the raw-data viewer.
                 if (!this.ViewRawDataDialog(buffer))
@@ -109,7 +109,7 @@ namespace Renrerio.AppLib.SLReporter.Services
             this.applicationDispatcher.Invoke(() =>
             {
                 dlgId = this.CreateDialogInstance(devFwRevNbr, isDefaultLeft);
-                if (modelDevice == ModelDevice.MODEL_DPN_CHECK)
+                if (modelDevice == ModelDevice.FirstGenerationDevice)
                 {
                     if (dlgId.ShowDialog() != true)
                     {
@@ -124,14 +124,14 @@ namespace Renrerio.AppLib.SLReporter.Services
             }
 
             // Skip if ModelDevice is DPNA
-            if (modelDevice == ModelDevice.MODEL_DPN_CHECK)
+            if (modelDevice == ModelDevice.FirstGenerationDevice)
             {
                 // For DPN Check the typed subject ID replaces the caller's id; DPNA keeps the id
                 // it came with.
                 this.applicationDispatcher.Invoke(() => id = dlgId.txtSubjectId.Text.Trim());
             }
 
-            if (modelDevice == ModelDevice.MODEL_DPNA)
+            if (modelDevice == ModelDevice.SecondGenerationDevice)
             {
                 var currentId = id;
                 // For DPNA, an existing pending study with the same ID makes the test join that
@@ -427,17 +427,17 @@ namespace Renrerio.AppLib.SLReporter.Services
             var pktClient = this.CreatePktClient();
 
             var subjectId = string.Empty;
-            var limb = Limb.UNKNOWN;
+            var limb = Limb.Unknown;
 
             subjectId = dlgId.txtSubjectId.Text.Trim();
             {
                 if (dlgId.rbRight.IsChecked == true)
                 {
-                    limb = Limb.RIGHT;
+                    limb = Limb.Right;
                 }
                 else if (dlgId.rbLeft.IsChecked == true)
                 {
-                    limb = Limb.LEFT;
+                    limb = Limb.Left;
                 }
             }
 

@@ -5,7 +5,6 @@ namespace NHapi.Base
 {
     public class HL7Exception : Exception
     {
-        public HL7Exception(string message) : base(message) { }
         public HL7Exception(string message, Exception inner) : base(message, inner) { }
 
         public string SegmentName { get; set; }

@@ -35,7 +35,7 @@ namespace Renrerio.AppLib.SLReporter.Models.LoadingStates
                 // not authorized.
                 if ((dlgResult == null) || (dlgResult == false))
                 {
-                    SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.NOT_AUTHORIZED;
+                    SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.UseCustom;
                     SplashScreen.Settings.NormalLimits.IsConfirmed = false;
                 }
                 else

@@ -37,7 +37,7 @@ namespace Renrerio.AppLib.SLReporter.Models.LoadingStates
                     
                     // The dialog is shown only for a reset to defaults that the user has not yet
                     // confirmed.
-                    if (SplashScreen.Settings.NormalLimits.UseRecommended == NormalLimitsOption.RESET_DEFAULT 
+                    if (SplashScreen.Settings.NormalLimits.UseRecommended == NormalLimitsOption.UseStandardized 
                         && !SplashScreen.Settings.NormalLimits.IsConfirmed)
                     {
                         SplashScreen.SetState(new SetCustomNormalLimitsState(SplashScreen, Description));
@@ -80,31 +80,31 @@ namespace Renrerio.AppLib.SLReporter.Models.LoadingStates
                     // Matching is done on lowercase text, so "Yes" and "RECOMMENDED" both select
                     // recommended limits.
                     string value = ConfigurationManager.AppSettings[CONFIG_AUTHORIZERECOMMENDEDNORMALLIMITS_PROPERTY].ToLower();
-                    if (value == YES_CONFIG_VALUE || value == NormalLimitsOption.RECOMMENDED.ToString().ToLower())
+                    if (value == YES_CONFIG_VALUE || value == NormalLimitsOption.UseMonographs.ToString().ToLower())
                     {
-                        SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.RECOMMENDED;
+                        SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.UseMonographs;
                     }
                     else if (value == NO_CONFIG_VALUE)
                     {
-                        SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.NOT_AUTHORIZED;
+                        SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.UseCustom;
                     }
-                    else if (value == NormalLimitsOption.EDITED.ToString().ToLower())
+                    else if (value == NormalLimitsOption.UseMonographsAgeOnly.ToString().ToLower())
                     {
-                        SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.EDITED;
+                        SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.UseMonographsAgeOnly;
                     }
-                    else if (value == NormalLimitsOption.RESET_DEFAULT.ToString().ToLower())
+                    else if (value == NormalLimitsOption.UseStandardized.ToString().ToLower())
                     {
-                        SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.RESET_DEFAULT;
+                        SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.UseStandardized;
                     }
-                    else if (value == NormalLimitsOption.IGNORE_DEFAULT.ToString().ToLower())
+                    else if (value == NormalLimitsOption.UseNone.ToString().ToLower())
                     {
-                        SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.IGNORE_DEFAULT;
+                        SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.UseNone;
                     }
                     else
                     {
                         // An unknown value denies authorization rather than trusting recommended
                         // limits.
-                        SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.NOT_AUTHORIZED;
+                        SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.UseCustom;
                     }
 
                     SplashScreen.Settings.Save();
@@ -116,11 +116,11 @@ namespace Renrerio.AppLib.SLReporter.Models.LoadingStates
                 }
 
                 // we can't configure recommended for first start, so just recommend normal limits by default.
-                if (SplashScreen.Settings.NormalLimits.UseRecommended == NormalLimitsOption.UNKNOWN)
+                if (SplashScreen.Settings.NormalLimits.UseRecommended == NormalLimitsOption.Null)
                 {
                     // With no configuration entry and no earlier choice, recommended limits become
                     // the default.
-                    SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.RECOMMENDED;
+                    SplashScreen.Settings.NormalLimits.UseRecommended = NormalLimitsOption.UseMonographs;
                     SplashScreen.Settings.NormalLimits.Save();
                 }
             }

@@ -43,7 +43,7 @@ namespace DPNCheck.Repository.Services
             this.applicationService = applicationService;
             this.cloudSyncService = cloudSyncService;
             this.dateFormatterService = dateFormatterService;
-            validTestStatuses = new List<TestStatus> { TestStatus.Normal, TestStatus.Stable, TestStatus.Incalculable, TestStatus.Undetectable };
+            validTestStatuses = new List<TestStatus> { TestStatus.Ok, TestStatus.OkLowStimCount, TestStatus.OkAmplitudeOnly, TestStatus.OkNR };
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace DPNCheck.Repository.Services
             studyToMark.MapInstanceId = study.MapInstanceId;
             studyToMark.StudyDate = study.StudyDate;
             // Every copy resets the status to Pending, so a changed study is sent again.
-            studyToMark.UploadStatus = StudyUploadStatus.Pending;
+            studyToMark.UploadStatus = StudyUploadStatus.NeedsUpload;
             studyToMark.TypeNormalLimit = GetUserNormalLimitOptionString(currentSettings.NormalLimits.UseRecommended);
 
             if (study.PktSubject != null)
@@ -191,13 +191,13 @@ namespace DPNCheck.Repository.Services
                 studyToMark.TechnicianName = study.PktSubject.Technician;
                 studyToMark.PhysicianName = study.PktSubject.Physician;
                 studyToMark.PhysicianNPI = study.PktSubject.NPINumber;
-                studyToMark.ManualInterpretation = GetInterpretationString(study.PktSubject.ClinicianInterCode);
+                studyToMark.ManualInterpretation = GetInterpretationString((Interpretation)study.PktSubject.ClinicianInterCode);
             }
 
             // Normal limits are copied only when an option other than None is in use, and a limit
             // of zero or less becomes null. Otherwise any limits from an earlier copy stay as they
             // were.
-            if (study.PktResults != null && currentSettings.NormalLimits.UseRecommended != NormalLimitsOption.None)
+            if (study.PktResults != null && currentSettings.NormalLimits.UseRecommended != NormalLimitsOption.UseNone)
             {
                 studyToMark.AmplitudeNormalLimit = study.PktResults.AmpNormalLimit > 0 ? study.PktResults.AmpNormalLimit : null;
                 studyToMark.CVNormalLimit = study.PktResults.CVNormalLimit > 0 ? study.PktResults.CVNormalLimit : null;
@@ -212,7 +212,7 @@ namespace DPNCheck.Repository.Services
             var validLimbTests = study.Where(test => validTestStatuses.Contains(test.TestStatus)).ToList();
             foreach (var test in validLimbTests)
             {
-                if (test.Limb == (int)ChamberLdr.Left) // 1
+                if (test.Limb == (int)Limb.Left) // 1
                 {
                     if (test.PktDevice != null)
                     {
@@ -232,12 +232,12 @@ namespace DPNCheck.Repository.Services
                     {
                         // An undetectable test always reports amplitude 0, whatever the packet
                         // holds.
-                        studyToMark.AmplitudeLeft = test.TestStatus == TestStatus.Undetectable ? 0 : test.PktSwResults.AmpPkToPk;
+                        studyToMark.AmplitudeLeft = test.TestStatus == TestStatus.OkNR ? 0 : test.PktSwResults.AmpPkToPk;
 
                         var conductionVelocity = test.PktSwResults.CV;
                         // A CV is recorded only when it is a number and the status is Normal or
                         // Stable.
-                        var testHasCvResult = !float.IsNaN(conductionVelocity) && test.TestStatus != TestStatus.Undetectable && test.TestStatus != TestStatus.Incalculable;
+                        var testHasCvResult = !float.IsNaN(conductionVelocity) && test.TestStatus != TestStatus.OkNR && test.TestStatus != TestStatus.OkAmplitudeOnly;
                         if (testHasCvResult)
                         {
                             // The compensated CV is used when temperature compensation is on;
@@ -246,12 +246,12 @@ namespace DPNCheck.Repository.Services
                         }
                     }
 
-                    if (test.TestStatus == TestStatus.Undetectable)
+                    if (test.TestStatus == TestStatus.OkNR)
                     {
                         studyToMark.IsLeftUndetectable = true;
                     }
                 }
-                else if (test.Limb == (int)ChamberLdr.Right) // 2
+                else if (test.Limb == (int)Limb.Right) // 2
                 {
                     if (test.PktDevice != null)
                     {
@@ -267,16 +267,16 @@ namespace DPNCheck.Repository.Services
 
                     if (test.PktSwResults != null)
                     {
-                        studyToMark.AmplitudeRight = test.TestStatus == TestStatus.Undetectable ? 0 : test.PktSwResults.AmpPkToPk;
+                        studyToMark.AmplitudeRight = test.TestStatus == TestStatus.OkNR ? 0 : test.PktSwResults.AmpPkToPk;
 
                         var conductionVelocity = test.PktSwResults.CV;
-                        var testHasCvResult = !float.IsNaN(conductionVelocity) && test.TestStatus != TestStatus.Undetectable && test.TestStatus != TestStatus.Incalculable;
+                        var testHasCvResult = !float.IsNaN(conductionVelocity) && test.TestStatus != TestStatus.OkNR && test.TestStatus != TestStatus.OkAmplitudeOnly;
                         if (testHasCvResult)
                         {
                             studyToMark.CVRight = currentCvNormalLimit.IsTemperatureCompensationEnabled ? conductionVelocity : test.PktSwResults.RawCv;
                         }
                     }
-                    if (test.TestStatus == TestStatus.Undetectable)
+                    if (test.TestStatus == TestStatus.OkNR)
                     {
                         studyToMark.IsRightUndetectable = true;
                     }
@@ -286,8 +286,8 @@ namespace DPNCheck.Repository.Services
             // The serial number comes from the first right-limb test when any valid right-limb
             // test exists. That search runs over all tests, not just valid ones. Otherwise it
             // comes from the first test of any status.
-            var isLimb2 = validLimbTests.Any(test => test.Limb == (int)ChamberLdr.Right);
-            studyToMark.DeviceSerialNumber = isLimb2 ? study.FirstOrDefault(test => test.Limb == (int)ChamberLdr.Right)?.PktDevice?.SerialNbr : study.FirstOrDefault()?.PktDevice?.SerialNbr;
+            var isLimb2 = validLimbTests.Any(test => test.Limb == (int)Limb.Right);
+            studyToMark.DeviceSerialNumber = isLimb2 ? study.FirstOrDefault(test => test.Limb == (int)Limb.Right)?.PktDevice?.SerialNbr : study.FirstOrDefault()?.PktDevice?.SerialNbr;
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace DPNCheck.Repository.Services
             var limitedHeight = GetFloatValueOrNull(currentHeight);
             if (limitedHeight.HasValue)
             {
-                if (gender is Gender.Male or Gender.Unset && limitedHeight >= maxRecommendedHeightMale)
+                if (gender is Gender.Male or Gender.Unspecified && limitedHeight >= maxRecommendedHeightMale)
                 {
                     limitedHeight = maxRecommendedHeightMale;
                 }
@@ -328,7 +328,7 @@ namespace DPNCheck.Repository.Services
             var limitedWeight = GetFloatValueOrNull(currentWeight);
             if (limitedWeight.HasValue)
             {
-                if (gender is Gender.Male or Gender.Unset && limitedWeight >= maxRecommendedWeightMale)
+                if (gender is Gender.Male or Gender.Unspecified && limitedWeight >= maxRecommendedWeightMale)
                 {
                     limitedWeight = maxRecommendedWeightMale;
                 }
@@ -363,11 +363,11 @@ namespace DPNCheck.Repository.Services
             // A value not listed gives null.
             return normalLimitOption switch
             {
-                NormalLimitsOption.Standardized => "Standardized",
-                NormalLimitsOption.Monographs => "Monographs",
-                NormalLimitsOption.Custom => "Custom",
-                NormalLimitsOption.MonographsAgeOnly => "MonographsAgeOnly",
-                NormalLimitsOption.None => "None",
+                NormalLimitsOption.UseStandardized => "Standardized",
+                NormalLimitsOption.UseMonographs => "Monographs",
+                NormalLimitsOption.UseCustom => "Custom",
+                NormalLimitsOption.UseMonographsAgeOnly => "MonographsAgeOnly",
+                NormalLimitsOption.UseNone => "None",
                 _ => null
             };
         }
@@ -378,9 +378,9 @@ namespace DPNCheck.Repository.Services
             return interpretation switch
             {
                 Interpretation.Normal => "Normal",
-                Interpretation.Mild => "Mild",
-                Interpretation.Moderate => "Moderate",
-                Interpretation.Severe => "Severe",
+                Interpretation.MildDpn => "Mild",
+                Interpretation.ModerateDpn => "Moderate",
+                Interpretation.SevereDpn => "Severe",
                 Interpretation.Other => "Other",
                 _ => null,
             };

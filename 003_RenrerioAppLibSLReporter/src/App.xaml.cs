@@ -1,0 +1,146 @@
+using System;
+using System.ComponentModel;
+using System.Configuration;
+using System.Globalization;
+using System.IO;
+using System.Threading.Tasks;
+using System.Windows;
+using NLog;
+using Renrerio.AppLib.SLReporter.Comparators;
+using Renrerio.AppLib.SLReporter.Interfaces;
+using Renrerio.AppLib.SLReporter.Services;
+using Renrerio.AppLib.SysCoreLib;
+using Renrerio.ClassLibrary.SLDataStore;
+using Renrerio.ClassLibrary.SLPacketLib;
+using Renrerio.ClassLibrary.SysCoreLib;
+using Renrerio.ClassLibrary.SysCoreLib.Helpers;
+
+namespace Renrerio.AppLib.SLReporter
+{
+    /// <summary>
+    /// The program's start: reads app.config and the settings file, runs the splash screen's loading
+    /// states, asks for the login when user security is on, then opens the main window.
+    /// </summary>
+    public partial class App : Application, IApplicationService, IResourceLoadingEntity
+    {
+        private const string CONFIG_DATALOCATION = "DataLocation";
+        private const string XML_FILE_SETTINGS = "SLReporterStng.xml";
+
+        private static readonly Logger defaultLogger = LogHelper.GetLogger("DefaultLogger");
+
+        /// <summary>
+        /// Culture of the user interface, from the settings' language and date format.
+        /// </summary>
+        public static CultureInfo Language { get; set; } = CultureInfo.CurrentCulture;
+
+        public Settings Settings { get; private set; }
+        public string DataLocation { get; private set; }
+        public string PulseQueuePath { get; private set; }
+        public string DownloadWip { get; private set; }
+        public bool IsDeviceConnected { get; set; }
+
+        public PhyProfiles PhysicianProfiles { get; private set; }
+        public Technicians Technicians { get; private set; }
+        public TextSnippets Snippets { get; set; }
+        public DataManager PendingDataManager { get; private set; }
+        public DataManager ArchiveDataManager { get; private set; }
+
+        /// <summary>
+        /// The one page handler kept on PhysicianProfiles / Technicians (see PageStudyInfo).
+        /// </summary>
+        public PropertyChangedEventHandler PhyProfileHander { get; set; }
+        public PropertyChangedEventHandler TechnicianHander { get; set; }
+
+        public int DeviceSerialNbr { get; set; }
+        public byte ClientMajorRev => (byte)AssemblyAttributes.AssemblyVersion.Major;
+        public byte ClientMinorRev => (byte)AssemblyAttributes.AssemblyVersion.Minor;
+        public int ClientBuild => AssemblyAttributes.AssemblyVersion.Build;
+
+        WindowMain IApplicationService.MainWindow => MainWindow as WindowMain;
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            // The data location holds the settings file; the private folder defaults to it.
+            DataLocation = ConfigurationManager.AppSettings[CONFIG_DATALOCATION] ?? Settings.DefaultPrivateFolder;
+            Settings.DefaultPrivateFolder = DataLocation;
+            PulseQueuePath = Path.Combine(DataLocation, "pulsequeue");
+            DownloadWip = Path.Combine(DataLocation, "downloadwip");
+            Settings = new Settings(Path.Combine(DataLocation, XML_FILE_SETTINGS));
+
+            if (!string.IsNullOrEmpty(Settings.SelectLanguage))
+            {
+                Language = new CultureInfo(Settings.SelectLanguage);
+                Language.DateTimeFormat.ShortDatePattern = Settings.DateFormat;
+            }
+
+            System.Threading.Thread.CurrentThread.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentUICulture = Language;
+            defaultLogger.Info("DPNCheck Reporter started, data location " + DataLocation);
+
+            if (new SplashScreen(this).ShowDialog() != true)
+            {
+                defaultLogger.Info("Start cancelled or failed");
+                Shutdown();
+                return;
+            }
+
+            // The login's lock (three failures, SecuritySettings.TryToLoginCount) stays in force.
+            if (SecuritySettings.GetInstance().IsUserSecurityOn)
+            {
+                var login = new DialogLogin();
+                if (!login.IsBlocked)
+                {
+                    login.ShowDialog();
+                }
+
+                if (!login.IsAuthorized)
+                {
+                    Shutdown();
+                    return;
+                }
+            }
+
+            var dispatcher = new ApplicationDispatcher();
+            var fileWrapper = new FileWrapper();
+            var fileHelper = new FileHelper(fileWrapper);
+            var clock = new Clock();
+            IStudyUploadService studyUploadService = null;
+            var studyService = new StudyService(this, dispatcher, fileHelper, clock, new DateComparator(clock), new SettingsService(), studyUploadService);
+            var main = new WindowMain(new TestManagerPage(new TestManagerPageViewModel(studyService, dispatcher, fileHelper, fileWrapper), studyService));
+            MainWindow = main;
+            ShutdownMode = ShutdownMode.OnMainWindowClose;
+            main.Show();
+        }
+
+        /// <summary>
+        /// Loads what the screens share (InitResourcesState): profiles, technicians, snippets and
+        /// the pending and archived studies.
+        /// </summary>
+        public Task StartLoadingAsync()
+        {
+            return Task.Run(() =>
+            {
+                PhysicianProfiles = new PhyProfiles(Settings.PathPhysicianProfiles);
+                Technicians = new Technicians(Settings.PathTechnicians);
+                Snippets = new TextSnippets(Settings.PathInterpretationLib);
+                PendingDataManager = new DataManager(Settings.PathQueue);
+                ArchiveDataManager = new DataManager(Settings.PathArchive);
+            });
+        }
+
+        public DataManager GetPendingDataManager() => PendingDataManager;
+
+        public DataManager GetArchiveDataManager() => ArchiveDataManager;
+
+        public Settings GetCurrentSettings() => Settings;
+
+        public ITestManagerPage GetTestManagerPage() => (MainWindow as WindowMain)?.PageTestMgr;
+
+        public ParameterNormalLimit GetAmplitudeNormalLimit(Settings settings, int fwRevMajor, GenDevice getGenDevice) =>
+            settings.NormalLimits.GetAmplitudeNormalLimit(fwRevMajor, getGenDevice);
+
+        public ParameterNormalLimit GetConductionVelocityNormalLimit(Settings settings, int fwRevMajor, GenDevice getGenDevice) =>
+            settings.NormalLimits.GetConductionVelocityNormalLimit(fwRevMajor, getGenDevice);
+    }
+}
