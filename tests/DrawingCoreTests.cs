@@ -41,7 +41,7 @@ namespace DPNCheck.Tests
              select x).Any();
 
         [Fact]
-        public void Document_FlowsTextOverPagesThenTableAndField_AndDrawsEachItem()
+        public void Document_FlowsTextOverPagesThenTableFieldAndBox_AndDrawsEachItem()
         {
             Document doc = NewDocument(50);
             var text = new TextItem(string.Join(" ", Enumerable.Repeat("The nerve conduction study was normal.", 190)) + "<br>");
@@ -58,7 +58,11 @@ namespace DPNCheck.Tests
             var field = new DataField(new DesignLocation(DesignUnit.Inch, 0, DesignUnit.InchesCurrent, 10),
                 new DesignSize(DesignUnit.Percentage, 50, DesignUnit.Inch, 0), "Dr. Smith");
             field.Border.Top = field.Border.Left = field.Border.Right = false;
+            field.WantLF = true;
             doc.Add(field);
+            var box = new CheckBoxItem(new DesignLocation(DesignUnit.Inch, 0, DesignUnit.InchesCurrent, 10),
+                new DesignSize(DesignUnit.Percentage, 50, DesignUnit.Inch, 0), "Normal results", true);
+            doc.Add(box);
 
             using (var bmp = new Bitmap(850, 1100))
             using (Graphics g = PageGraphics(bmp))
@@ -83,6 +87,8 @@ namespace DPNCheck.Tests
                     foreach (TableCell cell in cells)
                         Assert.True(Rect(cell).Top >= tableTop && Ink(bmp, Rect(cell)), $"cell {cell.Value}");
                     Assert.True(Rect(field).Top > Rect(cells[3]).Bottom && Ink(bmp, Rect(field)), "field");
+                    RectangleF label = RectangleF.FromLTRB(Rect(box).Left + 15, Rect(box).Top, Rect(box).Right, Rect(box).Bottom);
+                    Assert.True(label.Top > Rect(field).Bottom && Ink(bmp, label), "check box label");
                 }
         }
 

@@ -5,6 +5,10 @@ using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
+using DPNCheck.Repository;
+using DPNCheck.Repository.Repositories;
+using DPNCheck.Repository.Services;
+using Microsoft.EntityFrameworkCore;
 using NLog;
 using Renrerio.AppLib.SLReporter.Comparators;
 using Renrerio.AppLib.SLReporter.Interfaces;
@@ -105,12 +109,34 @@ namespace Renrerio.AppLib.SLReporter
             var fileWrapper = new FileWrapper();
             var fileHelper = new FileHelper(fileWrapper);
             var clock = new Clock();
-            IStudyUploadService studyUploadService = null;
+            IStudyUploadService studyUploadService = CreateStudyUploadService();
             var studyService = new StudyService(this, dispatcher, fileHelper, clock, new DateComparator(clock), new SettingsService(), studyUploadService);
             var main = new WindowMain(new TestManagerPage(new TestManagerPageViewModel(studyService, dispatcher, fileHelper, fileWrapper), studyService));
             MainWindow = main;
             ShutdownMode = ShutdownMode.OnMainWindowClose;
             main.Show();
+            Task.Run(() => studyUploadService.SyncStudiesNeedingUpload(Settings));
+        }
+
+        /// <summary>
+        /// The cloud upload chain: study uploads kept in the SQLite database of the data location
+        /// (migrated here), sent through the cloud client (app.config CloudBaseAddress).
+        /// </summary>
+        private IStudyUploadService CreateStudyUploadService()
+        {
+            var dbOptions = new DbContextOptionsBuilder<DataContext>().UseSqlite($"Data Source={Path.Combine(DataLocation, "dpncheck.db")}");
+            using (var context = new DataContext(dbOptions.Options))
+            {
+                context.Database.Migrate();
+            }
+
+            var loggerService = new LoggerService();
+            var httpService = new HttpService();
+            Task.Run(() => new VersionReportingService(loggerService, httpService, this).LogCloudApiVersion());
+            var studyUploadService = new StudyUploadService(new StudyUploadRepository(dbOptions), loggerService, this,
+                new CloudSyncService(httpService, loggerService), new DateFormatterService());
+            studyUploadService.LogStudiesNeedingUpload();
+            return studyUploadService;
         }
 
         /// <summary>

@@ -166,9 +166,9 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 
 			//Draw text
 			RectangleF textRect = new RectangleF(xDraw + boxSize.Width, 
-				this.drawRectangle.Y, this.drawRectangle.Width - boxSize.Width, boxSize.Height);
-			// The text area starts right after the box and is only as tall as the box. The space
-			// keeps the text off the box edge.
+				this.drawRectangle.Y, this.drawRectangle.Width - boxSize.Width, this.drawRectangle.Height);
+			// The text area starts right after the box and is as tall as the item: the string
+			// format draws whole lines only. The space keeps the text off the box edge.
 			string text = " " + this.Text;
 
 			grfx.DrawString(text, this.Font, this.FontBrush, textRect, this.stringFormat);

@@ -362,7 +362,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
       {
         this.segments.Add(tableSegment);
 
-        if (!allRowsProcessed)
+        if (allRowsProcessed)
         {
           return this.segments.Count;
         }

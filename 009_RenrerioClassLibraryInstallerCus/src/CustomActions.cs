@@ -170,7 +170,7 @@ namespace Renrerio.ClassLibrary.InstallerCustomAction {
 
                 try {
                     Configuration slReporterConfig = ConfigurationManager.OpenExeConfiguration($"{strPath}DPNCheckReporter.exe");
-                    slReporterConfig.AppSettings.Settings.Add(key: "AuthorizeRecommendedNormalLimits", value: $"{NormalLimitsOption.UseMonographsNormalLimits}");
+                    slReporterConfig.AppSettings.Settings.Add(key: "AuthorizeRecommendedNormalLimits", value: $"{NormalLimitsOption.UseMonographs}");
                     slReporterConfig.Save();
                     UnsafeLogger.Info($"Normal Limits set to UseMonographs in DPNCheckReporter.exe.config");
                     SafeLogger.Info($"Normal Limits set to UseMonographs in DPNCheckReporter.exe.config");

@@ -14,6 +14,10 @@ namespace Renrerio.ClassLibrary.SLDataStore
         UseMonographs = 10,
         UseCustom = 20,
         UseNone = 30,            //no normal limits used
-        UseMonographsAgeOnly = 15
+        UseMonographsAgeOnly = 15,
+        // Read by 003 PageStudyInfo; no file value sets them.
+        LowerLimitOfNormal = 40,
+        FixedThresholdForCompletedStudiesOnly = 50,
+        CompletedStudiesNegativeAndPositive = 60
     }
 }
