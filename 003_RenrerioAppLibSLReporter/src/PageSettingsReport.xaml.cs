@@ -281,7 +281,7 @@ namespace Renrerio.AppLib.SLReporter
             var guideRb = self.rbInterpretationGuide;
             var neitherRb = self.rbNeitherChart;
             // The chart radio buttons are disabled while the stored option is checked. Any value
-            // other than ScaleBoth or NoChart checks Interpretation Guide, which matches the
+            // other than SeverityChart or None checks Interpretation Guide, which matches the
             // handler's else branch.
             self.rbInterpretationGuide.IsEnabled = self.rbNeitherChart.IsEnabled = scaleRb.IsEnabled = false;
 

@@ -61,7 +61,7 @@ namespace Renrerio.AppLib.SLReporter
 
             // The same modelDevice and pktStart variables go into the second call, so whatever the
             // first call left in them is where it starts. A second packet is decoded only when the
-            // device is reported as DPNCheck_2 and bytes remain past pktStart + 1.
+            // device is reported as SecondGenerationDevice and bytes remain past pktStart + 1.
             if ((modelDevice == ModelDevice.SecondGenerationDevice) && (usbBuffer.Length > (pktStart + 1)))
             {
                 pktIdx = MemoryMap.MapUsbBufferPktIndex(usbBuffer, ref modelDevice, ref pktStart);

@@ -860,7 +860,7 @@ namespace Renrerio.AppLib.SLReporter
                 var swResult = test.PktSwResults;
 
                 // An amplitude below 1.5, a NaN, or the below-threshold status all show as
-                // undetected, and velocity then shows the placeholder. With a DETECT_FAIL status
+                // undetected, and velocity then shows the placeholder. With an OkAmplitudeOnly status
                 // the amplitude still shows but velocity stays empty. For example, 1.49 shows as
                 // undetected, while 1.5 shows as "1.5".
                 if (test.TestStatus == TestStatus.OkNR ||

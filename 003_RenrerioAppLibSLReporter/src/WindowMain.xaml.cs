@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 using Renrerio.AppLib.SLReporter.Enums;
 
 namespace Renrerio.AppLib.SLReporter
@@ -15,6 +16,11 @@ namespace Renrerio.AppLib.SLReporter
             InitializeComponent();
             PageTestMgr = testManagerPage;
             frameMain.Navigate(testManagerPage);
+
+            // Once a minute the page checks whether the day has changed (history of today).
+            var todayTimer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(1) };
+            todayTimer.Tick += (sender, e) => PageTestMgr.RunCheckAndUpdateTodayTask();
+            todayTimer.Start();
         }
 
         public TestManagerPage PageTestMgr { get; }

@@ -23,7 +23,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         {
             if (IsFolderPicker)
             {
-                using var dlg = new System.Windows.Forms.FolderBrowserDialog { Description = Title, SelectedPath = InitialDirectory ?? string.Empty, ShowNewFolderButton = !EnsurePathExists };
+                using var dlg = new System.Windows.Forms.FolderBrowserDialog { Description = Title, SelectedPath = InitialDirectory ?? string.Empty };
                 if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                     return CommonFileDialogResult.Cancel;
                 FileName = dlg.SelectedPath;

@@ -77,7 +77,7 @@ namespace Renrerio.AppLib.SLReporter.Models.LoadingStates
             {
                 if (ConfigurationManager.AppSettings[CONFIG_AUTHORIZERECOMMENDEDNORMALLIMITS_PROPERTY] != null)
                 {
-                    // Matching is done on lowercase text, so "Yes" and "RECOMMENDED" both select
+                    // Matching is done on lowercase text, so "Yes" and "UseMonographs" both select
                     // recommended limits.
                     string value = ConfigurationManager.AppSettings[CONFIG_AUTHORIZERECOMMENDEDNORMALLIMITS_PROPERTY].ToLower();
                     if (value == YES_CONFIG_VALUE || value == NormalLimitsOption.UseMonographs.ToString().ToLower())

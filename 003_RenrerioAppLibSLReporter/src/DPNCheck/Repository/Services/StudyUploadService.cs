@@ -175,7 +175,7 @@ namespace DPNCheck.Repository.Services
 
             studyToMark.MapInstanceId = study.MapInstanceId;
             studyToMark.StudyDate = study.StudyDate;
-            // Every copy resets the status to Pending, so a changed study is sent again.
+            // Every copy resets the status to NeedsUpload, so a changed study is sent again.
             studyToMark.UploadStatus = StudyUploadStatus.NeedsUpload;
             studyToMark.TypeNormalLimit = GetUserNormalLimitOptionString(currentSettings.NormalLimits.UseRecommended);
 
@@ -235,8 +235,8 @@ namespace DPNCheck.Repository.Services
                         studyToMark.AmplitudeLeft = test.TestStatus == TestStatus.OkNR ? 0 : test.PktSwResults.AmpPkToPk;
 
                         var conductionVelocity = test.PktSwResults.CV;
-                        // A CV is recorded only when it is a number and the status is Normal or
-                        // Stable.
+                        // A CV is recorded only when it is a number and the status is Ok or
+                        // OkLowStimCount.
                         var testHasCvResult = !float.IsNaN(conductionVelocity) && test.TestStatus != TestStatus.OkNR && test.TestStatus != TestStatus.OkAmplitudeOnly;
                         if (testHasCvResult)
                         {
