@@ -1,4 +1,3 @@
-#if CLOUD_TESTS
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -89,4 +88,3 @@ namespace DPNCheck.Tests
         void ILoggerService.LogCloudMessage(string message) => cloudLog.Add(message);
     }
 }
-#endif
