@@ -104,7 +104,7 @@ namespace PdfFileWriter
 
         internal static byte[] Stream(string dictionary, byte[] data)
         {
-            var head = Latin1("<< " + dictionary + " /Length " + data.Length + " >>\nstream\n");
+            var head = Latin1("<< " + (dictionary.Length > 0 ? dictionary + " " : "") + "/Length " + data.Length + " >>\nstream\n");
             return head.Concat(data).Concat(Latin1("\nendstream")).ToArray();
         }
 
@@ -242,11 +242,8 @@ namespace PdfFileWriter
 
         public PdfContents(PdfPage page)
         {
-            Page = page;
             page.Contents.Add(page.Document.Add(() => PdfDocument.Stream("", PdfDocument.Latin1(ops.ToString()))));
         }
-
-        internal PdfPage Page { get; }
 
         public void DrawText(PdfFont font, double fontSize, double posX, double posY, DrawStyle drawStyle, string text)
         {
