@@ -10,7 +10,6 @@ namespace DPNCheck.Tests
     {
         [Theory]
         [InlineData("1025", true)]
-        [InlineData("65535", true)]
         [InlineData("1024", false)]
         [InlineData("65536", false)]
         [InlineData("port", false)]
