@@ -12,7 +12,7 @@ namespace DPNCheck.Tests
     public class StudyFileTests
     {
         /// <summary>One device packet in the readers' layout: product (map rev 18), device, odometers, test, noise, snap, 2 stim cycles, sum.</summary>
-        static byte[] Usb(ushort cv, ushort amp, string serial = "11223344")
+        internal static byte[] Usb(ushort cv, ushort amp, string serial = "11223344")
         {
             var stream = new MemoryStream();
             var w = new BinaryWriter(stream);
@@ -30,7 +30,7 @@ namespace DPNCheck.Tests
             return stream.ToArray();
         }
 
-        static MemoryMap NewStudy(byte[] usb, ref int pktEnd)
+        internal static MemoryMap NewStudy(byte[] usb, ref int pktEnd)
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);

@@ -13,6 +13,7 @@ using NLog;
 using Renrerio.AppLib.SLReporter.Comparators;
 using Renrerio.AppLib.SLReporter.Interfaces;
 using Renrerio.AppLib.SLReporter.Services;
+using Renrerio.AppLib.SLReporter.Watchers;
 using Renrerio.AppLib.SysCoreLib;
 using Renrerio.ClassLibrary.SLDataStore;
 using Renrerio.ClassLibrary.SLPacketLib;
@@ -31,6 +32,8 @@ namespace Renrerio.AppLib.SLReporter
         private const string XML_FILE_SETTINGS = "SLReporterStng.xml";
 
         private static readonly Logger defaultLogger = LogHelper.GetLogger("DefaultLogger");
+
+        private FileSystemWatcher[] watchers;
 
         /// <summary>
         /// Culture of the user interface, from the settings' language and date format.
@@ -111,11 +114,50 @@ namespace Renrerio.AppLib.SLReporter
             var clock = new Clock();
             IStudyUploadService studyUploadService = CreateStudyUploadService();
             var studyService = new StudyService(this, dispatcher, fileHelper, clock, new DateComparator(clock), new SettingsService(), studyUploadService);
-            var main = new WindowMain(new TestManagerPage(new TestManagerPageViewModel(studyService, dispatcher, fileHelper, fileWrapper), studyService));
+            var main = new WindowMain(new TestManagerPage(new TestManagerPageViewModel(studyService, dispatcher, fileHelper, fileWrapper), studyService, studyUploadService));
             MainWindow = main;
             ShutdownMode = ShutdownMode.OnMainWindowClose;
             main.Show();
             Task.Run(() => studyUploadService.SyncStudiesNeedingUpload(Settings));
+
+            // Device import (USB buffers) and the file watchers' reloads run through the task manager.
+            var taskManager = new TaskManager(this, studyService, new StudyServiceHelper(this, studyUploadService, fileHelper, new MemoryMapHelper()));
+            watchers = new[]
+            {
+                Watch(Path.Combine(Settings.PathArchive, "*.nmx"), TaskCmd.FileWatcherEvent, taskManager),
+                Watch(Settings.PathPhysicianProfiles, TaskCmd.PhyProfilesWatcherEvent, taskManager),
+                Watch(Settings.PathTechnicians, TaskCmd.TechniciansWatcherEvent, taskManager),
+            };
+            taskManager.Start();
+
+            // The data folders may be network shares: their loss is reported.
+            var networkLostWatcher = new NetworkLostWatcher();
+            networkLostWatcher.RegisterPathForTracking(Settings.PathShareFolder);
+            networkLostWatcher.RegisterPathForTracking(Settings.PathPrivateFolder);
+            networkLostWatcher.NetworkAvailabilityChanged += (sender, args) =>
+            {
+                if (networkLostWatcher.IsConnectionLost)
+                {
+                    Dispatcher.Invoke(() => new PopupInformation($"{FindResource("m_FolderDoesNotExist")}{Environment.NewLine}{Settings.PathShareFolder}{Environment.NewLine}{Settings.PathPrivateFolder}",
+                        FindResource("m_DPNStore").ToString(), MessageBoxButton.OK, MessageBoxImage.Error).ShowDialog());
+                }
+            };
+            networkLostWatcher.Start();
+        }
+
+        /// <summary>
+        /// Hands each change of the files matching pathAndFilter (folder and name or pattern) to the task manager.
+        /// </summary>
+        private static FileSystemWatcher Watch(string pathAndFilter, TaskCmd taskCmd, ITaskManager taskManager)
+        {
+            var watcher = new FileSystemWatcher(Path.GetDirectoryName(pathAndFilter), Path.GetFileName(pathAndFilter));
+            FileSystemEventHandler enqueue = (sender, e) => taskManager.Enqueue(new TaskRequest(taskCmd, e));
+            watcher.Created += enqueue;
+            watcher.Changed += enqueue;
+            watcher.Deleted += enqueue;
+            watcher.Renamed += (sender, e) => enqueue(sender, e);
+            watcher.EnableRaisingEvents = true;
+            return watcher;
         }
 
         /// <summary>

@@ -27,14 +27,18 @@ namespace Renrerio.AppLib.SLReporter
         private static readonly Logger defaultLogger = LogHelper.GetLogger("DefaultLogger");
         private readonly ITestManagerPageViewModel viewModel;
         private readonly IStudyService studyService;
+        private readonly IStudyUploadService studyUploadService;
         private StudyContainer selectedStudy;
         private DateTime populatedOn;
 
-        public TestManagerPage(ITestManagerPageViewModel viewModel, IStudyService studyService)
+        public TestManagerPage(ITestManagerPageViewModel viewModel, IStudyService studyService, IStudyUploadService studyUploadService)
         {
             InitializeComponent();
             this.viewModel = viewModel;
             this.studyService = studyService;
+            this.studyUploadService = studyUploadService;
+            // Studies added to or removed from the pending list (device import, completion) follow in its tree.
+            App.PendingDataManager.SearchItemAction += (sender, e) => viewModel.SearchPendingItems((SearchData)e.ActionItem, e.EventType, pendingItems);
             Loaded += (sender, e) =>
             {
                 PopulatePendingItems();
@@ -129,7 +133,8 @@ namespace Renrerio.AppLib.SLReporter
         }
 
         /// <summary>
-        /// Moves the study into the archive folder (or saves it there again) and returns its new path.
+        /// Moves the study into the archive folder (or saves it there again) and returns its new path;
+        /// a study in the archive is uploaded to the cloud (when the settings ask for it).
         /// </summary>
         public string GenerateNewPath(MemoryMap map, bool isOld, bool isUpdateNavigationTree = true, bool isMerged = false)
         {
@@ -137,6 +142,8 @@ namespace Renrerio.AppLib.SLReporter
             string newFilePath = Path.Combine(App.Settings.PathArchive, map.FileName);
             Directory.CreateDirectory(App.Settings.PathArchive);
             viewModel.GenerateNewPath(map, selectedFilePath, newFilePath, map.FileName, isOld, isMerged);
+            studyUploadService.MarkStudyForUpload(map);
+            Task.Run(() => studyUploadService.SyncStudiesNeedingUpload(App.Settings));
 
             SearchData pending = App.PendingDataManager.Find(map.FileName, false);
             if (pending != null)
@@ -206,7 +213,6 @@ namespace Renrerio.AppLib.SLReporter
         /// </summary>
         public void SelectItem(SearchData item)
         {
-            PopulatePendingItems();
             TreeViewItem found = pendingItems.Items.OfType<TreeViewItem>().FirstOrDefault(t => t.Tag is SearchData data && data.SourceFile == item.SourceFile);
             if (found != null)
             {

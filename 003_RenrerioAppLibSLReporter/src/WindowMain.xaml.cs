@@ -1,8 +1,11 @@
 using System;
+using System.Configuration;
+using System.Drawing.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Renrerio.AppLib.SLReporter.Enums;
+using Renrerio.ClassLibrary.SLPacketLib;
 
 namespace Renrerio.AppLib.SLReporter
 {
@@ -16,6 +19,7 @@ namespace Renrerio.AppLib.SLReporter
             InitializeComponent();
             PageTestMgr = testManagerPage;
             frameMain.Navigate(testManagerPage);
+            menuPacketViewer.Visibility = ConfigurationManager.AppSettings["Raw"] == "Yes" ? Visibility.Visible : Visibility.Collapsed;
 
             // Once a minute the page checks whether the day has changed (history of today).
             var todayTimer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(1) };
@@ -45,9 +49,28 @@ namespace Renrerio.AppLib.SLReporter
             new PopupSettings(App.Settings) { Owner = this }.ShowDialog();
         }
 
+        /// <summary>
+        /// The selected study's treatment plan: kept in the study file, then printed.
+        /// </summary>
         private void MenuDatasheet_Click(object sender, RoutedEventArgs e)
         {
-            new PopupPtDatasheet(PageTestMgr.SelectedDPNMap) { Owner = this }.ShowDialog();
+            MemoryMap map = PageTestMgr.SelectedDPNMap;
+            if (new PopupPtDatasheet(map) { Owner = this }.ShowDialog() == true)
+            {
+                map.Save(true);
+                new PatientDatasheet(map).Print(new PrintDocument());
+            }
+        }
+
+        /// <summary>
+        /// The packets of the selected study, in place of its study page (app.config Raw).
+        /// </summary>
+        private void MenuPacketViewer_Click(object sender, RoutedEventArgs e)
+        {
+            if (PageTestMgr.SelectedDPNMap != null)
+            {
+                PageTestMgr.frameStudy.Navigate(new PagePacketViewer(PageTestMgr.SelectedDPNMap));
+            }
         }
 
         private void MenuNormalLimits_Click(object sender, RoutedEventArgs e)

@@ -81,7 +81,8 @@ namespace Renrerio.ClassLibrary.SLPacketLib
             Add(new PktTest(idx, usbBuffer, pktClient) { Parent = this });
         }
 
-        private void Parse(byte[] buffer)
+        /// <summary>Reads the packets of a study file image; unexpectedPacketErrorMsg formats an unknown packet id (id, index, tests read).</summary>
+        internal void Parse(byte[] buffer, string unexpectedPacketErrorMsg = null)
         {
             int end = buffer.Length - (int)PktSizes.CrcPkt;
             if (end < 0 || buffer[end] != (byte)PacketIds.CrcPkt)
@@ -112,7 +113,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
                         Add(test);
                         break;
                     default:
-                        throw new Exception(string.Format(Language.s_UnexpectedPaketIdentifier, buffer[index], index, Count));
+                        throw new Exception(string.Format(unexpectedPacketErrorMsg ?? Language.s_UnexpectedPaketIdentifier, buffer[index], index, Count));
                 }
                 index += size;
             }
@@ -144,20 +145,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
         {
             try
             {
-                MapRevNbr = CurrentMapRevNbr;
-                var packets = new List<byte[]> { PktProduct.Packet };
-                if (PktSettings != null) packets.Add(PktSettings.Packet);
-                if (PktSubject != null) packets.Add(PktSubject.Packet);
-                if (PktTreatment != null) packets.Add(PktTreatment.Packet);
-                if (PktReviewResults != null) packets.Add(PktReviewResults.Packet);
-                if (PktResults != null) packets.Add(PktResults.Packet);
-                packets.AddRange(this.Select(test => test.Packet));
-                byte[] image = new byte[packets.Sum(p => p.Length) + (int)PktSizes.CrcPkt];
-                int index = 0;
-                foreach (byte[] packet in packets)
-                    index += CopyBytes(image, index, packet);
-                image[index] = (byte)PacketIds.CrcPkt;
-                CopyBytes(image, index + 1, BitConverter.GetBytes(ByteSum(image, index)));
+                byte[] image = ToBytes(CurrentMapRevNbr);
                 using (var stream = new FileStream(path, FileMode.Create, FileAccess.Write, isLockOwner ? FileShare.None : FileShare.ReadWrite))
                     stream.Write(image, 0, image.Length);
                 FilePath = path;
@@ -166,6 +154,26 @@ namespace Renrerio.ClassLibrary.SLPacketLib
             {
                 throw new Exception(string.Format(Language.s_WriteMemoryMapFile, exc.Message), exc);
             }
+        }
+
+        /// <summary>The file image (layout above) at the given map revision, which the packet writers follow.</summary>
+        internal byte[] ToBytes(byte mapRevNbr)
+        {
+            MapRevNbr = mapRevNbr;
+            var packets = new List<byte[]> { PktProduct.Packet };
+            if (PktSettings != null) packets.Add(PktSettings.Packet);
+            if (PktSubject != null) packets.Add(PktSubject.Packet);
+            if (PktTreatment != null) packets.Add(PktTreatment.Packet);
+            if (PktReviewResults != null) packets.Add(PktReviewResults.Packet);
+            if (PktResults != null) packets.Add(PktResults.Packet);
+            packets.AddRange(this.Select(test => test.Packet));
+            byte[] image = new byte[packets.Sum(p => p.Length) + (int)PktSizes.CrcPkt];
+            int index = 0;
+            foreach (byte[] packet in packets)
+                index += CopyBytes(image, index, packet);
+            image[index] = (byte)PacketIds.CrcPkt;
+            CopyBytes(image, index + 1, BitConverter.GetBytes(ByteSum(image, index)));
+            return image;
         }
 
         /// <summary>The latest test with results on each limb.</summary>

@@ -245,7 +245,7 @@ namespace Renrerio.AppLib.SLReporter.Services
             // If we asked to dump raw data, do it now!!
             if ((ConfigurationManager.AppSettings[CONFIG_RAW] != null) && (ConfigurationManager.AppSettings[CONFIG_RAW] == CONFIG_VALUE_YES))
             {
-                this.applicationDispatcher.Invoke(() =>
+                return this.applicationDispatcher.Invoke(() =>
                 {
                     PopupPacketViewer dlg = new PopupPacketViewer(buffer);
                     return dlg.ShowDialog() == true;
