@@ -16,13 +16,6 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 		{
 			this.parentDrawItem = parentDrawItem;
 			this.columns = new List<ColumnHeader>();
-			if (columns != null)
-			{
-				foreach (ColumnHeader column in columns)
-				{
-					Add(column);
-				}
-			}
 		}
 
 		public Table Parent

@@ -1,12 +1,11 @@
 // Stand-in for Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog (Windows API Code Pack):
-// only the members 003 calls, shown with the framework's own folder and file dialogs.
+// only the members 003 calls (a folder picker), shown with the framework's own folder dialog.
 using System;
 
 namespace Microsoft.WindowsAPICodePack.Dialogs
 {
     public enum CommonFileDialogResult
     {
-        None,
         Ok,
         Cancel
     }
@@ -21,19 +20,10 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 
         public CommonFileDialogResult ShowDialog()
         {
-            if (IsFolderPicker)
-            {
-                using var dlg = new System.Windows.Forms.FolderBrowserDialog { Description = Title, SelectedPath = InitialDirectory ?? string.Empty };
-                if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
-                    return CommonFileDialogResult.Cancel;
-                FileName = dlg.SelectedPath;
-                return CommonFileDialogResult.Ok;
-            }
-
-            var fileDlg = new Microsoft.Win32.OpenFileDialog { Title = Title, InitialDirectory = InitialDirectory, CheckPathExists = EnsurePathExists };
-            if (fileDlg.ShowDialog() != true)
+            using var dlg = new System.Windows.Forms.FolderBrowserDialog { Description = Title, SelectedPath = InitialDirectory ?? string.Empty };
+            if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 return CommonFileDialogResult.Cancel;
-            FileName = fileDlg.FileName;
+            FileName = dlg.SelectedPath;
             return CommonFileDialogResult.Ok;
         }
 

@@ -27,18 +27,16 @@ namespace NHapi.Base.Model
 
     public abstract class AbstractPrimitive : IType
     {
-        protected AbstractPrimitive(IMessage message, string description) { Message = message; Description = description; }
+        protected AbstractPrimitive(IMessage message, string description) { Message = message; }
         public IMessage Message { get; }
-        public string Description { get; }
         public string Value { get; set; }
     }
 
     public abstract class AbstractComposite : IType
     {
         private readonly List<IType> components = new();
-        protected AbstractComposite(IMessage message, string description) { Message = message; Description = description; }
+        protected AbstractComposite(IMessage message, string description) { Message = message; }
         public IMessage Message { get; }
-        public string Description { get; }
         /// <summary>Components in order (1-based position = index + 1); null where never set.</summary>
         public IReadOnlyList<IType> Components => components;
 

@@ -12,10 +12,7 @@ namespace Renrerio.AppLib.SLReporter.Models.LoadingStates
         public DataAccessVerificationFailedState(SplashScreen splashScreen, string description, string failedFolder)
             : base(splashScreen, description)
         {
-            FailedFolder = failedFolder;
         }
-
-        public string FailedFolder { get; }
 
         public override Task StartLoadingActionAsync()
         {
