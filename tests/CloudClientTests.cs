@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using DPNCheck.Repository.Models;
+using DPNCheck.Repository.Repositories;
+using DPNCheck.Repository.Services;
 using Renrerio.AppLib.SLReporter.Interfaces;
 using Renrerio.AppLib.SLReporter.Models;
 using Renrerio.AppLib.SLReporter.Services;
@@ -63,6 +66,24 @@ namespace DPNCheck.Tests
         }
 
         [Fact]
+        public async Task Syncs_RunOneAfterAnother_SoAStudyIsCreatedOnceThenUpdated()
+        {
+            // The start's sync and a completed study's sync at once: the study gets one cloud record.
+            var repository = new StudyUploadRepository(RepositoryTests.NewMigratedDatabase());
+            repository.CreateStudyUpload(new StudyUpload { MapInstanceId = "map-1", Age = 60, Gender = "Female", StudyDate = new DateTime(2024, 5, 1) });
+            var service = new StudyUploadService(repository, this, null, Sync(address), new DateFormatterService());
+            var cloud = new Settings { CustomerId = "cust-1", IsCloudUpload = true };
+            await Task.WhenAll(service.SyncStudiesNeedingUpload(cloud), service.SyncStudiesNeedingUpload(cloud));
+            Assert.Equal(new[] { "Cloud upload succeeded: Id 1, iteration 1" }, cloudLog.Where(m => m.StartsWith("Cloud upload")));
+
+            StudyUpload study = repository.GetStudyUploadByMapInstanceId("map-1");
+            study.UploadStatus = StudyUploadStatus.NeedsUpload;
+            repository.UpdateStudyUpload(study);
+            Assert.True(await service.SyncStudiesNeedingUpload(cloud));
+            Assert.Equal("Cloud upload succeeded: Id 1, iteration 2", cloudLog[cloudLog.Count - 1]);
+        }
+
+        [Fact]
         public async Task Version_IsReadWithCustomerId()
         {
             var http = new HttpService(address);
@@ -78,6 +99,10 @@ namespace DPNCheck.Tests
             var refused = await Sync(address).UpdateStudyUpload(Request(99), settings);
             Assert.Equal((StudyUploadStatus.UploadFailure, (int?)99, true), (refused.UploadStatus, refused.CloudId, refused.ContinueSyncing));
             Assert.Contains("404", cloudLog[0]);
+            // No customer id set: the header holds the scheme alone, and the cloud refuses every study.
+            var unknown = await Sync(address).CreateStudyUpload(Request(null), new Settings { CustomerId = "" });
+            Assert.Equal((StudyUploadStatus.UploadFailure, false), (unknown.UploadStatus, unknown.ContinueSyncing));
+            Assert.Contains("401", cloudLog[1]);
             var down = await Sync($"http://127.0.0.1:{FreePort()}/").CreateStudyUpload(Request(null), settings);
             Assert.Equal((StudyUploadStatus.UploadFailure, (int?)null, false), (down.UploadStatus, down.CloudId, down.ContinueSyncing));
         }

@@ -120,8 +120,7 @@ namespace DPNCheck.Tests
             {
                 var security = new SecuritySettings { IsUserSecurityOn = true };
                 security.TryToLoginCount += 3;
-                Directory.CreateDirectory(Path.GetDirectoryName(security.CurrentPath));
-                security.Save();
+                security.Save(); // on a profile where the program never ran
                 Assert.Equal(3u, new SecuritySettings().TryToLoginCount);
 
                 var start = new ProcessStartInfo("mono", "\"" + typeof(Renrerio.ClassLibrary.Unlock.Logger).Assembly.Location + "\"") { UseShellExecute = false, WorkingDirectory = root };
@@ -162,6 +161,26 @@ namespace DPNCheck.Tests
             Assert.Equal(new[] { (Limb.Left, 12f), (Limb.Right, 7f) }, study.SensoryCollection.Select(s => (s.Limb, s.AmpPeakToPeak)));
             // The samples under the filter correction (0.2 ms, 2 samples at 0.1 ms) are left out of the wave.
             Assert.Equal(new[] { 2f, 3f, 4f, 5f, 6f, 7f, 8f, 9f }, study.SensoryCollection[0].VoltSamples);
+        }
+
+        [Fact]
+        public void EditedStudy_IsDirtyAndKeepsItsEditsOnceSaved()
+        {
+            // The study page's edits mark the study dirty; the main page's save writes them into the study file.
+            string dir = NewDir();
+            MemoryMap map = NewStudy(dir, "P1", DateTime.Today);
+            var study = DataManager.FillStudyContainer(map, true);
+            Assert.False(study.IsDirty);
+            study.TestPhysician = "Dr. Lee";
+            study.StudyNote = "Recheck in 6 months";
+            study.InterpretationCode = (byte)ClinicalInterpretation.MildDPN;
+            Assert.True(study.IsDirty);
+
+            new DataManager(dir).UpdateMemMap(map, study);
+            map.Save(true);
+            var reopened = DataManager.FillStudyContainer(new MemoryMap(map.FilePath, false), true);
+            Assert.Equal(("Dr. Lee", "Recheck in 6 months", (byte)ClinicalInterpretation.MildDPN, false),
+                (reopened.TestPhysician, reopened.StudyNote, reopened.InterpretationCode, reopened.IsDirty));
         }
 
         [Fact]

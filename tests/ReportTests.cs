@@ -20,7 +20,7 @@ namespace DPNCheck.Tests
                 SamplingPeriod = 0.1f, VoltageSamples = Enumerable.Range(0, 100).Select(i => (float)(amp * 1e-6 * Math.Sin(i / 5.0))).ToArray() } : null,
         };
 
-        /// <summary>A made-up study of two legs, joined as the program does (study file, DataManager, report).</summary>
+        /// <summary>A made-up study of two legs, joined as the program does (study file, DataManager, the page's report generator).</summary>
         private static PdfReportGenerator Report(string dir, bool hasResults)
         {
             string file = Path.Combine(dir, "study.nmx");
@@ -32,11 +32,12 @@ namespace DPNCheck.Tests
             map.PktSubject = new PktSubject { Id = "PT-4711", FirstName = "Ann", LastName = "Example", Physician = "Dr. Who", ClinicianInterCode = ClinicalInterpretation.MildDPN };
             var study = DataManager.FillStudyContainer(map, true);
             study.ExtData = map;
-            return new PdfReportGenerator(study, null, new Settings(), dir)
-            {
-                AmpNormalLimitParams = new ParameterNormalLimit(true) { Constant = 4 },
-                CvNormalLimitParams = new ParameterNormalLimit(true) { Constant = 40 },
-            };
+            var limits = new NormalLimits(Path.Combine(dir, "LowerLimitsNormal.xml"), true) { UseRecommended = NormalLimitsOption.UseCustom };
+            limits.UserDefinedAmplitude.Constant = 10;
+            limits.UserDefinedCV.Constant = 45;
+            var settings = new Settings { PathPrivateFolder = dir, Practice = "Hill Clinic", Address1 = "1 Main St", IsPracticeEnabled = true, DateFormat = "yyyy-MM-dd", TimeFormat = "HH:mm", NormalLimits = limits };
+            Directory.CreateDirectory(settings.PathReports);
+            return Renrerio.AppLib.SLReporter.Services.StudyService.CreateReportGenerator(map, study, settings);
         }
 
         [Fact]
@@ -50,7 +51,8 @@ namespace DPNCheck.Tests
             var shown = Regex.Matches(pdf, @"([\d.]+) ([\d.]+) Td \(((?:\\.|[^\\)])*)\) Tj").Cast<Match>().ToList();
             var texts = shown.Select(m => m.Groups[3].Value.Trim()).ToList();
             Assert.Contains("PT-4711", texts);
-            Assert.True(new[] { "12", "47", "8", "41" }.All(texts.Contains), string.Join("|", texts));
+            // The settings' practice, date format and custom limits (10 µV, 45 m/s): the right leg's values are marked below them.
+            Assert.True(new[] { "12", "47", "8*", "41*", "10", "45", "Hill Clinic", "1 Main St", "Test Date" + report.TestDate.Value.ToString("yyyy-MM-dd HH:mm"), report.TestDate.Value.ToString("yyyy-MM-dd") }.All(texts.Contains), string.Join("|", texts));
             Assert.Contains("Interpretation:", texts);
             // The clinician's interpretation (Mild DPN) is the ticked box: its diagonal ends 2 points left of the label.
             var mild = shown.Single(m => m.Groups[3].Value == "Mild DPN");

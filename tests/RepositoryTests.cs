@@ -12,7 +12,7 @@ namespace DPNCheck.Tests
 {
     public class RepositoryTests
     {
-        private static DbContextOptionsBuilder<DataContext> NewMigratedDatabase()
+        internal static DbContextOptionsBuilder<DataContext> NewMigratedDatabase()
         {
             string dir = Path.Combine(Path.GetTempPath(), "repo-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);

@@ -109,6 +109,11 @@ namespace DPNCheck.Tests
             bytes[20] ^= 0xFF;
             File.WriteAllBytes(map.FilePath, bytes);
             Assert.StartsWith("Crc value found", Assert.Throws<Exception>(() => new MemoryMap(map.FilePath, false)).Message);
+            // A results packet (at index 4) whose own CRC is wrong: the message names the index and the cause.
+            byte[] packet = new byte[4].Concat(new PktSwResults { AmpPkToPk = 3, CV = 45, VoltageSamples = new float[10] }.Packet).ToArray();
+            packet[packet.Length - 1] ^= 0xFF;
+            Assert.Equal("SW Waveform results packet error at Index: 4: Crc value of the packet does not match its contents",
+                Assert.Throws<Exception>(() => new PktSwResults(packet, 4, 1f)).Message);
         }
     }
 }

@@ -26,6 +26,8 @@ namespace Renrerio.AppLib.SLReporter
             {
                 this.loadingState = value;
                 this.OnPropertyChanged();
+                // Retry and Cancel act only in a failed-start state.
+                Dispatcher.Invoke(() => PanelRetry.Visibility = value is ErrorLoadingState ? Visibility.Visible : Visibility.Collapsed);
             }
         }
 

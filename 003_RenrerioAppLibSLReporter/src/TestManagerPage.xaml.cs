@@ -87,12 +87,12 @@ namespace Renrerio.AppLib.SLReporter
         }
 
         /// <summary>
-        /// Asks whether the study on screen is saved before another one replaces it.
+        /// Asks whether the study on screen, when edited, is saved before another one replaces it.
         /// </summary>
         public void QueryUserSave()
         {
             MemoryMap map = SelectedDPNMap;
-            if (map == null || selectedStudy == null)
+            if (map == null || selectedStudy == null || !selectedStudy.IsDirty)
             {
                 return;
             }
@@ -103,6 +103,7 @@ namespace Renrerio.AppLib.SLReporter
             {
                 (map.IsCompleted ? App.ArchiveDataManager : App.PendingDataManager).UpdateMemMap(map, selectedStudy);
                 map.Save(true);
+                selectedStudy.IsDirty = false;
             }
         }
 
@@ -179,7 +180,7 @@ namespace Renrerio.AppLib.SLReporter
             {
                 Settings settings = App.Settings;
                 Directory.CreateDirectory(settings.PathReports);
-                var generator = new PdfReportGenerator(study, new List<Renrerio.DataContracts.StudyLongitudinalRecord>(), settings, settings.PathReports);
+                PdfReportGenerator generator = Services.StudyService.CreateReportGenerator(map, study, settings);
                 generator.Generate();
                 defaultLogger.Info("Published report " + LogHelper.EncryptFileName(map.FileName));
                 if (doOpenFileInBrowser)
@@ -237,6 +238,7 @@ namespace Renrerio.AppLib.SLReporter
                 return;
             }
 
+            QueryUserSave();
             DataManager dataManager = pendingItems.Items.Contains(e.NewValue) ? App.PendingDataManager : App.ArchiveDataManager;
             try
             {
@@ -259,6 +261,7 @@ namespace Renrerio.AppLib.SLReporter
             {
                 App.PendingDataManager.UpdateMemMap(SelectedDPNMap, selectedStudy);
                 SelectedDPNMap.Save(true);
+                selectedStudy.IsDirty = false;
                 SelectedDPNMap = new MemoryMap(GenerateNewPath(SelectedDPNMap, false), false);
             }
         }

@@ -19,6 +19,8 @@ namespace Renrerio.AppLib.SLReporter
             InitializeComponent();
             PageTestMgr = testManagerPage;
             frameMain.Navigate(testManagerPage);
+            // The study on screen may hold edits: they are offered for saving before the program ends.
+            Closing += (sender, e) => PageTestMgr.QueryUserSave();
             menuPacketViewer.Visibility = ConfigurationManager.AppSettings["Raw"] == "Yes" ? Visibility.Visible : Visibility.Collapsed;
 
             // Once a minute the page checks whether the day has changed (history of today).

@@ -44,7 +44,7 @@ namespace Renrerio.ClassLibrary.WpfWaveformChart
         {
             // This reverses the display form by trimming padding and turning spaces back into
             // underscores before the lookup.
-            string enumValue = value.ToString().Trim().Replace(CSPACE, CUNDERLINE).ToLower();
+            string enumValue = value.ToString().Trim().Replace(CSPACE, CUNDERLINE);
             StimLocale stimLocale; 
             // Text that matches no defined name becomes None instead of raising an error.
             if (Enum.IsDefined(typeof(StimLocale), enumValue))

@@ -48,7 +48,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
             document.SelectSingleNode("//setting[@name='" + name + "']/value")?.InnerText;
 
         /// <summary>
-        /// The folder must exist. The hidden flag is cleared before writing (a hidden file cannot be
+        /// Makes the folder when it is missing. The hidden flag is cleared before writing (a hidden file cannot be
         /// overwritten on .NET Framework) and set again afterwards.
         /// </summary>
         public void Save()
@@ -64,6 +64,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 setting.AppendChild(document.CreateElement("value")).InnerText = value;
                 settings.AppendChild(setting);
             }
+            Directory.CreateDirectory(Path.GetDirectoryName(CurrentPath));
             if (File.Exists(CurrentPath))
                 File.SetAttributes(CurrentPath, File.GetAttributes(CurrentPath) & ~FileAttributes.Hidden);
             document.Save(CurrentPath);

@@ -79,9 +79,10 @@ namespace CloudServer
 
         private static int Handle(HttpListenerRequest request, out object body)
         {
-            // The app sets the customer id as its auth header before every call; "Scheme id" or a bare id.
+            // The app sets the customer id as its auth header before every call; "Scheme id" or a bare id
+            // ("Basic" alone carries no id).
             string auth = request.Headers["Authorization"]?.Trim();
-            string customerId = string.IsNullOrEmpty(auth) ? null : auth.Substring(auth.LastIndexOf(' ') + 1);
+            string customerId = string.IsNullOrEmpty(auth) || auth.Equals("Basic", StringComparison.OrdinalIgnoreCase) ? null : auth.Substring(auth.LastIndexOf(' ') + 1);
             body = null;
             if (customerId == null) { body = "Customer id missing"; return 401; }
 

@@ -4,6 +4,7 @@ namespace Renrerio.AppLib.SLReporter.Services
     using System.Configuration;
     using System.Globalization;
     using System.IO;
+    using System.Collections.Generic;
     using System.Linq;
     using System.Text.RegularExpressions;
     using System.Threading.Tasks;
@@ -13,6 +14,8 @@ namespace Renrerio.AppLib.SLReporter.Services
     using Renrerio.AppLib.SLReporter.Models;
     using Renrerio.ClassLibrary.SLDataStore;
     using Renrerio.ClassLibrary.SLPacketLib;
+    using Renrerio.ClassLibrary.SLReportLib;
+    using Renrerio.ClassLibrary.StudyContainerLib;
     using Renrerio.ClassLibrary.SysCoreLib;
     using Renrerio.ClassLibrary.SysCoreLib.Interfaces;
     using Renrerio.DataContracts;
@@ -518,6 +521,27 @@ namespace Renrerio.AppLib.SLReporter.Services
                 SwRevBuild = (byte)ap.ClientBuild,
                 FileXfrCount = ap.Settings.Transfers,
                 FileXfrErrCount = ap.Settings.TransferErrors
+            };
+        }
+
+        /// <summary>
+        /// The study's PDF report (reports folder) with what the generator leaves to its caller: the
+        /// practice and its address, the date and time formats, and the normal limits of the
+        /// settings for the device of the study's last test, as the study page judges them.
+        /// </summary>
+        public static PdfReportGenerator CreateReportGenerator(MemoryMap map, StudyContainer study, Settings settings)
+        {
+            PktDevice device = map[map.Count - 1].PktDevice;
+            return new PdfReportGenerator(study, new List<StudyLongitudinalRecord>(), settings, settings.PathReports)
+            {
+                Practice = settings.Practice,
+                Address1 = settings.Address1,
+                Address2 = settings.Address2,
+                DateFormat = settings.DateFormat,
+                TimeFormat = settings.TimeFormat,
+                NormalLimitsOption = settings.NormalLimits.UseRecommended,
+                AmpNormalLimitParams = settings.NormalLimits.GetAmplitudeNormalLimit((int)device.FwRevMajor, device.GetGenDevice),
+                CvNormalLimitParams = settings.NormalLimits.GetConductionVelocityNormalLimit((int)device.FwRevMajor, device.GetGenDevice),
             };
         }
     }

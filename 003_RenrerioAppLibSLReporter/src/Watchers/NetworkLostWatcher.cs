@@ -95,7 +95,8 @@ namespace Renrerio.AppLib.SLReporter.Watchers
 
         public void RegisterPathForTracking(string path)
         {
-            if (path == null)
+            // An unset folder ("") is not tracked: it never exists.
+            if (string.IsNullOrEmpty(path))
             {
                 return;
             }

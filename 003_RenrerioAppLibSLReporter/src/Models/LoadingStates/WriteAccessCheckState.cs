@@ -126,6 +126,7 @@ namespace Renrerio.AppLib.SLReporter.Models.LoadingStates
                 settings.PathAppDownloads,
                 settings.PathDeviceDownloads,
                 app.DownloadWip,
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), LOCAL_FOLDER_NAME),
             };
 
             foreach (string directory in directories)

@@ -267,7 +267,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib.Resources.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Crc value {0} at packet start {1}, expected {2}.
+        ///   Looks up a localized string similar to Crc value of the packet does not match its contents.
         /// </summary>
         public static string s_PacketCRCError {
             get {
@@ -276,7 +276,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib.Resources.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Packet error occured at Index: {0}, Packet End: {1}.
+        ///   Looks up a localized string similar to {0} packet error occured at Index: {1}: {2}.
         /// </summary>
         public static string s_PacketErrorIndex {
             get {
@@ -420,7 +420,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib.Resources.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SW Wafeform has no points.
+        ///   Looks up a localized string similar to SW Waveform results packet error at Index: {0}: {1}.
         /// </summary>
         public static string s_SWaveResultsPacketError {
             get {

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using static System.Environment;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace DPNCheck.Repository.Services
@@ -30,6 +31,7 @@ namespace DPNCheck.Repository.Services
         private readonly IApplicationService applicationService;
         private readonly ICloudSyncService cloudSyncService;
         private readonly IDateFormatterService dateFormatterService;
+        private readonly SemaphoreSlim syncLock = new SemaphoreSlim(1, 1);
 
         public StudyUploadService(
             IStudyUploadRepository studyUploadRepository,
@@ -117,7 +119,21 @@ namespace DPNCheck.Repository.Services
             {
                 return false;
             }
-            
+
+            // One sync at a time (start, each completed study), so a study is created once and then updated.
+            await syncLock.WaitAsync().ConfigureAwait(false);
+            try
+            {
+                return await SyncMarkedStudies(settings).ConfigureAwait(false);
+            }
+            finally
+            {
+                syncLock.Release();
+            }
+        }
+
+        private async Task<bool> SyncMarkedStudies(Settings settings)
+        {
             var studiesMarkedForUpload = studyUploadRepository.GetStudiesNeedingUpload();
             foreach (var study in studiesMarkedForUpload)
             {
