@@ -66,9 +66,7 @@ namespace DPNCheck.Repository.Services
                 return;
             }
 
-            // TrueForAll is also true for an empty study, so an empty study returns here; this
-            // also keeps study[study.Count - 1] in CopyMemoryMapToStudyUpload from running on an
-            // empty list.
+            // TrueForAll is also true for an empty study, so an empty study returns here.
             if (study.TrueForAll(test => !validTestStatuses.Contains(test.TestStatus)))
             {
                 return;
@@ -179,15 +177,14 @@ namespace DPNCheck.Repository.Services
         }
 
         /// <summary>
-        /// Fills an upload record from a study. The study must hold at least one test, which
-        /// MarkStudyForUpload ensures before calling this.
+        /// Fills an upload record from a study.
         /// </summary>
         private void CopyMemoryMapToStudyUpload(MemoryMap study, StudyUpload studyToMark)
         {
-            // The last test's device decides which conduction velocity normal limit applies.
-            var latestTestDevice = study[study.Count - 1].PktDevice;
+            // The device of the last test that has one decides which conduction velocity normal limit applies.
+            var latestTestDevice = study.LastOrDefault(test => test.PktDevice != null)?.PktDevice;
             var currentSettings = applicationService.GetCurrentSettings();
-            var currentCvNormalLimit = applicationService.GetConductionVelocityNormalLimit(currentSettings, latestTestDevice.FwRevMajor, latestTestDevice.GetGenDevice);
+            var currentCvNormalLimit = latestTestDevice == null ? null : applicationService.GetConductionVelocityNormalLimit(currentSettings, latestTestDevice.FwRevMajor, latestTestDevice.GetGenDevice);
 
             studyToMark.MapInstanceId = study.MapInstanceId;
             studyToMark.StudyDate = study.StudyDate;
@@ -258,7 +255,7 @@ namespace DPNCheck.Repository.Services
                         {
                             // The compensated CV is used when temperature compensation is on;
                             // otherwise RawCv is used.
-                            studyToMark.CVLeft = currentCvNormalLimit.IsTemperatureCompensationEnabled ? conductionVelocity : test.PktSwResults.RawCv;
+                            studyToMark.CVLeft = currentCvNormalLimit != null && currentCvNormalLimit.IsTemperatureCompensationEnabled ? conductionVelocity : test.PktSwResults.RawCv;
                         }
                     }
 
@@ -289,7 +286,7 @@ namespace DPNCheck.Repository.Services
                         var testHasCvResult = !float.IsNaN(conductionVelocity) && test.TestStatus != TestStatus.OkNR && test.TestStatus != TestStatus.OkAmplitudeOnly;
                         if (testHasCvResult)
                         {
-                            studyToMark.CVRight = currentCvNormalLimit.IsTemperatureCompensationEnabled ? conductionVelocity : test.PktSwResults.RawCv;
+                            studyToMark.CVRight = currentCvNormalLimit != null && currentCvNormalLimit.IsTemperatureCompensationEnabled ? conductionVelocity : test.PktSwResults.RawCv;
                         }
                     }
                     if (test.TestStatus == TestStatus.OkNR)
