@@ -121,6 +121,7 @@ namespace Renrerio.AppLib.SLReporter
 
                 popupInformation.ShowDialog();
                 Close();
+                return;
             }
 
             if (IsAuthorized == false)
