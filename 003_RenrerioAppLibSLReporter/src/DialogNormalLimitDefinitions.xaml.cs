@@ -138,23 +138,37 @@ public partial class DialogNormalLimitDefinitions : Window
 
         normalLimits.UseRecommended = NormalLimitsOption.UseCustom;
 
-        ampLLN.BilateralDiffPercent = ampDef.BilateralDiffPercent;
+        if (ampDef != null)
+        {
+            ampLLN.BilateralDiffPercent = ampDef.BilateralDiffPercent;
+        }
+
         normalLimits.UserDefinedAmplitude = ampLLN;
 
-        cvLLN.BilateralDiffPercent = cvDef.BilateralDiffPercent;
+        if (cvDef != null)
+        {
+            cvLLN.BilateralDiffPercent = cvDef.BilateralDiffPercent;
+        }
+
         normalLimits.UserDefinedCV = cvLLN;
 
         // The target folder may not exist yet on first save, and Save needs it to be there.
         FileHelper.CreateDirectoryIfNotExists(Path.GetDirectoryName(path));
         normalLimits.Save(path);
 
-        ampDef.Constant = ampLLN.Constant;
-        ampDef.AgeCoefficient = ampLLN.AgeCoefficient;
-        ampDef.HeightCoefficient = ampLLN.HeightCoefficient;
+        if (ampDef != null)
+        {
+            ampDef.Constant = ampLLN.Constant;
+            ampDef.AgeCoefficient = ampLLN.AgeCoefficient;
+            ampDef.HeightCoefficient = ampLLN.HeightCoefficient;
+        }
 
-        cvDef.Constant = cvLLN.Constant;
-        cvDef.AgeCoefficient = cvLLN.AgeCoefficient;
-        cvDef.HeightCoefficient = cvLLN.HeightCoefficient;
+        if (cvDef != null)
+        {
+            cvDef.Constant = cvLLN.Constant;
+            cvDef.AgeCoefficient = cvLLN.AgeCoefficient;
+            cvDef.HeightCoefficient = cvLLN.HeightCoefficient;
+        }
 
         // DialogResult can only be set while the window is shown as a dialog; when this save is
         // started from the Closed handler, the window is no longer active.
@@ -230,10 +244,13 @@ public partial class DialogNormalLimitDefinitions : Window
         }
         else
         {
-            // If TryParse fails, it writes 0 to the out variable, so the check below only sees a
-            // NaN from text that parses as "NaN".
-            float.TryParse(txtConstant.Text.Trim().Replace(',', '.'),
-                NumberStyles.Float, CultureInfo.InvariantCulture, out cons);
+            // If TryParse fails, it writes 0 to the out variable, so NaN is put back for the
+            // check below.
+            if (!float.TryParse(txtConstant.Text.Trim().Replace(',', '.'),
+                NumberStyles.Float, CultureInfo.InvariantCulture, out cons))
+            {
+                cons = float.NaN;
+            }
         }
 
         lln.Constant = cons;
@@ -244,8 +261,11 @@ public partial class DialogNormalLimitDefinitions : Window
         }
         else
         {
-            float.TryParse(txtHeightCoefficient.Text.Trim().Replace(',', '.'),
-                NumberStyles.Float, CultureInfo.InvariantCulture, out coefH);
+            if (!float.TryParse(txtHeightCoefficient.Text.Trim().Replace(',', '.'),
+                NumberStyles.Float, CultureInfo.InvariantCulture, out coefH))
+            {
+                coefH = float.NaN;
+            }
         }
 
         lln.HeightCoefficient = coefH;
@@ -256,8 +276,11 @@ public partial class DialogNormalLimitDefinitions : Window
         }
         else
         {
-            float.TryParse(txtAgeCoefficient.Text.Trim().Replace(',', '.'),
-                NumberStyles.Float, CultureInfo.InvariantCulture, out coefA);
+            if (!float.TryParse(txtAgeCoefficient.Text.Trim().Replace(',', '.'),
+                NumberStyles.Float, CultureInfo.InvariantCulture, out coefA))
+            {
+                coefA = float.NaN;
+            }
         }
 
         lln.AgeCoefficient = coefA;
