@@ -52,6 +52,7 @@ namespace Renrerio.AppLib.SLReporter.Models
                     // IsExportToEHREnabled reads the destination, so its bound fields must be
                     // refreshed when the destination changes.
                     OnPropertyChanged("IsExportToEHREnabled");
+                    OnPropertyChanged("IsExportToFileOn");
                 }
             }
         }
