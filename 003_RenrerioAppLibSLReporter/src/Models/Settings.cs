@@ -85,8 +85,8 @@ namespace Renrerio.AppLib.SLReporter.Models
       line.Append(Map.PktSubject.LastName.Replace(',', ' ') + ",");                                       // Last Name
       // Date and time share one field, separated by a space, each using its own format.
       line.Append(Map.StudyDate.ToString(dateFormat) + " " + Map.StudyDate.ToString(timeFormat) + ",");  // Date, Time
-      // These fields are written as they stand, so a comma inside one shifts the remaining
-      // columns.
+      // Sex to interpretation are written as they stand, so a comma inside one shifts the
+      // remaining columns.
       line.Append(Gender + ",");                                                                          // Sex
       line.Append(Age + ",");                                                                             // Age
       line.Append(LeftCV + ",");                                                                          // Left CV
@@ -94,7 +94,7 @@ namespace Renrerio.AppLib.SLReporter.Models
       line.Append(RightCV + ",");                                                                         // Right CV
       line.Append(RightAmp + ",");                                                                        // Right Amp
       line.Append(Interpretation + ",");                                                                  // Interpretation
-      line.Append(Technician + ",");                                                                      // Technician
+      line.Append(Technician?.Replace(',', ' ') + ",");                                                   // Technician
       line.Append(Physician.Replace(',', ' ') + ",");                                                     // Physician
       line.Append(Practice.Replace(',', ' ') + ",");                                                      // Practice
 
