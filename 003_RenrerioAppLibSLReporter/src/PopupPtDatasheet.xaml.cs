@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -118,9 +119,10 @@ namespace Renrerio.AppLib.SLReporter {
             // -1.
             if (!string.IsNullOrEmpty(this.txtLastTestDate.Text.Trim())) {
                 DateTime lastTestDate;
-                // Parses with the current culture, while the load side formats with
-                // Settings.DateFormat; both must agree for a shown date to survive a save.
-                if (DateTime.TryParse(this.txtLastTestDate.Text, out lastTestDate))
+                // Parses first with Settings.DateFormat, the format the load side shows, and
+                // falls back to the current culture's rules for other typed dates.
+                if (DateTime.TryParseExact(this.txtLastTestDate.Text, ((App)Application.Current).Settings.DateFormat, CultureInfo.CurrentCulture, DateTimeStyles.AllowWhiteSpaces, out lastTestDate) ||
+                    DateTime.TryParse(this.txtLastTestDate.Text, out lastTestDate))
                     treatment.PrevTestDate = UnixUtcTime.ToUnixUtcTime(lastTestDate);
                 else
                     treatment.PrevTestDate = -1;
