@@ -229,14 +229,19 @@ namespace Renrerio.AppLib.SLReporter
                     {
                         var memoryMap = pageTestManager.SelectedDPNMap;
                         // The page's selected map is swapped to this study only for the export and
-                        // restored afterwards. If the export throws, the restore line is skipped.
+                        // restored afterwards, also when the export throws.
                         exportedMap = pageTestManager.SelectedDPNMap = listItem.Map;
 
                         // ConfigureAwait(false) means the rest may run off the UI thread, so the
                         // history refresh is marshalled back through the Dispatcher.
-                        await pageTestManager.ExportEmrAsync(exportedMap).ConfigureAwait(false);                        
-                        
-                        pageTestManager.SelectedDPNMap = memoryMap;
+                        try
+                        {
+                            await pageTestManager.ExportEmrAsync(exportedMap).ConfigureAwait(false);
+                        }
+                        finally
+                        {
+                            pageTestManager.SelectedDPNMap = memoryMap;
+                        }
                         Application.Current.Dispatcher.Invoke(pageTestManager.PopulateLocalModeHistoryItems);
                     }
                 }
@@ -303,23 +308,32 @@ namespace Renrerio.AppLib.SLReporter
             {
                 ITestManagerPage testManagerPage = caller?.PageTestMgr;
 
-                if (testManagerPage == null) throw new Exception(FindResource("m_TestManagerPageMissing").ToString());
+                if (testManagerPage == null) throw new Exception(Application.Current.Dispatcher.Invoke(() => FindResource("m_TestManagerPageMissing").ToString()));
                 var currentNcsMap = testManagerPage.SelectedDPNMap;
 
                 testManagerPage.SelectedDPNMap = listItem.Map;
-                // Regeneration writes to a new path. The list item, the container and the page all
-                // point at the new map before publishing, and the page selection is restored
-                // afterwards.
-                var newNcsMap = new MemoryMap(await testManagerPage.GenerateNewPathAsync(listItem.Map).ConfigureAwait(false), false);
-                ncsFullContainer.ExtData = listItem.Map = testManagerPage.SelectedDPNMap = newNcsMap;
+                try
+                {
+                    // Regeneration writes to a new path. The list item, the container and the page
+                    // all point at the new map before publishing, and the page selection is
+                    // restored afterwards, also when publishing throws.
+                    var newNcsMap = new MemoryMap(await testManagerPage.GenerateNewPathAsync(listItem.Map).ConfigureAwait(false), false);
+                    ncsFullContainer.ExtData = listItem.Map = testManagerPage.SelectedDPNMap = newNcsMap;
 
-                await testManagerPage.PublishStudyReportAsync(newNcsMap, ncsFullContainer, true).ConfigureAwait(false);
-                testManagerPage.SelectedDPNMap = currentNcsMap;
+                    await testManagerPage.PublishStudyReportAsync(newNcsMap, ncsFullContainer, true).ConfigureAwait(false);
+                }
+                finally
+                {
+                    testManagerPage.SelectedDPNMap = currentNcsMap;
+                }
             }
             catch (Exception emrEx)
             {
-                var msg = $"{FindResource("m_DocumentPrintFailed")} - {emrEx.Message}";
-                new PopupInformation(msg, FindResource("m_ShowReport").ToString(), MessageBoxButton.OK, MessageBoxImage.Error).ShowDialog();
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    var msg = $"{FindResource("m_DocumentPrintFailed")} - {emrEx.Message}";
+                    new PopupInformation(msg, FindResource("m_ShowReport").ToString(), MessageBoxButton.OK, MessageBoxImage.Error).ShowDialog();
+                });
             }
         }
 
@@ -504,6 +518,7 @@ namespace Renrerio.AppLib.SLReporter
 
                 txtInterSel.Text = item.Interpretation;
                 txtNote.Text = item.Map.PktSubject.Notes;
+                txtNote.Visibility = Visibility.Visible;
 
                 txtLeftAmp.Text = item.LeftAmp;
                 txtLeftCV.Text = item.LeftCV;
