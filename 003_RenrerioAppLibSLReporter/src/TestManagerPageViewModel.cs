@@ -137,7 +137,12 @@ namespace Renrerio.AppLib.SLReporter
         /// <param name="pendingItems">Treeview of pending items</param>
         private void RemoveItem(SearchData item, TreeViewItem pendingItems)
         {
-            foreach (TreeViewItem tree in pendingItems?.Items)
+            if (pendingItems == null)
+            {
+                return;
+            }
+
+            foreach (TreeViewItem tree in pendingItems.Items)
             {
                 // Tags are compared by reference, so only this exact SearchData instance is
                 // removed, not an equal copy. The break also stops the enumeration right after the
@@ -161,8 +166,8 @@ namespace Renrerio.AppLib.SLReporter
         {
             // The list holds the pending nodes plus the studies one level below each history node.
             // History nodes themselves are never matched.
-            List<TreeViewItem> treeItems = pendingItems?.Items.OfType<TreeViewItem>().ToList();
-            foreach (TreeViewItem tree in historyItems?.Items)
+            List<TreeViewItem> treeItems = pendingItems?.Items.OfType<TreeViewItem>().ToList() ?? new List<TreeViewItem>();
+            foreach (TreeViewItem tree in historyItems?.Items.Cast<TreeViewItem>() ?? Enumerable.Empty<TreeViewItem>())
             {
                 // If the history item has children (studies) then add them to the list of items to be checked
                 treeItems.AddRange(tree.Items.OfType<TreeViewItem>().ToList());
