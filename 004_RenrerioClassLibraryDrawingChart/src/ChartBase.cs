@@ -301,6 +301,8 @@ namespace Renrerio.ClassLibrary.DrawingChart
             }
             catch
             {
+                this.bmpGraph = null;
+                throw;
             }
 
             return this.bmpGraph;  // just return the bitmap
