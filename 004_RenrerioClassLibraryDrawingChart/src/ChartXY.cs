@@ -60,7 +60,7 @@ namespace Renrerio.ClassLibrary.DrawingChart
             }
             else
             {
-                axesRect[(int)AxisIndex.Top] = new RectangleF(drawRect.Location, new SizeF(drawRect.Width, sz.Height));
+                axesRect[(int)AxisIndex.Top] = new RectangleF(drawRect.X, drawRect.Y + sz.Height, drawRect.Width, drawRect.Height - sz.Height);
             }
 
             // left axis
@@ -70,8 +70,8 @@ namespace Renrerio.ClassLibrary.DrawingChart
             }
             else
             {
-                axesRect[(int)AxisIndex.Left] = new RectangleF(axesRect[(int)AxisIndex.Top].Location,
-                    new SizeF(sz.Width, axesRect[(int)AxisIndex.Top].Height));
+                axesRect[(int)AxisIndex.Left] = new RectangleF(axesRect[(int)AxisIndex.Top].X + sz.Width, axesRect[(int)AxisIndex.Top].Y,
+                    axesRect[(int)AxisIndex.Top].Width - sz.Width, axesRect[(int)AxisIndex.Top].Height);
             }
 
             // The plot area takes its position from the left axis result and its size later from
@@ -86,7 +86,7 @@ namespace Renrerio.ClassLibrary.DrawingChart
             else
             {
                 axesRect[(int)AxisIndex.Bottom] = new RectangleF(axesRect[(int)AxisIndex.Left].Location,
-                    new SizeF(axesRect[(int)AxisIndex.Left].Width, sz.Height));
+                    new SizeF(axesRect[(int)AxisIndex.Left].Width, axesRect[(int)AxisIndex.Left].Height - sz.Height));
             }
 
             // right axis
@@ -98,7 +98,7 @@ namespace Renrerio.ClassLibrary.DrawingChart
             else
             {
                 axesRect[3] = new RectangleF(axesRect[(int)AxisIndex.Bottom].Location,
-                    new SizeF(sz.Width, axesRect[(int)AxisIndex.Bottom].Height));
+                    new SizeF(axesRect[(int)AxisIndex.Bottom].Width - sz.Width, axesRect[(int)AxisIndex.Bottom].Height));
             }
             
             // set up the innerDraw with the offsets from the axesRect
@@ -233,7 +233,7 @@ namespace Renrerio.ClassLibrary.DrawingChart
                     theFont = this.Axes.LeftAxis.MajorTickFont;
                     brush = this.Axes.LeftAxis.Brush;
                 }
-                else
+                else if (this.Axes.RightAxis != null)
                 {
                     theFont = this.Axes.RightAxis.MajorTickFont;
                     brush = this.Axes.RightAxis.Brush;
@@ -244,7 +244,7 @@ namespace Renrerio.ClassLibrary.DrawingChart
                     theFont = this.Axes.BottomAxis.MajorTickFont;
                     brush = this.Axes.BottomAxis.Brush;
                 }
-                else
+                else if ((theFont == null || brush == null) && this.Axes.TopAxis != null)
                 {
                     theFont = this.Axes.TopAxis.MajorTickFont;
                     brush = this.Axes.TopAxis.Brush;
