@@ -188,8 +188,8 @@ public class Marker
                 break;
             case MarkerStyle.UpArrow:
                 pts[0] = new PointF(markerPt.X, markerPt.Y - size.Height);
-                pts[1] = new PointF(markerPt.X + size.Width / 2, markerPt.Y - size.Height);
-                pts[2] = new PointF(markerPt.X - size.Width / 2, markerPt.Y - size.Height);
+                pts[1] = new PointF(markerPt.X + size.Width / 2, markerPt.Y);
+                pts[2] = new PointF(markerPt.X - size.Width / 2, markerPt.Y);
                 grfx.FillPolygon(brush, pts);
                 grfx.DrawPolygon(Pens.Black, pts);
                 break;
