@@ -62,7 +62,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 			this.designLocationUnits = new DesignLocation(0, 0);
 			this.designSizeUnits = new DesignSize(0, 0);
 			this.defaultFontFace = string.Empty;
-			this.defaultFontSize = 10f;
+			this.defaultFontSize = 0f;
 			this.fontStyle = -1;
 			this.defaultFontColor = Color.Empty;
 			this.gridPosition = new RectangleF(0, 0, 0, 0);
