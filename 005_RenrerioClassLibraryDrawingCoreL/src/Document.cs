@@ -115,6 +115,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
             // The flag is cleared first, so a Layout that throws partway leaves Draw refusing to
             // run instead of drawing a half-built page list.
             layoutCompleted = false;
+            pages.Clear();
             // Unit and scale must be set on the Graphics before any measuring, or text sizes come
             // back in device units that don't match the page rectangle.
             grfx.PageUnit = graphicsUnit;
