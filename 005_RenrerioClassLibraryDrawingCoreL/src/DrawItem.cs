@@ -543,9 +543,9 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
             clonedItem.foregroundColor = foregroundColor;
             clonedItem.backImage = backImage;
             clonedItem.borderDefinition = borderDefinition;
-            // A null defaultFontFace would throw here. Initialize sets it to an empty string, but
+            // A null defaultFontFace is copied as null. Initialize sets it to an empty string, but
             // the public FontFace setter can store null.
-            clonedItem.defaultFontFace = (string)defaultFontFace.Clone();
+            clonedItem.defaultFontFace = defaultFontFace == null ? null : (string)defaultFontFace.Clone();
             clonedItem.defaultFontSize = defaultFontSize;
             clonedItem.defaultFontStyle = defaultFontStyle;
             clonedItem.defaultFontColor = defaultFontColor;
