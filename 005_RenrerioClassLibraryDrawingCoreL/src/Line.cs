@@ -156,10 +156,12 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib {
         /// </summary>
         /// <returns></returns>
         public object Clone() {
-            // The parameterless constructor leaves fromToStyle false and toLocation unset, so a
-            // clone of a from-to line is drawn as a horizontal or vertical line.
+            // The parameterless constructor leaves fromToStyle false and toLocation unset, so
+            // both are copied here to keep a from-to line drawn as a from-to line.
             Line cloned = new Line();
             cloned.isVertical = isVertical;
+            cloned.toLocation = toLocation;
+            cloned.fromToStyle = fromToStyle;
             cloned.Thichness = thickness;
             cloned.LineStyle = lineStyle;
             Clone(cloned);
