@@ -49,9 +49,8 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
       int source = indexNext = startIndex;
       do
       {
-        // Searches the remainder from source, so actLoc is relative to source and not to the start
-        // of text.
-        int actLoc = text.Substring(source).IndexOf(TextItem.ESCFONT);
+        // Searches the text from source, so actLoc is counted from the start of text.
+        int actLoc = text.IndexOf(TextItem.ESCFONT, source);
         if (actLoc >= 0)
         {
           if (actLoc == 0)
@@ -60,14 +59,13 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
           }
           else
           {
-            findText = text.Substring(source, actLoc - startIndex);
+            findText = text.Substring(startIndex, actLoc - startIndex);
           }
 
           char beginFont = Convert.ToChar(@"[");
           char endFont = Convert.ToChar(@"]");
 
-          // The bracket search is made on the whole string from actLoc, so it finds the right
-          // brackets only while source is zero.
+          // The bracket search is made on the whole string from just past the escape at actLoc.
           int beginLoc = text.IndexOf(beginFont, actLoc + actLength);
           int endLoc = text.IndexOf(endFont, actLoc + actLength);
 
@@ -144,6 +142,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
             {
               if (beginLoc < endLoc)
               {
+                retString += text.Substring(oldActLoc, findLoc - oldActLoc);
                 ++beginLoc;
                 if (text.Length > ++endLoc)
                 {
@@ -411,8 +410,12 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
       }
       while (start < text.Length);
 
-      // Reached only when text ends exactly after a tag; the last font is then used by no segment.
-      newFont.Dispose();
+      // Reached only when text ends exactly after a tag; the last font is disposed unless the last
+      // segment still uses it.
+      if (retSegments.Count == 0 || !ReferenceEquals(retSegments[retSegments.Count - 1].Font, newFont))
+      {
+        newFont.Dispose();
+      }
 
       return retSegments;
     }
@@ -593,10 +596,9 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
       // A 'º' followed by a number reserves that many character widths on the right for
       // far-aligned text; the marker and number are removed before drawing.
       int indexPad = text.IndexOf('º');
-      if (indexPad >= 0 && indexPad + 1 < text.Length)
+      if (indexPad >= 0 && indexPad + 1 < text.Length
+        && int.TryParse(text.Substring(indexPad + 1), out ssPad))
       {
-        ssPad = Convert.ToInt32(text.Substring(indexPad + 1));
-
         text = text.Substring(0, indexPad).Trim();
       }
 
