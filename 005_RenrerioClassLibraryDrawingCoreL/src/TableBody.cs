@@ -681,13 +681,13 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 					break;
 				}
 				// Large start value so the minimum RowSpan of the row's cells decides how far to
-				// advance. An empty logical row sets it to 0, which does not advance the grid.
+				// advance. An empty logical row sets it to 1, matching RowsCount.
 				int maxRows = 99999;
 				colIndex = 0;
 				TableRow logicalRow = logicalRows[rowIndexL];
 				if (logicalRow.Count == 0)
 				{
-					maxRows = 0;
+					maxRows = 1;
 				}
 				colIndex = ProcessingCellObject(logicalRow, rowIndex, colIndex, ref maxRows);
 				rowIndex += maxRows;
