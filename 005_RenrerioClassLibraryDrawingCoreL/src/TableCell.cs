@@ -114,6 +114,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 			{
 				cellValue = value;
 				cellTextValue = string.Empty;
+				Segments = null;
 				this.isMeasured = false;
 			}
 		}
