@@ -22,7 +22,7 @@ namespace Renrerio.ClassLibrary.HL7MessageHandler.V231
         public string Parse()
 		{
             
-            var patient = message.PID.GetPatientName().FirstOrDefault(n => n.GivenName.Value.Length > 0);
+            var patient = message.PID.GetPatientName().FirstOrDefault(n => !string.IsNullOrEmpty(n.GivenName.Value));
             // Always answers with an accept acknowledgement, encoded in pipe format.
             IAckMessage ack = new Ack();
 			ack.SetMessage(message);
