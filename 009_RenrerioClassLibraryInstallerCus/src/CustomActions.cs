@@ -277,6 +277,7 @@ namespace Renrerio.ClassLibrary.InstallerCustomAction {
             RegistrySecurity mySecurity = null;
             RegistryAccessRule myRule = null;
             bool modified;
+            bool granted = false;
             NTAccount everyone = new SecurityIdentifier(WellKnownSidType.WorldSid, null).
                 Translate(typeof(NTAccount)) as NTAccount;
 
@@ -290,6 +291,7 @@ namespace Renrerio.ClassLibrary.InstallerCustomAction {
                 mySecurity.ModifyAccessRule(AccessControlModification.Set, myRule, out modified);
 
                 subKey.SetAccessControl(mySecurity);
+                granted = true;
 
                 // Create SI Labs VID/PID registry key if it doesn't exist
                 subsubKey = subKey.OpenSubKey(SILABS_PARENT_KEY);
@@ -339,6 +341,20 @@ namespace Renrerio.ClassLibrary.InstallerCustomAction {
                 mySecurity.ModifyAccessRule(AccessControlModification.Remove, myRule, out modified);
 
                 subKey.SetAccessControl(mySecurity);
+                granted = false;
+            } catch {
+                if (granted) {
+                    RegistryKey usbKey = rootHklm.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB",
+                        RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.ChangePermissions);
+                    RegistrySecurity usbSecurity = usbKey.GetAccessControl();
+                    usbSecurity.ModifyAccessRule(AccessControlModification.Remove,
+                        new RegistryAccessRule(everyone.ToString(), RegistryRights.FullControl,
+                            InheritanceFlags.ContainerInherit, PropagationFlags.InheritOnly, AccessControlType.Allow),
+                        out modified);
+                    usbKey.SetAccessControl(usbSecurity);
+                    usbKey.Close();
+                }
+                throw;
             }
 
             finally {
