@@ -330,8 +330,8 @@ namespace Renrerio.ClassLibrary.SLDataStore
         }
 
         /// <summary>
-        /// Expects a plain XML file. Missing elements or attributes leave the defaults from
-        /// Initialize.
+        /// Accepts the Base64 form written by Save or a plain XML file. Missing elements or
+        /// attributes leave the defaults from Initialize.
         /// </summary>
         private void ReadXMLData(string path)
         {
@@ -341,7 +341,15 @@ namespace Renrerio.ClassLibrary.SLDataStore
             if (FileHelper.CheckFileExists(path))
             {
                 XmlDocument xmlDoc = new XmlDocument();
-                xmlDoc.Load(path);
+                string content = File.ReadAllText(path).Trim();
+                if (content.StartsWith("<"))
+                {
+                    xmlDoc.Load(path);
+                }
+                else
+                {
+                    xmlDoc.LoadXml(Encoding.Unicode.GetString(Convert.FromBase64String(content)));
+                }
                 
                 XmlNodeList dpnCheckRecord = xmlDoc.GetElementsByTagName(DPNCHECKRECORD);
                 for (int i = 0; i < dpnCheckRecord.Count; i++)
