@@ -61,6 +61,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                     UserDefinedCV.IsTemperatureCompensationEnabled = value;
                 nd1Amp.IsTemperatureCompensationEnabled = nd1CV.IsTemperatureCompensationEnabled = value;
                 nd2Amp.IsTemperatureCompensationEnabled = nd2CV.IsTemperatureCompensationEnabled = value;
+                stdAmp.IsTemperatureCompensationEnabled = stdCV.IsTemperatureCompensationEnabled = value;
             }
         }
 
@@ -74,7 +75,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
         public NormalLimitsOption UseRecommended
         {
             get { return normalLimitOption; }
-            set { normalLimitOption = value; }
+            set { normalLimitOption = value; Update_nd2CV(); }
         }
 
         /// <summary>
@@ -119,9 +120,8 @@ namespace Renrerio.ClassLibrary.SLDataStore
                normalLimitOption == NormalLimitsOption.UseMonographsAgeOnly
                )
             {
-                // nd2CV depends on the option as it stood at the last Update_nd2CV call. Changing
-                // UseRecommended alone does not refresh it until Save runs, so the age-only and
-                // age-and-height CV can be stale here.
+                // nd2CV depends on the option as it stood at the last Update_nd2CV call. Setting
+                // UseRecommended refreshes it, so the age-only and age-and-height CV match the option.
                 return ((genDevice == GenDevice.Two || fwMajorRev >= 2) ? nd2CV : nd1CV);
             }
             if (normalLimitOption == NormalLimitsOption.UseCustom) return UserDefinedCV;
@@ -359,6 +359,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 nd2CV = MonographAgeOnlyCV;
             else
                 nd2CV = MonographAgeAndHtCV;
+            nd2CV.IsTemperatureCompensationEnabled = isTcEnabled;
         }
         //--------------------------------------------------
         private void PopulateRenrerioRecommendedV1(bool isTcEnabled)
@@ -608,8 +609,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 x.WriteStartElement( AMPLITUDE );
                 x.WriteStartAttribute( CONSTANT );
                 // ToString uses the current culture and may write a comma decimal separator. The
-                // reader's comma replacement exists to handle this. BilateralDiffPercent is not
-                // written, so it reloads as its default.
+                // reader's comma replacement exists to handle this.
                 x.WriteValue( saveAmp.Constant.ToString() );
                 x.WriteEndAttribute();
                 x.WriteStartAttribute( AGECOEFFICIENT );
@@ -617,6 +617,9 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 x.WriteEndAttribute();
                 x.WriteStartAttribute( HEIGHTCOEFFICIENT );
                 x.WriteValue( saveAmp.HeightCoefficient.ToString() );
+                x.WriteEndAttribute();
+                x.WriteStartAttribute( BILATERALDIFFERENCEPERCENT );
+                x.WriteValue( saveAmp.BilateralDiffPercent.ToString() );
                 x.WriteEndAttribute();
                 x.WriteEndElement();//end amplitude
                 //start cv
@@ -629,6 +632,9 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 x.WriteEndAttribute();
                 x.WriteStartAttribute( HEIGHTCOEFFICIENT );
                 x.WriteValue( saveCV.HeightCoefficient.ToString() );
+                x.WriteEndAttribute();
+                x.WriteStartAttribute( BILATERALDIFFERENCEPERCENT );
+                x.WriteValue( saveCV.BilateralDiffPercent.ToString() );
                 x.WriteEndAttribute();
                 x.WriteEndElement();
                 x.WriteEndElement();
