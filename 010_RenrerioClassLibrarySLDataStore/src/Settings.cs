@@ -1218,7 +1218,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
             {
                 // The stored text uses a fixed month-first pattern, so it can be read back through
                 // the fixed culture built in Initialize whatever the user's own date settings are.
-                string _lastDPNCheck = value.ToString("MM/dd/yyyy hh:mm:ss");
+                string _lastDPNCheck = value.ToString("MM/dd/yyyy HH:mm:ss");
                 if (_lastDPNCheck != lastDPNCheck)
                 {
                     lastDPNCheck = _lastDPNCheck;
@@ -2480,10 +2480,9 @@ namespace Renrerio.ClassLibrary.SLDataStore
             writer.WriteStartElement("key");
             WriteAttribute(writer, "name", "archive");
             WriteAttribute(writer, "share", this.ArchiveShared);
-            // The text is written from the end of the machine name plus one character onward. For
-            // example, on a machine named PC1, "PC1.datastore\archive" is written as
-            // "datastore\archive".
-            writer.WriteValue(DsArchive.IndexOf(System.Environment.MachineName) >= 0 ? DsArchive.Substring(System.Environment.MachineName.Length + 1) : DsArchive);
+            // The text is written as stored. For example, on a machine named PC1,
+            // "PC1.datastore\archive" is written as "PC1.datastore\archive".
+            writer.WriteValue(DsArchive);
             writer.WriteEndElement();
 
             writer.WriteStartElement("key");
