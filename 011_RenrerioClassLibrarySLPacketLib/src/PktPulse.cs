@@ -442,6 +442,9 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 			int index = 0;
 			ushort usChecksum = 0;
 
+			image[index] = 0xFD;
+			usChecksum += image[index++];
+
 			byte[] temp = BitConverter.GetBytes((ushort)(15 + byteStudyIdentifier.Length));
 			image[index] = temp[0];
 			// The checksum is the 16-bit sum of every byte written before it and wraps on
