@@ -140,9 +140,9 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                 TitleSize = grfx.MeasureString(DrawTitle, TitleFont);
             }
             float majorTickSpace = 0.0f;
-            // Throws when the axis was built without labels and with no major ticks, since the
-            // labels array is null then.
-            if (eachMajorTickLabels.Length != 0) {
+            // The labels array is null when the axis was built without labels and with no major
+            // ticks.
+            if (eachMajorTickLabels != null && eachMajorTickLabels.Length != 0) {
                 // Need to draw the custom tick labels
                 this.TickLabels = new string[eachMajorTickLabels.Length];
                 for (int i = 0; i < eachMajorTickLabels.Length; i++) {
@@ -224,11 +224,10 @@ namespace Renrerio.ClassLibrary.SLReportLib {
 
         /// <summary>
         /// Unlike GetTickMarkLocations, this spaces ticks evenly from the plot edge and runs bottom
-        /// to top on vertical axes; it throws when there are no labels, since eachMajorTickLabels
-        /// is read without a null check.
+        /// to top on vertical axes; with no labels it falls back to two ticks.
         /// </summary>
         internal void DrawTickSize(RectangleF plotRect) {
-            int nbrTicks = eachMajorTickLabels.Length != 0 ? eachMajorTickLabels.Length : 2;
+            int nbrTicks = eachMajorTickLabels != null && eachMajorTickLabels.Length != 0 ? eachMajorTickLabels.Length : 2;
             if (AxisOrientation == AxisOrientations.Top || AxisOrientation == AxisOrientations.Bottom) {
                 float y;
                 if (AxisOrientation == AxisOrientations.Bottom)
@@ -483,7 +482,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
             if (!string.IsNullOrEmpty(DrawTitle)) {
                 if (titlesStyle == TitleStyle.UnitPerDiv) {
                      rectTitle = new RectangleF(EndPoint.X + MajorTickGap.Width + tickLabelSize.Width,
-                        EndPoint.Y, TitleSize.Width, EndPoint.Y - OriginPoint.Y);
+                        EndPoint.Y, TitleSize.Width, OriginPoint.Y - EndPoint.Y);
                     formatString.Alignment = StringAlignment.Far;
                     grfx.DrawString(DrawTitle, TitleFont, TitleBrush, rectTitle, formatString);
                 } else {
@@ -498,7 +497,7 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                     else
                         titleWidth = axisLabelSize.Width;
                     rectTitle = new RectangleF(EndPoint.X + MajorTickGap.Width + tickLabelSize.Width,
-                        EndPoint.Y, titleWidth, EndPoint.Y - OriginPoint.Y);
+                        EndPoint.Y, titleWidth, OriginPoint.Y - EndPoint.Y);
                     formatString.Alignment = StringAlignment.Center;
                     if (titleRotate) {
                         DrawRightRotatedTextRight(grfx, rectTitle);
