@@ -268,8 +268,10 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 this.DrawChart(grfxScale);
                 grfxScale.Dispose();
 
-                // Scale down from larger size graphics output to specified size
-                this.bitmapImage = this.bmpGraph;
+                // Scale the graphics output to the specified size in pixels
+                g.PageUnit = GraphicsUnit.Pixel;
+                g.PageScale = 1f;
+                g.DrawImage(this.bmpGraph, new Rectangle(0, 0, this.size.Width, this.size.Height));
             }
 
             return this.bitmapImage;
@@ -461,9 +463,6 @@ namespace Renrerio.ClassLibrary.SLReportLib
 
                 dashPen.Dispose();
                 whiteBrush.Dispose();
-                // This disposes the chart's own font, so a second draw with the same chart would
-                // use a disposed font.
-                base.Font.Dispose();
             }
 
             #endregion
