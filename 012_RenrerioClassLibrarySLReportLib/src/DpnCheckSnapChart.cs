@@ -149,12 +149,11 @@ namespace Renrerio.ClassLibrary.SLReportLib {
                 xyChart.Plots.Clear();
 
                 // Divisor chosen as the smallest whole number that brings the largest sample
-                // within +20 µV; e.g. a max of 0.000045 V gives ceil(2.25) = 3. Only the maximum
-                // is checked, so a deeper negative swing can still fall below -20 µV. Throws on an
-                // empty sample array.
-                var scalingFactor = (int)Math.Ceiling(sensory.VoltSamples.Max() / CHART_MAX_HEIGHT);
-                // A peak at or below zero gives a factor of 0 or less; clamping to 1 keeps the
-                // trace unscaled and avoids dividing by zero.
+                // magnitude within ±20 µV; e.g. a max of 0.000045 V gives ceil(2.25) = 3. Both the
+                // maximum and the minimum are checked. Throws on an empty sample array.
+                var scalingFactor = (int)Math.Ceiling(Math.Max(sensory.VoltSamples.Max(), -sensory.VoltSamples.Min()) / CHART_MAX_HEIGHT);
+                // All-zero samples give a factor of 0; clamping to 1 keeps the trace unscaled and
+                // avoids dividing by zero.
                 scalingFactor = Math.Max(scalingFactor, 1);
 
                 // Get "reasonable" digital trace
