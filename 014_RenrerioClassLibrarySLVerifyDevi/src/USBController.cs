@@ -514,6 +514,8 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
                         }
                         catch (Exception)
                         {
+                            if (isMultipleDevicesConnected)
+                                throw;
                         }
                     }
                 }
