@@ -232,15 +232,15 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
                                     wvSamples.Flags ^= FwaveFlags.Valid;
                                 }
                                 wvSamples.Latency = waveRecords[wvi].CursorX1;
-                                // The sampling period comes from the first waveform added; later
-                                // records do not change it.
+                                // The sampling period is taken while the first synopsis is
+                                // loaded; the last matching record wins.
                                 if (waveforms.Count == 0)
                                     samplingPeriod = waveRecords[wvi].SamplingPeriod;
-                                waveforms.Add(wvSamples);
 
                             }
                         }
                     }
+                    waveforms.Add(fWaveform);
                 }
                 if (awaves != null)
                 {
