@@ -336,9 +336,9 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
             // Calculate CV and set CvOnset field.
             if (gRecords != null && gRecords.Count > 0)
             {
-                // Searches the whole collection, not just the group, and updates only the first
-                // match. Having a non-empty group only gates the search.
-                foreach (MotorContainer record in Parent.MotorCollection)
+                // Searches only the group (same nerve, limb and detection site) and updates only
+                // the first match.
+                foreach (MotorContainer record in gRecords)
                 {
                     if ((stim == record.ToStimLocation))
                     {
