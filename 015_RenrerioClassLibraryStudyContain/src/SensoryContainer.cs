@@ -367,9 +367,9 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
             else
             {
                 // Screening check: the value is written only when the rounded new value differs
-                // from the truncated stored one. A stored 3.2 and a new 3.4 both give 3, so 3.2 is
+                // from the rounded stored one. A stored 3.2 and a new 3.4 both give 3, so 3.2 is
                 // kept.
-                if ((int)AmpPeakToPeak != (int)(ampPt + 0.5))
+                if ((int)(AmpPeakToPeak + 0.5) != (int)(ampPt + 0.5))
                     AmpPeakToPeak = (float)ampPt;
             }
         }
@@ -422,7 +422,10 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
                     // the stored whole number. It is left untouched when the distance is NaN or
                     // zero.
                     if (Single.IsNaN(AmpPeakToPeak) || (AmpPeakToPeak <= 0))
+                    {
                         CvOnset = Single.NaN;
+                        ReportCV = Single.NaN;
+                    }
 
                     else
                     {
@@ -558,12 +561,13 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
                 // update related 
                 if (related != null && related.Count > 0)
                 {
-                    // Also refreshes the first test in the collection whose ToStimLocation is this
-                    // stim site, using this onset as its second latency. This runs only when
-                    // RecordGroup is not empty.
+                    // Also refreshes the first test in the collection on the same nerve, limb and
+                    // detect site whose ToStimLocation is this stim site, using this onset as its
+                    // second latency. This runs only when RecordGroup is not empty.
                     foreach (SensoryContainer cont in Parent.SensoryCollection)
                     {
-                        if (stLoc == cont.ToStimLocation)
+                        if (stLoc == cont.ToStimLocation && cont.Nerve == Nerve && cont.Limb == Limb &&
+                            cont.DetectLocation == DetectLocation)
                         {
                             cont.CvSegOnset = GetCv(cont.Onset, Onset,
                                 cont.SegDistance);
