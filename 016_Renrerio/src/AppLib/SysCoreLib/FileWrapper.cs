@@ -37,11 +37,12 @@ namespace Renrerio.AppLib.SysCoreLib
             catch(Exception)
             {
                 // Restores the renamed original only when the move left no destination; the
-                // exception itself is swallowed, so callers get no error.
+                // exception is then passed on to the caller.
                 if (File.Exists(tempFile) && (!File.Exists(destFileName)))
                 {
                     File.Move(tempFile, destFileName);
                 }
+                throw;
             } 
 
         }      
