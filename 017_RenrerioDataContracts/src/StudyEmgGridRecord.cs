@@ -4,11 +4,11 @@ using System.ComponentModel;
 namespace Renrerio.DataContracts
 {
 	/// <summary>
-	/// The class does not list INotifyPropertyChanged, so code that looks for that interface won't
-	/// find this event. Listeners must subscribe to it through this type.
+	/// The class lists INotifyPropertyChanged, so code that looks for that interface will
+	/// find this event. Listeners may subscribe to it through the interface or this type.
 	/// </summary>
 	[DataContract]
-	public class StudyEmgGridRecord
+	public class StudyEmgGridRecord : INotifyPropertyChanged
 	{
 		public virtual event PropertyChangedEventHandler PropertyChanged; 
 		/// <summary>
