@@ -201,7 +201,7 @@ namespace Renrerio.DataContracts
                 if (gender != value)
                 {
                     gender = value;
-                    OnPropertyChanged(new PropertyChangedEventArgs("Gender"));
+                    OnPropertyChanged(new PropertyChangedEventArgs("PtGender"));
                 }
             }
         }
@@ -279,7 +279,7 @@ namespace Renrerio.DataContracts
                 if (treatingPhysician != value)
                 {
                     treatingPhysician = value;
-                    OnPropertyChanged(new PropertyChangedEventArgs("TreatingPhysician"));
+                    OnPropertyChanged(new PropertyChangedEventArgs("TestPhysician"));
                 }
             }
         }
@@ -296,7 +296,7 @@ namespace Renrerio.DataContracts
                     if (npi != value)
                     {
                         npi = value;
-                        OnPropertyChanged(new PropertyChangedEventArgs("NpiNumber"));
+                        OnPropertyChanged(new PropertyChangedEventArgs("NPINumber"));
                     }
                 }
             }
