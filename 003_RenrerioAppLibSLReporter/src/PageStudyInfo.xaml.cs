@@ -762,9 +762,9 @@ namespace Renrerio.AppLib.SLReporter
         /// </summary>
         private void PopulateResultsValuesAndLowerLimitNormalInformation(App app)
         {
-            // Device firmware revision and type are taken from the last packet in the map and
-            // select which normal limits apply.
-            PktDevice memMapGeneralDevice = this.map[this.map.Count - 1].PktDevice;
+            // Device firmware revision and type are taken from the last test in the map that has a
+            // device packet and select which normal limits apply.
+            PktDevice memMapGeneralDevice = this.map.Last(test => test.PktDevice != null).PktDevice;
             ParameterNormalLimit ampParameterLimit = app.Settings.NormalLimits.GetAmplitudeNormalLimit((int)memMapGeneralDevice.FwRevMajor, memMapGeneralDevice.GetGenDevice);
             ParameterNormalLimit cvParameterLimit = app.Settings.NormalLimits.GetConductionVelocityNormalLimit((int)memMapGeneralDevice.FwRevMajor, memMapGeneralDevice.GetGenDevice);
             bool isCmpApply = app.Settings.NormalLimits.UseRecommended == NormalLimitsOption.FixedThresholdForCompletedStudiesOnly || app.Settings.NormalLimits.UseRecommended == NormalLimitsOption.CompletedStudiesNegativeAndPositive;

@@ -531,7 +531,7 @@ namespace Renrerio.AppLib.SLReporter.Services
         /// </summary>
         public static PdfReportGenerator CreateReportGenerator(MemoryMap map, StudyContainer study, Settings settings)
         {
-            PktDevice device = map[map.Count - 1].PktDevice;
+            PktDevice device = map.Last(test => test.PktDevice != null).PktDevice;
             return new PdfReportGenerator(study, new List<StudyLongitudinalRecord>(), settings, settings.PathReports)
             {
                 Practice = settings.Practice,

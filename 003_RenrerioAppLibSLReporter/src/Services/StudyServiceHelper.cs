@@ -2,6 +2,7 @@ namespace Renrerio.AppLib.SLReporter.Services
 {
     using System;
     using System.IO;
+    using System.Linq;
 
     using Renrerio.AppLib.SLReporter.Interfaces;
     using Renrerio.ClassLibrary.SLDataStore;
@@ -38,9 +39,8 @@ namespace Renrerio.AppLib.SLReporter.Services
 
         public void LoadPktResultsForMemoryMap(MemoryMap map)
         {
-            // Normal limits are taken from the device of the last test in the map, so a map with
-            // no tests throws.
-            var currentPktDevice = map[map.Count - 1].PktDevice;
+            // Normal limits are taken from the device of the last test in the map that has one.
+            var currentPktDevice = map.Last(test => test.PktDevice != null).PktDevice;
             var settings = this.applicationService.GetCurrentSettings();
 
             var amplitudeNormalLimit = this.applicationService.GetAmplitudeNormalLimit(settings, currentPktDevice.FwRevMajor, currentPktDevice.GetGenDevice);
