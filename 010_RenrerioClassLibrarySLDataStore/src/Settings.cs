@@ -2498,7 +2498,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
             // The chart choice is written here, and LoadReportFolderSettings reads it back from
             // the same attribute.
             WriteAttribute(writer, "reportoptionselected", reportOptionSelected);
-            writer.WriteValue(DsReports.IndexOf(System.Environment.MachineName) >= 0 ? DsReports.Substring(System.Environment.MachineName.Length + 1) : DsReports);
+            writer.WriteValue(DsReports);
             writer.WriteEndElement();
 
             writer.WriteStartElement("key");
@@ -2544,7 +2544,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
             writer.WriteStartElement("key");
             WriteAttribute(writer, "name", "exports");
             WriteAttribute(writer, "share", this.exportsShared);
-            writer.WriteValue(dsExports.IndexOf(System.Environment.MachineName) >= 0 ? dsExports.Substring(System.Environment.MachineName.Length + 1) : dsExports);
+            writer.WriteValue(dsExports);
             writer.WriteEndElement();
 
             writer.WriteEndElement();
