@@ -201,7 +201,7 @@ namespace Renrerio.DataContracts
     public EndUsersFlags Flags
     {
       get { return flags; }
-      set { flags = value; }
+      set { flags = value; OnPropertyChanged(new PropertyChangedEventArgs("Flags")); }
     }
 
     [DataMember]

@@ -96,7 +96,7 @@ namespace Renrerio.DataContracts
 		[DataMember]
 		public EndUsersFlags Flags
 		{	get{ return flags; }
-			set { flags = value; }
+			set { flags = value; OnPropertyChanged(new PropertyChangedEventArgs("Flags")); }
 		}
 		private WaveResultsStatus wvResultStatus;
 		[DataMember]
