@@ -148,12 +148,12 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
             if (this.fontBrush != null)
                 cloned.fontBrush = (Brush)this.fontBrush.Clone();
             cloned.fontColor = this.fontColor;
-            // Clone throws when fontFace or styleName is null, for example a default style built
+            // A null fontFace or styleName is copied as null, for example a default style built
             // on a machine without Arial or Times New Roman.
-            cloned.fontFace = (string)this.fontFace.Clone();
+            cloned.fontFace = this.fontFace == null ? null : (string)this.fontFace.Clone();
             cloned.fontSize = this.fontSize;
             cloned.fontStyle = this.fontStyle;
-            cloned.styleName = (string)this.styleName.Clone();
+            cloned.styleName = this.styleName == null ? null : (string)this.styleName.Clone();
             return cloned;
         }
 
