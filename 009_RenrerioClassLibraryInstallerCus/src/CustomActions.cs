@@ -373,14 +373,15 @@ namespace Renrerio.ClassLibrary.InstallerCustomAction {
             RegistryKey rootHklm = Registry.LocalMachine;
             RegistryKey subKey = null;
             RegistryKey subsubKey = null;
+            bool granted = false;
+            NTAccount everyone = new SecurityIdentifier(WellKnownSidType.WorldSid, null).
+                Translate(typeof(NTAccount)) as NTAccount;
 
             try {
                 // Turn off serial enumeration
                 subKey = rootHklm.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB",
                     RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.ChangePermissions);
                 RegistrySecurity mySecurity = subKey.GetAccessControl();
-                NTAccount everyone = new SecurityIdentifier(WellKnownSidType.WorldSid, null).
-                    Translate(typeof(NTAccount)) as NTAccount;
 
                 RegistryAccessRule myRule = new RegistryAccessRule(everyone.ToString(), RegistryRights.CreateSubKey,
                     InheritanceFlags.None, PropagationFlags.None, AccessControlType.Allow);
@@ -388,6 +389,7 @@ namespace Renrerio.ClassLibrary.InstallerCustomAction {
                 mySecurity.ModifyAccessRule(AccessControlModification.Set, myRule, out modified);
 
                 subKey.SetAccessControl(mySecurity);
+                granted = true;
 
                 // Create SI Labs VID/PID registry key if it doesn't exist
                 subsubKey = subKey.OpenSubKey(SILABS_PARENT_KEY);
@@ -424,6 +426,20 @@ namespace Renrerio.ClassLibrary.InstallerCustomAction {
                 mySecurity.ModifyAccessRule(AccessControlModification.Remove, myRule, out modified);
 
                 subKey.SetAccessControl(mySecurity);
+                granted = false;
+            } catch {
+                if (granted) {
+                    RegistryKey usbKey = rootHklm.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB",
+                        RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.ChangePermissions);
+                    RegistrySecurity usbSecurity = usbKey.GetAccessControl();
+                    usbSecurity.ModifyAccessRule(AccessControlModification.Remove,
+                        new RegistryAccessRule(everyone.ToString(), RegistryRights.CreateSubKey,
+                            InheritanceFlags.None, PropagationFlags.None, AccessControlType.Allow),
+                        out bool modified);
+                    usbKey.SetAccessControl(usbSecurity);
+                    usbKey.Close();
+                }
+                throw;
             }
 
             finally {
