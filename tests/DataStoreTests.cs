@@ -59,11 +59,13 @@ namespace DPNCheck.Tests
                 SensoryParams = AdvSensoryParamOptions.OnsetLatency | AdvSensoryParamOptions.PkToPkAmp | AdvSensoryParamOptions.OnsetCV,
                 ExportDestination = ExportDestination.ToEHR, IpAddress = "10.0.0.5", PortNumber = "2575", IsAutoExportEnabled = true,
                 IsLockLocalUser = true, IsCloudUpload = true, CustomerId = "C-42", HistoryPeriod = HistoryPeriod.Last30Days,
+                LastDPNCheck = new DateTime(2024, 7, 15, 15, 30, 0),
             };
             settings.Save(file);
 
             var loaded = new Settings(file);
             Assert.StartsWith(Path.Combine(dir, "share"), loaded.PathArchive);
+            Assert.Equal((settings.PathArchive, settings.LastDPNCheck), (loaded.PathArchive, loaded.LastDPNCheck));
             Assert.Equal(new object[] { dir, Path.Combine(dir, "share"), ReportChartOption.SeverityChart, 3, settings.SensoryParams,
                 ExportDestination.ToEHR, "10.0.0.5", "2575", true, true, true, "C-42", HistoryPeriod.Last30Days },
                 new object[] { loaded.PathPrivateFolder, loaded.PathShareFolder, loaded.ReportChartOptionSelected, loaded.PhyProfileId, loaded.SensoryParams,
@@ -87,6 +89,21 @@ namespace DPNCheck.Tests
             Assert.Equal(option, loaded.UseRecommended);
             Assert.Equal(type, loaded.NormalLimitsType);
             Assert.Equal(cvLimit, loaded.GetConductionVelocityNormalLimit(2, GenDevice.Two).CalcLLN(50, 170), 3);
+        }
+
+        [Fact]
+        public void NormalLimits_OptionAndCompensationChanges_ReachTheLimitsAtOnce()
+        {
+            string file = Path.Combine(NewDir(), "LowerLimitsNormal.xml");
+            var limits = new NormalLimits(file, false) { UseRecommended = NormalLimitsOption.UseMonographs };
+            limits.UseRecommended = NormalLimitsOption.UseMonographsAgeOnly;
+            Assert.Equal(49.3f - 0.13f * 50, limits.GetConductionVelocityNormalLimit(2, GenDevice.Two).CalcLLN(50, 170), 3);
+            limits.Save();
+            Assert.False(limits.GetConductionVelocityNormalLimit(2, GenDevice.Two).IsTemperatureCompensationEnabled);
+
+            limits.UseRecommended = NormalLimitsOption.UseStandardized;
+            limits.IsTemperateCompensationEnabled = true;
+            Assert.True(limits.GetConductionVelocityNormalLimit(2, GenDevice.Two).IsTemperatureCompensationEnabled);
         }
 
         [Fact]
@@ -164,6 +181,18 @@ namespace DPNCheck.Tests
         }
 
         [Fact]
+        public void ScreeningAmplitude_RecalculatedBelowThreshold_MarksAbsent()
+        {
+            var sensory = DataManager.FillStudyContainer(NewStudy(NewDir(), "P1", DateTime.Today), true).SensoryCollection[0];
+            for (int i = 0; i < sensory.VoltSamples.Length; i++) sensory.VoltSamples[i] = 0f;
+            sensory.VoltSamples[1] = 1.4e-6f;
+            sensory.NegativePeak = sensory.TimeSamples[1];
+            sensory.PositivePeak = sensory.TimeSamples[3];
+            sensory.AmpPeakToPeak = 1.6f; // the peaks give 1.4
+            Assert.Equal((WaveResultsStatus.Absent, 1.4f), (sensory.WaveResultStatus, (float)Math.Round(sensory.AmpPeakToPeak, 3)));
+        }
+
+        [Fact]
         public void EditedStudy_IsDirtyAndKeepsItsEditsOnceSaved()
         {
             // The study page's edits mark the study dirty; the main page's save writes them into the study file.
@@ -193,6 +222,7 @@ namespace DPNCheck.Tests
             var doc = new XmlDocument();
             doc.LoadXml(Encoding.Unicode.GetString(Convert.FromBase64String(File.ReadAllText(file))));
             Assert.Equal("P1", doc.SelectSingleNode("//PID/@ID").Value);
+            Assert.Equal("P1", new EMRExportData(file).Id);
             Assert.Equal(new[] { "Left leg:12:48", "Right leg:7:41" }, doc.SelectNodes("//OBX").Cast<XmlNode>()
                 .Select(o => o.Attributes["Site"].Value + ":" + o["Amplitude"].GetAttribute("Value") + ":" + o["ConductionVelocity"].GetAttribute("Value")));
         }

@@ -93,6 +93,28 @@ namespace DPNCheck.Tests
         }
 
         [Fact]
+        public void TableCell_WithTwoFontEscapes_IsDrawn()
+        {
+            Document doc = NewDocument(50);
+            var table = new Table(new DesignLocation(DesignUnit.InchesCurrent, 0, DesignUnit.InchesCurrent, 10),
+                new DesignSize(DesignUnit.Percentage, 60, DesignUnit.Inch, 0));
+            string face = FontFamily.GenericSansSerif.Name;
+            var cell = new TableCell($"ab#%@[{face}]xcd#%@[{face}]yef", 1, 1);
+            table.Header.Add(new ColumnHeader("Leg"));
+            table.Body.Add().Add(cell);
+            doc.Add(table);
+            using (var bmp = new Bitmap(850, 1100))
+            {
+                using (Graphics g = PageGraphics(bmp))
+                {
+                    doc.Layout(g);
+                    doc.Draw(g, 1);
+                }
+                Assert.True(Ink(bmp, Rect(cell)));
+            }
+        }
+
+        [Fact]
         public void NegativeCellSpacingAndTooTallHeader_AreRefused()
         {
             var table = new Table(new DesignLocation(), new DesignSize());

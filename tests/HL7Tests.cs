@@ -92,6 +92,12 @@ namespace DPNCheck.Tests
             adt.PID.GetPatientName(0).GivenName.Value = "Ann";
             string ack = HL7VersionFactory.GetParserOnHl7Message(adt).Parse();
             Assert.Matches(@"^MSH\|\^~\\&\|\|\|EHR\|\|\d{14}\|\|ACK\^A01\^ACK\|\d+\|\|2\.3\.1\rMSA\|AA\|MSG00042\r$", ack);
+
+            // A patient name with no given name is answered too.
+            var familyOnly = new ADT_A01();
+            familyOnly.MSH.MessageControlID.Value = "MSG00043";
+            familyOnly.PID.GetPatientName(0).FamilyLastName.FamilyName.Value = "Lee";
+            Assert.Contains("MSA|AA|MSG00043", HL7VersionFactory.GetParserOnHl7Message(familyOnly).Parse());
         }
     }
 }

@@ -73,6 +73,10 @@ namespace DPNCheck.Tests
         public void GuideChartIsDrawnUnlessBothLimitsAreAbsent()
         {
             var font = new Font("Arial", 8f);
+            Bitmap chart = PdfReportGenerator.GetDpnCheckInterpretatioChart(12, 47, 8, 41, 4, 40, font);
+            Assert.Equal((250, 250), (chart.Width, chart.Height));
+            Assert.NotEqual(0, chart.GetPixel(248, 248).A);
+            // The caller's font is still usable for the next chart.
             Assert.NotNull(PdfReportGenerator.GetDpnCheckInterpretatioChart(12, 47, 8, 41, 4, 40, font));
             Assert.Null(PdfReportGenerator.GetDpnCheckInterpretatioChart(12, 47, 8, 41, 0, float.NaN, font));
         }

@@ -98,6 +98,15 @@ namespace DPNCheck.Tests
         }
 
         [Fact]
+        public void OldPulsePacket_ImageReadsBack()
+        {
+            // Revision 1: id, size 16, revision, reporter serial, test date, study id "A", checksum (not checked).
+            byte[] old = { 0xFD, 16, 0, 1, 1, 0, 0, 0, 2, 0, 0, 0, 1, (byte)'A', 0, 0 };
+            var pulse = new PktPulse(new PktPulse(old, 0).Image, 0);
+            Assert.Equal((1, 2, "A"), (pulse.ReporterSerialNbr, pulse.TestDate, pulse.StudyMapInstanceId));
+        }
+
+        [Fact]
         public void TruncatedOrCorruptFile_IsRefused()
         {
             int end = 0;
