@@ -86,13 +86,13 @@ namespace Renrerio.AppLib.SLReporter
                     item.PktName = string.Empty;
 
                 item.Name = prop.Name;
-                var type2 = prop.GetValue(obj, null);
+                var value = prop.GetValue(obj, null);
                 // A null value matches none of these checks, so properties that are null are
                 // skipped entirely and the null test below never sees null.
-                if (type2 is byte || type2 is short || type2 is ushort || type2 is int || type2 is uint || type2 is string || type2 is float || type2 is double || type2 is decimal || type2 is System.DateTime)
+                if (value is byte || value is short || value is ushort || value is int || value is uint || value is string || value is float || value is double || value is decimal || value is System.DateTime)
                 {
-                    if (type2 != null)
-                        item.Value = type2.ToString();
+                    if (value != null)
+                        item.Value = value.ToString();
 
                     props.Add(item);
 

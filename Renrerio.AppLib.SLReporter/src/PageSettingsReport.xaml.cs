@@ -91,21 +91,10 @@ namespace Renrerio.AppLib.SLReporter
             btnEditSnippets.Click += BtnEditSnippets_Click;
 
             // Enable the controls per the Settings values.
-            RadioButton rbUS = rbMeasureUS;
-            RadioButton rbMetric = rbMeasureMetric;
-
-            RadioButton rbScale = rbSeverityScale;
-            RadioButton rbGuide = rbInterpretationGuide;
-            RadioButton rbNeither = rbNeitherChart;
-
-            CheckBox weightChk = chkWeightOption;
-            CheckBox practChk = chkPracticeOption;
-            CheckBox techChk = chkTechnicianOption;
-
             // A control stays enabled unless both IsLockLocalUser and IsSecureRemoteInstall are
             // set. This runs on Loaded, after PopulateUISettings re-enabled everything in the
             // constructor.
-            rbUS.IsEnabled = rbMetric.IsEnabled = rbScale.IsEnabled = rbGuide.IsEnabled = rbNeither.IsEnabled = techChk.IsEnabled = weightChk.IsEnabled = practChk.IsEnabled = !settings.IsLockLocalUser || !settings.IsSecureRemoteInstall;
+            rbMeasureUS.IsEnabled = rbMeasureMetric.IsEnabled = rbSeverityScale.IsEnabled = rbInterpretationGuide.IsEnabled = rbNeitherChart.IsEnabled = chkTechnicianOption.IsEnabled = chkWeightOption.IsEnabled = chkPracticeOption.IsEnabled = !settings.IsLockLocalUser || !settings.IsSecureRemoteInstall;
             // The weight option is always collapsed here, whatever IsWeightEnabled holds.
             chkWeightOption.Visibility = Visibility.Collapsed;
 
@@ -135,7 +124,6 @@ namespace Renrerio.AppLib.SLReporter
         {
             e.Handled = true;
 
-            var self = Window.GetWindow(btnEditSnippets);
             var dg = new DialogEditSnippets() { };
             dg.ShowDialog();
         }

@@ -723,15 +723,15 @@ namespace Renrerio.AppLib.SLReporter
             }
             else
             {
-                float nativeInmicroVoltValue = reportTest.PktSwResults.AmpPkToPk;
+                float resultValue = reportTest.PktSwResults.AmpPkToPk;
                 // The "0" format rounds to a whole number, so 12.6 prints as 13.
-                onAverageContent = nativeInmicroVoltValue.ToString( AMPLITUDE_FORMAT );
+                onAverageContent = resultValue.ToString( AMPLITUDE_FORMAT );
 
                 // CV is NaN when no velocity was measured; it then prints as "--".
                 if( !float.IsNaN( reportTest.PktSwResults.CV ) )
                 {
-                    nativeInmicroVoltValue = reportTest.PktSwResults.CV;
-                    velocityContent = nativeInmicroVoltValue.ToString( CONDUCTION_VELOCITY_FORMAT );
+                    resultValue = reportTest.PktSwResults.CV;
+                    velocityContent = resultValue.ToString( CONDUCTION_VELOCITY_FORMAT );
                 }
                 else
                     velocityContent = NO_VALUE_CONSTANT;

@@ -699,8 +699,8 @@ namespace Renrerio.AppLib.SLReporter
                                     item.TestStatus == TestStatus.OkAmplitudeOnly ||
                                     item.TestStatus == TestStatus.OkNR));
 
-                var leftTest = tests.Where(item => item.Limb == 1).OrderByDescending(item => item.TestDateTime).FirstOrDefault();
-                var rightTest = tests.Where(item => item.Limb == 2).OrderByDescending(item => item.TestDateTime).FirstOrDefault();
+                var leftTest = tests.Where(item => item.Limb == (byte)Limb.Left).OrderByDescending(item => item.TestDateTime).FirstOrDefault();
+                var rightTest = tests.Where(item => item.Limb == (byte)Limb.Right).OrderByDescending(item => item.TestDateTime).FirstOrDefault();
 
                 if (leftTest != null || rightTest != null)
                 {
@@ -747,8 +747,8 @@ namespace Renrerio.AppLib.SLReporter
                                                 item.TestStatus == TestStatus.OkAmplitudeOnly ||
                                                 item.TestStatus == TestStatus.OkNR));
 
-                var leftTest = tests.Where(item => item.Limb == 1).OrderByDescending(item => item.TestDateTime).FirstOrDefault();
-                var rightTest = tests.Where(item => item.Limb == 2).OrderByDescending(item => item.TestDateTime).FirstOrDefault();
+                var leftTest = tests.Where(item => item.Limb == (byte)Limb.Left).OrderByDescending(item => item.TestDateTime).FirstOrDefault();
+                var rightTest = tests.Where(item => item.Limb == (byte)Limb.Right).OrderByDescending(item => item.TestDateTime).FirstOrDefault();
 
                 if (leftTest != null || rightTest != null)
                 {

@@ -20,18 +20,18 @@ public class DateComparator: IDateComparator
   public bool IsThisMonth(DateTime date) {
     DateTime today = _clock.Today();
     // for the case of the first day of the month, use one day back
-    DateTime today2 = today.Day == 1 ? today.AddDays(-1) : today;
+    DateTime referenceDay = today.Day == 1 ? today.AddDays(-1) : today;
 
-    return date.Year == today2.Year && date.Month == today2.Month;
+    return date.Year == referenceDay.Year && date.Month == referenceDay.Month;
   }
 
   public bool IsLastMonth(DateTime date)
   {
-    DateTime today = _clock.Today().AddMonths(-1);
+    DateTime monthAgo = _clock.Today().AddMonths(-1);
 
     // The date with the same day number as today, one month back, is left out. For example, on 15
     // April, 15 March is excluded.
-    return date.Year == today.Year && date.Month == today.Month && date.Day != today.Day;
+    return date.Year == monthAgo.Year && date.Month == monthAgo.Month && date.Day != monthAgo.Day;
   }
 
   public bool IsOtherMonth(DateTime date)
