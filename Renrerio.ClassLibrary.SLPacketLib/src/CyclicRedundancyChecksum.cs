@@ -63,8 +63,8 @@ namespace Renrerio.ClassLibrary.SLPacketLib
         {
             // Both register bytes start at zero. The readonly fields are set here too, so they
             // hold a value even before the final assignment.
-            byte crchi = (byte)(crc_byte_high = 0);
-            byte crclo = (byte)(crc_byte_low = 0);
+            byte crchi = crc_byte_high = 0;
+            byte crclo = crc_byte_low = 0;
 
             if (isDecrement)
             {

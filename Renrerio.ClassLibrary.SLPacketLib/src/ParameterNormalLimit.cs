@@ -95,7 +95,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
             if((leftValue == 0 || rightValue == 0) && (leftValue > 0 || rightValue > 0))
                 return false;
 
-            val = (float) leftValue.Value / (float) rightValue.Value * 100f;
+            val = leftValue.Value / rightValue.Value * 100f;
 
             if(val < 100) {
                 return val >= (100 - BilateralDiffPercent);

@@ -40,7 +40,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
             this.PktId = (byte)PacketIds.ClientPkt;
             this.MapIndex = 0;
             this.Exception = null;
-            this.pktSize = 23;
+            this.pktSize = (int)PktSizes.ClientPkt;
             this.SerialNbr = String.Empty;
             this.ProductLine = (Byte)MapProduct.SL;
             this.SwRevMajor = 0;
@@ -90,7 +90,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
         #region Properties
         public Byte[] Packet {
             get {
-                Byte[] buffer = new Byte[23];
+                Byte[] buffer = new Byte[(int)PktSizes.ClientPkt];
                 Int32 index = 0;
 
                 buffer[index++] = (byte)PacketIds.ClientPkt;

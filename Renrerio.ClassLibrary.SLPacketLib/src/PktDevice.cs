@@ -67,7 +67,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
         /// missing counters are set to -1.
         /// </summary>
         public PktDevice(int pktIdx, byte[] usbBuffer, ushort odometer1, ushort odometer2) {
-            this.PktId = 2;
+            this.PktId = (byte)PacketIds.DevicePkt;
             this.MapIndex = 0;
             this.Exception = null;
 
@@ -94,7 +94,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
         }
 
         public PktDevice(int pktIdx, byte[] usbBuffer, ushort odometer1, ushort odometer2, ushort odometer3, ushort odometer4) {
-            this.PktId = 2;
+            this.PktId = (byte)PacketIds.DevicePkt;
             this.MapIndex = 0;
             this.Exception = null;
 
@@ -126,21 +126,21 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
         /// +23.
         /// </summary>
         public PktDevice(byte[] buffer, int index) {
-            // Id 130 is the device packet marked as pulse-recorded; 2 is the plain one.
-            if(buffer[index] == 130) {
+            // DevicexPkt is the device packet marked as pulse-recorded; DevicePkt is the plain one.
+            if(buffer[index] == (byte)PacketIds.DevicexPkt) {
                 isPulseRecorded = true;
             } else {
                 isPulseRecorded = false;
             }
 
-            this.PktId = 2;
+            this.PktId = (byte)PacketIds.DevicePkt;
             this.MapIndex = index;
             this.Exception = null;
             try {
                 // Any read failure is stored in Exception and rethrown with the packet index.
                 this.pktSize = MemoryMap.GetPacketSize(buffer, index);
 
-                if(buffer[index] != 2 && buffer[index] != 130) {
+                if(buffer[index] != (byte)PacketIds.DevicePkt && buffer[index] != (byte)PacketIds.DevicexPkt) {
                     throw new Exception(string.Format(Language.s_PacketExected, Language.s_Device, buffer[index], index));
                 }
 
@@ -185,9 +185,9 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
                 int index = 0;
 
                 if(!this.IsPulseRecorded) {
-                    buffer[index++] = 2;
+                    buffer[index++] = (byte)PacketIds.DevicePkt;
                 } else {
-                    buffer[index++] = 130;
+                    buffer[index++] = (byte)PacketIds.DevicexPkt;
                 }
 
                 // Length bytes are filled in after the body, once the final buffer length is

@@ -29,11 +29,11 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
         /// Defaults sites to 15 and 45 with the fixed stimulator-recorder distance.
         /// </summary>
         public PktLocation(float temperature, float tempDeviation) {
-            PktId = 8;
+            PktId = (byte)PacketIds.LocationPkt;
             MapIndex = 0;
             Exception = null;
 
-            pktSize = 17;
+            pktSize = (int)PktSizes.LocationPkt;
             StimSite = 15;
             RecordSite = 45;
             StimRecDistance = CDISTANCE_STIMULATOR_RECORDER;
@@ -46,14 +46,14 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
         /// +9 and +13.
         /// </summary>
         public PktLocation(Byte[] buffer, int index) {
-            PktId = 8;
+            PktId = (byte)PacketIds.LocationPkt;
             MapIndex = index;
             Exception = null;
 
             try {
                 pktSize = MemoryMap.GetPacketSize(buffer, index);
 
-                if(buffer[index] != 8) {
+                if(buffer[index] != (byte)PacketIds.LocationPkt) {
                     throw new Exception(string.Format(Language.s_PacketExected, Language.s_Location, buffer[index], index));
                 }
 
@@ -70,13 +70,13 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
      
         public byte[] Packet {
             get {
-                byte[] buffer = new byte[17];
+                byte[] buffer = new byte[(int)PktSizes.LocationPkt];
                 int index = 0;
 
-                buffer[index++] = 8;
+                buffer[index++] = (byte)PacketIds.LocationPkt;
 
                 // The length is fixed at 17, matching the buffer allocated above.
-                byte[] bytes = BitConverter.GetBytes((UInt16)17);
+                byte[] bytes = BitConverter.GetBytes((UInt16)PktSizes.LocationPkt);
                 buffer[index++] = bytes[0];
                 buffer[index++] = bytes[1];
 

@@ -29,7 +29,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
 
         //Ctor used to process files having a noise waveform
         public PktNoise(int pktIdx, byte[] usbBuffer) {
-            PktId = 9;
+            PktId = (byte)PacketIds.NoisePkt;
             MapIndex = 0;
             Exception = null;
 
@@ -43,14 +43,14 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
         }
 
         public PktNoise(byte[] buffer, int index) {
-            PktId = 9;
+            PktId = (byte)PacketIds.NoisePkt;
             MapIndex = index;
             Exception = null;
 
             try {
                 pktSize = MemoryMap.GetPacketSize(buffer, index);
 
-                if(buffer[index] != 9) {
+                if(buffer[index] != (byte)PacketIds.NoisePkt) {
                     throw new Exception(string.Format(Language.s_PacketExected, Language.s_Noise, buffer[index], index));
                 }
 
@@ -78,17 +78,17 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
             this.StartTime = 0;
             this.ShuntOffTime = 0;
             this.ProcessStartTime = 0;
-            ushort nbrBytes = BitConverter.ToUInt16(usbBuffer, index);
+            ushort nbrSamples = BitConverter.ToUInt16(usbBuffer, index);
 
-            if (nbrBytes == 0) {
+            if (nbrSamples == 0) {
                 this.VoltageSamples = null;
                 this.AcqDuration = 0;
                 return;
             }
 
             // Period divides the duration evenly over the samples, e.g. 20 / 200 = 0.1.
-            this.SamplingPeriod = this.AcqDuration / nbrBytes;
-            this.VoltageSamples = new float[nbrBytes];
+            this.SamplingPeriod = this.AcqDuration / nbrSamples;
+            this.VoltageSamples = new float[nbrSamples];
 
             index = pktIdxSamples;
             for(int count = 0; count < this.VoltageSamples.Length; count++) {
@@ -102,7 +102,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
                 } else if(voltage < -200.0f) {
                     voltage = -200.0f;
                 }
-                VoltageSamples[count] = (float)voltage / 1000000;//converting from uV to V
+                VoltageSamples[count] = voltage / 1000000;//converting from uV to V
                 index += 4;
             }
         }
@@ -130,7 +130,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
                 } else if(voltage < -200.0f) {
                     voltage = -200.0f;
                 }
-                VoltageSamples[count] = (float)voltage / 1000000;//converting from uV to V
+                VoltageSamples[count] = voltage / 1000000;//converting from uV to V
                 index += 4;
             }
         }
@@ -192,7 +192,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
                 var buffer = new byte[pktLen];
                 int index = 0;
 
-                buffer[index++] = 9;
+                buffer[index++] = (byte)PacketIds.NoisePkt;
 
                 byte[] bytes = BitConverter.GetBytes((UInt16)(pktLen));
                 buffer[index++] = bytes[0];
@@ -260,16 +260,16 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
             indx += MemoryMap.CopyBytes(buffer, indx, bytes);
 
             // The count is cast to 16 bits; it must agree with the buffer length from Packet.
-            UInt16 nbrBytes;
+            UInt16 nbrSamples;
             if(this.VoltageSamples == null) {
-                nbrBytes = 0;
+                nbrSamples = 0;
             } else {
-                nbrBytes = (UInt16)this.VoltageSamples.Length;
+                nbrSamples = (UInt16)this.VoltageSamples.Length;
             }
-            bytes = BitConverter.GetBytes(nbrBytes);
+            bytes = BitConverter.GetBytes(nbrSamples);
             indx += MemoryMap.CopyBytes(buffer, indx, bytes);
 
-            for(int i = 0; i < nbrBytes; i++) {
+            for(int i = 0; i < nbrSamples; i++) {
                 bytes = BitConverter.GetBytes(this.VoltageSamples[i]);
                 indx += MemoryMap.CopyBytes(buffer, indx, bytes);
             }

@@ -80,7 +80,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 		{
 			// Since recvd from the USB attached DDP, sequence
 			// and count are assumed ZERO.
-			PktId = 0;
+			PktId = (byte)PacketIds.ProductPkt;
 			MapIndex = 0;
 			Exception = null;
 
@@ -147,7 +147,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 				}
 
 				// PktId is set to zero just above, so this check never throws here.
-				if (PktId != 0x00)
+				if (PktId != PacketId)
 				{
 					throw new Exception(Resources.Localization.Language.s_expectedProductNotfound);
 				}
@@ -214,7 +214,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 				byte[] image = new byte[7 + bIdLength];
 
 				int index = 0;
-				image[index++] = 0x00;
+				image[index++] = (byte)PacketIds.ProductPkt;
 				byte[] packetSize = BitConverter.GetBytes((ushort)image.Length);
 				image[index++] = packetSize[0];
 				image[index++] = packetSize[1];

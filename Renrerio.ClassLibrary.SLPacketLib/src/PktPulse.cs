@@ -128,7 +128,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 		public PktPulse(MemoryMap map, PktTest mapTest)
 		{
 			MapIndex = 0;
-			PktId = 0xFD;
+			PktId = (byte)PacketIds.PulsePkt;
 			pktSize = 36;
 			PulseRev = CPULSEMAPREVNBR;
 
@@ -202,14 +202,14 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 		{
 			// Since read from a memory binary file,
 			// assume packet sequence and count are irrelevant.
-			PktId = 0xFD;
+			PktId = (byte)PacketIds.PulsePkt;
 			MapIndex = index;
 			Exception = null;
 
 			try
 			{
 				pktSize = MemoryMap.GetPacketSize(buffer, index);
-				if (buffer[index] != 0xFD)
+				if (buffer[index] != (byte)PacketIds.PulsePkt)
 				{
 					throw new Exception(String.Format(Resources.Localization.Language.s_PacketExected, Resources.Localization.Language.s_Pulse, buffer[index], index));
 				}
@@ -362,7 +362,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 				}
 
 				// Image throws if StudyMapInstanceId is null.
-				if (PulseRev < 0x02)
+				if (PulseRev < CPULSEMAPREVNBR2)
 				{
 					return ConvertPacketToByteArrayOld(byteStudyIdentifier);
 				}
@@ -383,7 +383,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 			ushort packetSize = (ushort)(1 + 2 + 1 + 1 + 4 + 4 + 1 + byteStudyIdentifier.Length + 4 + 4 + 1 + 1 + 1 + 1 + 2 + 4 + 4);
 			byte[] image = new byte[packetSize];
 			int index = 0;
-			image[index++] = 0xFD;
+			image[index++] = (byte)PacketIds.PulsePkt;
 
 			// packet size for this packet
 			byte[] temp = BitConverter.GetBytes(packetSize);
@@ -442,7 +442,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 			int index = 0;
 			ushort usChecksum = 0;
 
-			image[index] = 0xFD;
+			image[index] = (byte)PacketIds.PulsePkt;
 			usChecksum += image[index++];
 
 			byte[] temp = BitConverter.GetBytes((ushort)(15 + byteStudyIdentifier.Length));

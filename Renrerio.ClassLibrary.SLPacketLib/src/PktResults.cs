@@ -13,7 +13,6 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 		/// The constant 90 represents the number for cv constant cutoff limit cases
 		/// For cases with an age range of 11 to 19 inclusive, the constant is 91 for both
 		/// genders, but for both definitions, the age must be greater than 10.5 years to be a case.
-		/// DE12962
 		/// </summary>
 		public const float CCONSTANTCUTOFFLIMIT = 90.0F;
 
@@ -115,7 +114,6 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 
 		/// <summary>
 		/// Flag indicating whether the result was calculated with a constant 90 term.
-		/// DE12962
 		/// </summary>
 		public bool IsWarningConstantCutoff { get; set; }
 
@@ -123,7 +121,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 
 		public PktResults()
 		{
-			PktId = 0x2A;
+			PktId = (byte)PacketIds.ResultsPkt;
 			// The size comes from the fixed 27-byte image, so it is the same for every instance.
 			pktSize = ConvertPacketToByteArray().Length;
 			MapIndex = -1;
@@ -207,21 +205,21 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 		/// <param name="lowerLimit">out parameter containing the calculation of the lower limit, normally NaN, for the CV</param>
 		private void InitializeLeft(PktTest leftTest, ParameterNormalLimit cvLLN, out float upperLimit, out float lowerLimit)
 		{
-			// DE12962: Initializer for the upper and lower and result flag for the constant cutoff
+			// Initializer for the upper and lower and result flag for the constant cutoff
 			upperLimit = float.NaN;
 			lowerLimit = float.NaN;
 
 			if (leftTest != null)
 			{
-				// DE12962: Check version
+				// Check version
 				if (leftTest.PktDevice.GetGenDevice == GenDevice.Two || leftTest.PktDevice.FwRevMajor >= 2)
 				{
-					// DE12962: constant upper limit
+					// constant upper limit
 					upperLimit = 89.9999F;
 				}
 				else
 				{
-					// DE12962: constant cutoff if version <2
+					// constant cutoff if version <2
 					// Set the constant cutoff lower limit independent of CV logic
 					lowerLimit = CCONSTANTCUTOFFLIMIT;
 				}
@@ -248,23 +246,23 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 		/// <param name="lowerLimit">out parameter containing the calculation of the lower limit, normally NaN, for the CV</param>
 		private void InitializeRight(PktTest rightTest, ParameterNormalLimit cvLLN, out float upperLimit, out float lowerLimit)
 		{
-			// DE12962: Initializer for the upper and lower and result flag for the constant cutoff
+			// Initializer for the upper and lower and result flag for the constant cutoff
 			upperLimit = float.NaN;
 			lowerLimit = float.NaN;
 
 			if (rightTest != null)
 			{
-				// DE12962: Check version; a test without device gets no exclusion data
+				// Check version; a test without device gets no exclusion data
 				if (rightTest.PktDevice != null)
 				{
 					if (rightTest.PktDevice.GetGenDevice == GenDevice.Two || rightTest.PktDevice.FwRevMajor >= 2)
 					{
-						// DE12962: constant upper limit
+						// constant upper limit
 						upperLimit = 89.9999F;
 					}
 					else
 					{
-						// DE12962: constant cutoff if version <2
+						// constant cutoff if version <2
 						lowerLimit = CCONSTANTCUTOFFLIMIT;
 					}
 				}
@@ -320,7 +318,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 					}
 					else if (dAmpNormalLimit < 2)
 					{
-						// DE12962: Check that we do not issue the diagnostic study to subject with age under 2
+						// Check that we do not issue the diagnostic study to subject with age under 2
 						AmpNormalLimit = 2;
 					}
 					else
@@ -334,11 +332,11 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 			// CV
 			if (cvLLN != null)
 			{
-				// DE12962: set height null when height exceed 244 (stats tables maximum height)
+				// set height null when height exceed 244 (stats tables maximum height)
 				// Each index in table refers to height range of (144,145 ... 244)
-				uint? uiHeight = Height == 0 || Height > 244 ? null : (uint?)Height;
+				uint? uiHeight = Height == 0 || Height > ParameterNormalLimit.MAX_HEIGHT_IN_CM ? null : (uint?)Height;
 
-				// DE12962: calculate the value with upper limit and lower the limit of constant is applied, normally NaN is the lower the limit
+				// calculate the value with upper limit and lower the limit of constant is applied, normally NaN is the lower the limit
 				// The last parameter is an out parameter brings information of constant applied
 				bool bIsConstant;
 				// IsWarningConstantCutoff is updated only when a limit comes back, so a NaN result
@@ -347,7 +345,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 				if (!float.IsNaN(dCVNormalLimit))
 				{
 					CVNormalLimit = (ushort)Math.Round(dCVNormalLimit);
-					// DE12962: set the out bIsConstant to the member variable
+					// set the out bIsConstant to the member variable
 					IsWarningConstantCutoff = bIsConstant;
 				}
 			}
@@ -368,21 +366,21 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 				// Offsets below follow the fixed layout. A packet shorter than 27 bytes makes the
 				// reads throw, and the catch wraps the error.
 				pktSize = MemoryMap.GetPacketSize(buffer, index);
-				if (buffer[index] != 0x2A)
+				if (buffer[index] != (byte)PacketIds.ResultsPkt)
 				{
 					throw new Exception(String.Format(Resources.Localization.Language.s_PacketExected, Resources.Localization.Language.s_Results, buffer[index], index));
 				}
 
-				Gender = (Gender)buffer[index + 3];
-				Age = buffer[index + 4];
-				Height = buffer[index + 5];
-				Flags = (ResultsFlags)buffer[index + 6];
-				AmpNormalLimit = BitConverter.ToUInt16(buffer, index + 7);
-				CVNormalLimit = BitConverter.ToUInt16(buffer, index + 9);
-				AmpLeft = BitConverter.ToSingle(buffer, index + 11);
-				AmpRight = BitConverter.ToSingle(buffer, index + 15);
-				CVLeft = BitConverter.ToSingle(buffer, index + 19);
-				CVRight = BitConverter.ToSingle(buffer, index + 23);
+				Gender = (Gender)buffer[index + CGENDEROFFSET];
+				Age = buffer[index + CAGEOFFSET];
+				Height = buffer[index + CHEIGHTOFFSET];
+				Flags = (ResultsFlags)buffer[index + CFLAGSOFFSET];
+				AmpNormalLimit = BitConverter.ToUInt16(buffer, index + CAMPNLOFFSET);
+				CVNormalLimit = BitConverter.ToUInt16(buffer, index + CCVNLOFFSET);
+				AmpLeft = BitConverter.ToSingle(buffer, index + CAMPLEFTOFFSET);
+				AmpRight = BitConverter.ToSingle(buffer, index + CAMPRIGHTOFFSET);
+				CVLeft = BitConverter.ToSingle(buffer, index + CCVLEFTOFFSET);
+				CVRight = BitConverter.ToSingle(buffer, index + CCVRIGHTOFFSET);
 			}
 			catch (Exception ex)
 			{
@@ -410,39 +408,39 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 		{
 			// Layout: id, size, gender, age, height, flags, two ushort limits, then four floats.
 			// That is 11 + 16 = 27 bytes.
-			byte[] image = new byte[27];
+			byte[] image = new byte[(int)PktSizes.ResultsPkt];
 
 			// Productised with sequence and count set
 			// to zero: components are browsed from
 			// the state binary file.
-			image[0] = 0x2A;
-			byte[] packetSize = BitConverter.GetBytes((ushort)image.Length);
-			image[1] = packetSize[0];
-			image[2] = packetSize[1];
+			image[0] = (byte)PacketIds.ResultsPkt;
+			byte[] bytes = BitConverter.GetBytes((ushort)image.Length);
+			image[1] = bytes[0];
+			image[2] = bytes[1];
 
-			image[3] = (byte)Gender;
-			image[4] = Age;
-			image[5] = Height;
-			image[6] = (byte)Flags;
+			image[CGENDEROFFSET] = (byte)Gender;
+			image[CAGEOFFSET] = Age;
+			image[CHEIGHTOFFSET] = Height;
+			image[CFLAGSOFFSET] = (byte)Flags;
 
-			packetSize = BitConverter.GetBytes(AmpNormalLimit);
-			MemoryMap.CopyBytes(image, 7, packetSize);
+			bytes = BitConverter.GetBytes(AmpNormalLimit);
+			MemoryMap.CopyBytes(image, CAMPNLOFFSET, bytes);
 
-			packetSize = BitConverter.GetBytes(CVNormalLimit);
-			MemoryMap.CopyBytes(image, 9, packetSize);
+			bytes = BitConverter.GetBytes(CVNormalLimit);
+			MemoryMap.CopyBytes(image, CCVNLOFFSET, bytes);
 
 			// The reader takes AmpRight from offset 15, the same slot written here.
-			packetSize = BitConverter.GetBytes(AmpLeft);
-			MemoryMap.CopyBytes(image, 11, packetSize);
+			bytes = BitConverter.GetBytes(AmpLeft);
+			MemoryMap.CopyBytes(image, CAMPLEFTOFFSET, bytes);
 
-			packetSize = BitConverter.GetBytes(AmpRight);
-			MemoryMap.CopyBytes(image, 15, packetSize);
+			bytes = BitConverter.GetBytes(AmpRight);
+			MemoryMap.CopyBytes(image, CAMPRIGHTOFFSET, bytes);
 
-			packetSize = BitConverter.GetBytes(CVLeft);
-			MemoryMap.CopyBytes(image, 19, packetSize);
+			bytes = BitConverter.GetBytes(CVLeft);
+			MemoryMap.CopyBytes(image, CCVLEFTOFFSET, bytes);
 
-			packetSize = BitConverter.GetBytes(CVRight);
-			MemoryMap.CopyBytes(image, 23, packetSize);
+			bytes = BitConverter.GetBytes(CVRight);
+			MemoryMap.CopyBytes(image, CCVRIGHTOFFSET, bytes);
 
 			return image;
 		}

@@ -60,7 +60,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 		/// <param name="reviewResponse">The review response result.</param>
 		public PktReviewResults(DateTime dtResultOn, string reviewResponse)
 		{
-			PktId = 0x28;
+			PktId = (byte)PacketIds.ReviewResponsePkt;
 			pktSize = 9;
 			ResultOn = UnixUtcTime.ToUnixUtcTime(dtResultOn);
 			State = ReviewRequestState.Submitting;		// defaults to submitting
@@ -85,7 +85,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 
 			try
 			{
-				if (buffer[index] != 0x28)
+				if (buffer[index] != (byte)PacketIds.ReviewResponsePkt)
 				{
 					throw new Exception(Resources.Localization.Language.s_ExpectingReviewResponsePacketId);
 				}
@@ -174,16 +174,16 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 				byte[] image = new byte[pktSize];
 
 				int index = 0;
-				image[index++] = 0x28;
+				image[index++] = (byte)PacketIds.ReviewResponsePkt;
 				// the size of this packet
-				byte[] packetSize = BitConverter.GetBytes((ushort)image.Length);
-				image[index++] = packetSize[0];
-				image[index++] = packetSize[1];
+				byte[] bytes = BitConverter.GetBytes((ushort)image.Length);
+				image[index++] = bytes[0];
+				image[index++] = bytes[1];
 
-				packetSize = BitConverter.GetBytes(ResultOn);
-				for (int i = 0; i < packetSize.Length; ++i)
+				bytes = BitConverter.GetBytes(ResultOn);
+				for (int i = 0; i < bytes.Length; ++i)
 				{
-					image[index++] = packetSize[i];
+					image[index++] = bytes[i];
 				}
 
 				image[index++] = (byte)State;

@@ -102,7 +102,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 
         public PktSettings()
         {
-            PktId = 0x29;
+            PktId = (byte)PacketIds.SettingsPkt;
             MapIndex = 0;
             Exception = null;
             // Size with every string empty: header 3, UTC 4, units 1, five length bytes, locale 4,
@@ -115,7 +115,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
             TimeSpan ts = dt.Subtract(dt.ToUniversalTime());
 
             UtcDifference = (int)ts.TotalMinutes;
-            MeasureUnits = 1; // metric
+            MeasureUnits = (byte)DataContracts.MeasureUnits.Metric;
             DateFormat = "M/d/yyyy";
             TimeFormat = "hh:mm:ss";
             PracticeName = string.Empty;
@@ -151,7 +151,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
         // Settings are not above 255 bytes of UTF-16
         public PktSettings(byte[] buffer, int index)
         {
-            PktId = 0x29;
+            PktId = (byte)PacketIds.SettingsPkt;
             MapIndex = index;
             Exception = null;
 
@@ -161,7 +161,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 
                 // A wrong id is reported with the localised "packet expected" text and then
                 // wrapped again by the catch below.
-                if (buffer[index] != 0x029)
+                if (buffer[index] != (byte)PacketIds.SettingsPkt)
                     throw new Exception(string.Format(Language.s_PacketExected, Language.s_Settings, buffer[index], index));
 
                 // Offset 3 skips the id byte and the 2-byte length.
@@ -235,7 +235,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
                 byte[] buffer = new byte[noOfBytes];
 
                 int currIdx = 0;
-                buffer[currIdx++] = 0x029;
+                buffer[currIdx++] = (byte)PacketIds.SettingsPkt;
 
                 // The length field holds the whole packet size, header included, as a
                 // little-endian ushort.

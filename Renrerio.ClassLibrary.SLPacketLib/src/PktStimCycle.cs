@@ -88,10 +88,10 @@ namespace Renrerio.ClassLibrary.SLPacketLib
         private PktStimCycle(int cycleNbr, int pktIdx, byte[] usbBuffer)
         {
             // Both constructors set id 0x15, not PULSESTIMCYCLEPACKETID.
-            PktId = 0x15;
+            PktId = (byte)PacketIds.StimCyclePkt;
             MapIndex = 0;
             Exception = null;
-            pktSize = 0x11;
+            pktSize = (int)PktSizes.StimCyclePkt;
             // Cycles are packed 10 bytes each after one leading byte, e.g. cycle 2 starts at
             // pktIdx + 21.
             int dataIdx = pktIdx + 1 + cycleNbr * 10;
@@ -105,14 +105,14 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 
         public PktStimCycle(byte[] buffer, int index)
         {
-            PktId = 0x15;
+            PktId = (byte)PacketIds.StimCyclePkt;
             MapIndex = index;
             Exception = null;
 
             try
             {
                 pktSize = MemoryMap.GetPacketSize(buffer, index);
-                if (buffer[index] != 0x15)
+                if (buffer[index] != (byte)PacketIds.StimCyclePkt)
                     throw new Exception(string.Format(Language.s_PacketExected, Language.s_StimCycle, buffer[index], index));
 
                 // In the standalone packet the currents are full 4-byte floats, unlike the pulse
@@ -134,10 +134,10 @@ namespace Renrerio.ClassLibrary.SLPacketLib
         {
             get
             {
-                byte[] buffer = new byte[0x11];
+                byte[] buffer = new byte[(int)PktSizes.StimCyclePkt];
 
                 int currIdx = 0;
-                buffer[currIdx++] = 0x15;
+                buffer[currIdx++] = (byte)PacketIds.StimCyclePkt;
                 // The length is filled in at the end, after the buffer size is known.
                 currIdx += 0x2;
 

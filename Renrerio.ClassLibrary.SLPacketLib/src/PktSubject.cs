@@ -117,7 +117,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 
         public PktSubject()
         {
-            PktId = 0x04;
+            PktId = (byte)PacketIds.SubjectPkt;
             MapIndex = 0;
             Exception = null;
             // 27 matches the fixed part counted by Packet: header 3, nine length bytes (notes
@@ -143,14 +143,14 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 
         public PktSubject(byte[] buffer, int index)
         {
-            PktId = 0x04;
+            PktId = (byte)PacketIds.SubjectPkt;
             MapIndex = index;
             Exception = null;
 
             try
             {
                 pktSize = MemoryMap.GetPacketSize(buffer, index);
-                if (buffer[index] != 0x04)
+                if (buffer[index] != (byte)PacketIds.SubjectPkt)
                     throw new Exception(string.Format(Language.s_PacketExected, Language.s_Subject, buffer[index], index));
 
                 // Skip the id byte and the 2-byte length.
@@ -301,7 +301,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
                 // Packet index (0:PacketTypeID)
                 int currIdx = 0;
                 // Packet Identifier
-                buffer[currIdx++] = 0x04;
+                buffer[currIdx++] = (byte)PacketIds.SubjectPkt;
 
                 // Packet lenth 
                 byte[] hl = BitConverter.GetBytes((ushort)packetSize);

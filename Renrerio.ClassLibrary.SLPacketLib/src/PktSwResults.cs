@@ -64,7 +64,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
                     {
                         // Fixed distance over corrected onset time, e.g. onset 0.0049 plus
                         // correction 0.0001 gives 92.2 / 0.005 = 18440.
-                        rawCv = (92.2f) / (Onset + FilterCorrection);
+                        rawCv = PktLocation.CDISTANCE_STIMULATOR_RECORDER / (Onset + FilterCorrection);
                     }
                 }
 
@@ -88,7 +88,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
         public PktSwResults(int pktIdx, byte[] usbBuffer, int idxOnset, int idxNegPk, int idxPosPk, float cv, float amp, float filterCorrection)
         {
             Parent = null;
-            PktId = 0x14;
+            PktId = (byte)PacketIds.SwResultsPkt;
             MapIndex = 0;
             Exception = null;
             // Fixed 0x33 = 51 bytes without samples; the pulse snap constructor sets this and does
@@ -103,12 +103,12 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 
             // The inner noise block size is read from the pulse snap header, unless the source is
             // post-outlier, where 65 is forced.
-            ushort pktNoisePacketSize = BitConverter.ToUInt16(usbBuffer, pktIdx + 0x1);
+            ushort nbrSamples = BitConverter.ToUInt16(usbBuffer, pktIdx + 0x1);
             if (this.WaveformSource == WaveformSource.MeasurementPostOutlier)
             {
-                pktNoisePacketSize = (65);
+                nbrSamples = (65);
             }
-            this.Initialize(pktIdx + 0x7, usbBuffer, pktNoisePacketSize);
+            this.Initialize(pktIdx + 0x7, usbBuffer, nbrSamples);
             if (this.VoltageSamples != null)
             {
                 // Sample indices are turned into times by multiplying by the sampling period set
@@ -128,7 +128,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
         public PktSwResults(byte[] buffer, int index, float filterCorrection)
         {
             Parent = null;
-            PktId = 0x14;
+            PktId = (byte)PacketIds.SwResultsPkt;
             MapIndex = index;
             Exception = null;
             FilterCorrection = filterCorrection;
@@ -137,7 +137,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
             {
                 pktSize = MemoryMap.GetPacketSize(buffer, index);
 
-                if (buffer[index] != 0x14)
+                if (buffer[index] != (byte)PacketIds.SwResultsPkt)
                     throw new Exception(Resources.Localization.Language.s_ExpectedSwResultsPacket);
 
                 // The checksum covers the packet up to, but not including, its last 2 bytes.
@@ -186,7 +186,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
                 byte[] buffer = new byte[packetSize];
 
                 int currIdx = 0;
-                buffer[currIdx++] = 0x14;
+                buffer[currIdx++] = (byte)PacketIds.SwResultsPkt;
 
                 byte[] hl = BitConverter.GetBytes((ushort)packetSize);
                 buffer[currIdx++] = hl[0];
@@ -236,7 +236,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 
                 var idx = 0;
 
-                buffer[idx++] = 0x04;
+                buffer[idx++] = PULSESNAPPACKETID;
 
                 // This length counts samples, not bytes.
                 var hl = BitConverter.GetBytes((ushort)VoltageSamples.Length);

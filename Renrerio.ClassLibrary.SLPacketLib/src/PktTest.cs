@@ -167,14 +167,14 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
             // A non-zero byte 3 marks a newer device buffer layout, which carries four status
             // words in its own section instead of two words in the test section.
             byte iDeviceBufferVersion = usbBuffer[3];
-            Int32 indexTest = idxPktIds[2];
+            Int32 indexTest = idxPktIds[(int)UsbPacketIndex.Test];
 
             this.PktId = (Byte)PacketIds.TestPkt;
             this.MapIndex = 0;
             this.Exception = null;
             // Only the fixed 32-byte part is counted here; the size of the sub-packets is not
             // added.
-            this.pktSize = 32;
+            this.pktSize = (int)PktSizes.TestPkt;
             // This buffer carries no limb, nerve or test type, so fixed defaults are set.
             this.Limb = this.LimbValue = (Byte)DataContracts.Limb.Right;
             this.Nerve = (byte)DataContracts.Nerve.Unknown;
@@ -201,39 +201,39 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
             this.pktClient = new PktClient(pktClient);
 
             if (iDeviceBufferVersion > 0) {
-                Int32 indexDevice = idxPktIds[6];
-                pktDevice = new PktDevice(idxPktIds[1], usbBuffer,
-                                          (UInt16)BitConverter.ToUInt16(usbBuffer, indexDevice + 1),
-                                          (UInt16)BitConverter.ToUInt16(usbBuffer, indexDevice + 3),
-                                          (UInt16)BitConverter.ToUInt16(usbBuffer, indexDevice + 5),
-                                          (UInt16)BitConverter.ToUInt16(usbBuffer, indexDevice + 7));
+                Int32 indexDevice = idxPktIds[(int)UsbPacketIndex.Odometers];
+                pktDevice = new PktDevice(idxPktIds[(int)UsbPacketIndex.Device], usbBuffer,
+                                          BitConverter.ToUInt16(usbBuffer, indexDevice + 1),
+                                          BitConverter.ToUInt16(usbBuffer, indexDevice + 3),
+                                          BitConverter.ToUInt16(usbBuffer, indexDevice + 5),
+                                          BitConverter.ToUInt16(usbBuffer, indexDevice + 7));
             } else {
-                var deviceStatus = (UInt16)BitConverter.ToUInt16(usbBuffer, idxPktIds[2] + 31);
-                var bootloaderStatus = (UInt16)BitConverter.ToUInt16(usbBuffer, idxPktIds[2] + 33);
-                pktDevice = new PktDevice(idxPktIds[1], usbBuffer, deviceStatus, bootloaderStatus);
+                var deviceStatus = BitConverter.ToUInt16(usbBuffer, idxPktIds[(int)UsbPacketIndex.Test] + 31);
+                var bootloaderStatus = BitConverter.ToUInt16(usbBuffer, idxPktIds[(int)UsbPacketIndex.Test] + 33);
+                pktDevice = new PktDevice(idxPktIds[(int)UsbPacketIndex.Device], usbBuffer, deviceStatus, bootloaderStatus);
             }
 
-            float temp = BitConverter.ToSingle(usbBuffer, idxPktIds[2] + 19);
-            float dev = BitConverter.ToSingle(usbBuffer, idxPktIds[2] + 23);
+            float temp = BitConverter.ToSingle(usbBuffer, idxPktIds[(int)UsbPacketIndex.Test] + 19);
+            float dev = BitConverter.ToSingle(usbBuffer, idxPktIds[(int)UsbPacketIndex.Test] + 23);
 
             pktLocation = new PktLocation(temp, dev);
 
-            // The correction and the amplitude are 16-bit whole numbers, so the NaN check below
-            // never finds NaN and leaves amp as read.
-            float resultCFilterCorrection = BitConverter.ToUInt16(usbBuffer, idxPktIds[2] + 29);
-            float amp = BitConverter.ToUInt16(usbBuffer, idxPktIds[2] + 27);
+            // The CV and the amplitude are 16-bit whole numbers, so the NaN check below
+            // never finds NaN and leaves cv as read.
+            float amp = BitConverter.ToUInt16(usbBuffer, idxPktIds[(int)UsbPacketIndex.Test] + 29);
+            float cv = BitConverter.ToUInt16(usbBuffer, idxPktIds[(int)UsbPacketIndex.Test] + 27);
 
-            if (TestStatus == TestStatus.OkAmplitudeOnly && !Single.IsNaN(amp)) {
-                amp = float.NaN;
+            if (TestStatus == TestStatus.OkAmplitudeOnly && !Single.IsNaN(cv)) {
+                cv = float.NaN;
             }
              float resultCorrectionFactor = pktDevice.GetGenDevice == GenDevice.Two || pktDevice.FwRevMajor >= (byte)2 ? CFILTER_CORRECTION_B : CFILTER_CORRECTION_A;
 
-            pktSwResults = new PktSwResults(idxPktIds[4], usbBuffer, OnsetIndex, NegPeakIndex, PosPeakIndex, amp, resultCFilterCorrection,
+            pktSwResults = new PktSwResults(idxPktIds[(int)UsbPacketIndex.Swave], usbBuffer, OnsetIndex, NegPeakIndex, PosPeakIndex, cv, amp,
                                      resultCorrectionFactor);
             pktSwResults.Parent = this;
-            pktNoise = new PktNoise(idxPktIds[3], usbBuffer);
+            pktNoise = new PktNoise(idxPktIds[(int)UsbPacketIndex.Noise], usbBuffer);
 
-            stimCycles = PktStimCycle.LoadStimCycles(idxPktIds[5], usbBuffer, StimuliCount);
+            stimCycles = PktStimCycle.LoadStimCycles(idxPktIds[(int)UsbPacketIndex.StimCycle], usbBuffer, StimuliCount);
         }
         #endregion
 
@@ -278,7 +278,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
         /// </summary>
         public byte[] Packet {
             get {
-                Byte[] buffer = new Byte[32];
+                Byte[] buffer = new Byte[(int)PktSizes.TestPkt];
                 Int32 index = 0;
 
                 buffer[index++] = (Byte)PacketIds.TestPkt;

@@ -121,8 +121,8 @@ namespace Renrerio.ClassLibrary.SLPacketLib
             DOB = subject.DOB;
             Nerve = DataContracts.SearchRecord.DEFAULT_NERVE; // 2021-08-31: No longer stored in packet
             SourceFile = mapSL.FileName;
-            IsEHRExportSuccess = mapSL.PktSettings.EHRExportStatus == 1;
-            IsEHRExportFailure = mapSL.PktSettings.EHRExportStatus == 2;
+            IsEHRExportSuccess = mapSL.PktSettings.EHRExportStatus == (byte)DataContracts.EHRExportStatus.ExportSuccess;
+            IsEHRExportFailure = mapSL.PktSettings.EHRExportStatus == (byte)DataContracts.EHRExportStatus.ExportFailure;
             // A file without a review results packet reports NA.
             RequestState = mapSL.PktReviewResults == null ? ReviewRequestState.NA : mapSL.PktReviewResults.State;
             // Counts down once per test whose pulse is already recorded. IsPulsePosted becomes
@@ -139,8 +139,8 @@ namespace Renrerio.ClassLibrary.SLPacketLib
                 // out-of-order tests still give the latest count.
                 foreach (var test in mapSL)
                 {
-                    if (test.PktDevice.SerialNbr == sn && (Int32)test.PktDevice.LifeTimeTestOrdinal > DeviceTestOrdinal)
-                        DeviceTestOrdinal = (Int32)test.PktDevice.LifeTimeTestOrdinal;
+                    if (test.PktDevice.SerialNbr == sn && test.PktDevice.LifeTimeTestOrdinal > DeviceTestOrdinal)
+                        DeviceTestOrdinal = test.PktDevice.LifeTimeTestOrdinal;
                     if (test.PktDevice.IsPulseRecorded)
                         nbrTests--;
                 }

@@ -58,7 +58,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
                     var swResultBytes = mapTest.PktSwResults.PulsePacket;
                     var stimCycleBytes = GetStimCyclesBytes();
                     pktBytes = new byte[productBytes.Length + deviceBytes.Length + testBytes.Length + noiseBytes.Length +
-                                        swResultBytes.Length + stimCycleBytes.Length + buffer.Length + 3/*3 bytes for the eod*/];
+                                        swResultBytes.Length + stimCycleBytes.Length + buffer.Length + (int)PktSizes.CrcPkt];
                     idxPktBytes = 0;
                     idxPktBytes += MemoryMap.CopyBytes(pktBytes, idxPktBytes, buffer);
                     idxPktBytes += MemoryMap.CopyBytes(pktBytes, idxPktBytes, productBytes);
@@ -70,7 +70,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
                 }
                 else
                 {
-                    pktBytes = new byte[buffer.Length + 3/*3 bytes for the eod*/];
+                    pktBytes = new byte[buffer.Length + (int)PktSizes.CrcPkt];
                     idxPktBytes = 0;
                     idxPktBytes += MemoryMap.CopyBytes(pktBytes, idxPktBytes, buffer);
                 }
@@ -80,8 +80,8 @@ namespace Renrerio.ClassLibrary.SLPacketLib
                 {
                     crc += pktBytes[idx];
                 }
-                // 29 equals PacketIds.CrcPkt (0x1D), which opens the 3-byte end-of-data packet.
-                pktBytes[idxPktBytes++] = 29;
+                // PacketIds.CrcPkt opens the 3-byte end-of-data packet.
+                pktBytes[idxPktBytes++] = (byte)PacketIds.CrcPkt;
                 byte[] crcbytes = BitConverter.GetBytes(crc);
                 pktBytes[idxPktBytes++] = crcbytes[0];
                 pktBytes[idxPktBytes++] = crcbytes[1];
@@ -99,8 +99,7 @@ namespace Renrerio.ClassLibrary.SLPacketLib
             {
                 int idxBytes = 0;
                 byte[] bytes = new byte[1/*packet identifier*/ + mapTest.StimCycles.Count * 10];
-                // 5 is written here as the stim cycle block id.
-                bytes[idxBytes++] = 5;
+                bytes[idxBytes++] = PktStimCycle.PULSESTIMCYCLEPACKETID;
                 for (int idx = 0; idx < mapTest.StimCycles.Count; idx++)
                 {
                     var stimBytes = mapTest.StimCycles[idx].PulsePacket;
