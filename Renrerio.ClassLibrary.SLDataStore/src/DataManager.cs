@@ -372,7 +372,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
 
                 if (pktTest.PktSwResults != null)
                 {
-					StudyWaveformResultNotNall(isTemperatureCompensationEnabled, pktTest, test, wave, cshunt, waveforms);
+					StudyWaveformResultNotNull(isTemperatureCompensationEnabled, pktTest, test, wave, cshunt, waveforms);
                 }
                 else
                 {
@@ -419,7 +419,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
 		/// this. NaN inputs become 0 here, while a missing results packet gives NaN, so 0 marks a
 		/// run with no value and NaN marks a test that was not run.
 		/// </summary>
-		private static void StudyWaveformResultNotNall(bool isTemperatureCompensationEnabled, PktTest pktTest, StudyNctSegmentRecord test, StudyWaveformRecord wave, int cshunt,
+		private static void StudyWaveformResultNotNull(bool isTemperatureCompensationEnabled, PktTest pktTest, StudyNctSegmentRecord test, StudyWaveformRecord wave, int cshunt,
 															List<StudyWaveformRecord> waveforms)
 		{
 			if (!Single.IsNaN(pktTest.PktSwResults.Onset))

@@ -413,11 +413,11 @@ namespace Renrerio.ClassLibrary.SLDataStore
                         
             if (itemNode.ChildNodes.Count > 0)
             {
-                NteChildNodeCountLessZero(itemNode, name, email, org);
+                ReadNteChildNodes(itemNode, name, email, org);
             }
         }
 
-        private void NteChildNodeCountLessZero(XmlNode itemNode, string name, string email, string org)
+        private void ReadNteChildNodes(XmlNode itemNode, string name, string email, string org)
         {
             foreach (XmlNode childNode in itemNode.ChildNodes)
             {
@@ -529,12 +529,12 @@ namespace Renrerio.ClassLibrary.SLDataStore
                         break;
                 }
             }
-            ChildNodesCountLessZero(itemNode, obx, units, value, name, email, org);
+            ReadObxChildNodes(itemNode, obx, units, value, name, email, org);
 
             Observations.Add(obx);
         }
 
-        private void ChildNodesCountLessZero(XmlNode itemNode, Observation obx, string units, string value, string name, string email, string org)
+        private void ReadObxChildNodes(XmlNode itemNode, Observation obx, string units, string value, string name, string email, string org)
         {
             if (itemNode.ChildNodes.Count > 0)
             {
@@ -651,10 +651,10 @@ namespace Renrerio.ClassLibrary.SLDataStore
                         break;
                 }
             }
-            ChildNodesCountLessZero(itemNode);
+            ReadPatientName(itemNode);
         }
 
-        private void ChildNodesCountLessZero(XmlNode itemNode)
+        private void ReadPatientName(XmlNode itemNode)
         {
             if (itemNode.ChildNodes.Count > 0)
             {
@@ -718,14 +718,14 @@ namespace Renrerio.ClassLibrary.SLDataStore
         public void Save(string filePath, Dictionary<string, string> files)
         {
             FilePath = filePath;
-            SavePhyProfiles(filePath, files);
+            WriteXMLData(filePath, files);
         }
 
         /// <summary>
         /// Builds the XML in memory, then writes the whole document as Base64 of its UTF-16 bytes.
         /// The file on disk is therefore not plain XML.
         /// </summary>
-        private void SavePhyProfiles(string path, Dictionary<string, string> files)
+        private void WriteXMLData(string path, Dictionary<string, string> files)
         {
             XmlWriterSettings xws = new XmlWriterSettings();
 

@@ -61,15 +61,15 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 int j;
                 string tokenizedString;
 
-                foreach (var de in exportedStudies)
+                foreach (var exportedStudy in exportedStudies)
                 {
-                    i = de.IndexOf("_ID");
+                    i = exportedStudy.IndexOf("_ID");
                     if (i >= 0)
                     {
-                        j = de.Length;
-                        tokenizedString = de.Substring(i + 3);
+                        j = exportedStudy.Length;
+                        tokenizedString = exportedStudy.Substring(i + 3);
                         j = tokenizedString.IndexOf("_") >= 0 ? tokenizedString.IndexOf("_") + i + 3 : j;
-                        tokenizedString = de.Substring(0, j);
+                        tokenizedString = exportedStudy.Substring(0, j);
 
                         if (string.Equals(tokenizedString, fileName, StringComparison.OrdinalIgnoreCase))
                         {

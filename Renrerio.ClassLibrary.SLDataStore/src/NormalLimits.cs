@@ -254,7 +254,6 @@ namespace Renrerio.ClassLibrary.SLDataStore
                                 ChildNodesNameCV(parameterNodes, itemNbr);
                             else if (parameterNodes[itemNbr].Name == AUTHORIZE)//recommended values selected
                                 ChildNodesNameAuthorize(parameterNodes, itemNbr);
-                            //add the next lines case 135133-2a
                             else if (parameterNodes[itemNbr].Name == ISCONFIRMED)
                                 ChildNodesNameConfirmed(parameterNodes, itemNbr);   
                             

@@ -604,12 +604,12 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 string[] words = swparams.Split('|');
                 if (words != null)
                 {
-                    bool bzADcombo = false;
+                    bool hasCv = false;
                     for (int i = 0; i < words.Length; i++)
                     {
                         if (words[i].Trim().ToLower() == "cv")
                         {
-                            bzADcombo = true;
+                            hasCv = true;
                         }
                         else
                         {
@@ -619,7 +619,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
 
                     // Onset latency takes precedence, so with both latencies present "cv" becomes
                     // OnsCVel. With neither latency present, "cv" adds nothing.
-                    if (bzADcombo)
+                    if (hasCv)
                     {
                         if ((options & AdvSensoryParamOptions.OnsetLatency) == AdvSensoryParamOptions.OnsetLatency)
                         {
@@ -1908,20 +1908,20 @@ namespace Renrerio.ClassLibrary.SLDataStore
 
                 // we need to roll private folder back from archive and the code further down will
                 // concatenate it back to the same absolute archive folder path if we leave this alone.
-                bool f = true;
+                bool noShareAttr = true;
                 foreach (XmlAttribute attr in element.Attributes)
                 {
                     if (attr.Name.ToLower() == "share")
                     {
                         ArchiveShared = attr.Value.ToLower();
-                        f = false;
+                        noShareAttr = false;
                         break;
                     }
                 }
 
                 // No share attribute means the stored path is taken as written unless it is the
                 // default private location. The lines below reduce that case to the relative form.
-                if (f)
+                if (noShareAttr)
                 {
                     // attribute not present want to remove private folder section from path if
                     // it is there because we get the leading part from the private folder setting.
@@ -2044,12 +2044,12 @@ namespace Renrerio.ClassLibrary.SLDataStore
                     dsQueue = element.InnerText;
                 }
 
-                bool f = true;
+                bool noShareAttr = true;
                 foreach (var attr in element.Attributes)
                 {
                     if ((attr as XmlAttribute).Name.ToLower() == "share")
                     {
-                        f = false;
+                        noShareAttr = false;
                         break;
                     }
                 }
@@ -2057,7 +2057,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 // A queue key with no share attribute gets the same treatment as the archive: an
                 // absolute path under DefaultPrivateFolder is reduced to the relative default. The
                 // attribute's value is ignored, because the queue is never shared.
-                if (f)
+                if (noShareAttr)
                 {
                     // attribute not present want to remove private folder section from path if
                     // it is there because we get the leading part from the private folder setting.
@@ -2082,7 +2082,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                     DsReports = element.InnerText;
                 }
 
-                bool f = true;
+                bool noShareAttr = true;
                 // Attributes are read in document order, so a later chart attribute overrides an
                 // earlier one. An unknown chart name leaves the selection unchanged. Setting
                 // through the property raises PropertyChanged, but no handler can be attached
@@ -2092,7 +2092,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                     if (attr.Name.ToLower() == "share")
                     {
                         ReportsShared = attr.Value.ToLower();
-                        f = false;
+                        noShareAttr = false;
                     }
                     else if (attr.Name.ToLower() == "severityscale")
                     {
@@ -2133,7 +2133,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                     }
                 }
 
-                IsNoShareAttr(f);                
+                ReduceDefaultReportsPath(noShareAttr);                
             }
         }
         /// <summary>
@@ -2162,7 +2162,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
         /// <summary>
         /// Removes private folder section path if the share attribute is not present to ensure we get default values.
         /// </summary>
-        private void IsNoShareAttr(bool noShareAttr)
+        private void ReduceDefaultReportsPath(bool noShareAttr)
         {
             if (noShareAttr)
             {
