@@ -232,24 +232,24 @@ namespace Renrerio.ClassLibrary.DrawingChart
             decimal Min = Math.Floor((decimal)RequestMin / tickUnitsScale); 
             decimal Max = Math.Ceiling((decimal)RequestMax / tickUnitsScale);
          
-            decimal unitsPord =  (Max - Min) / (nbrMajorTicks - 1);
+            decimal exactUnitsPerDiv =  (Max - Min) / (nbrMajorTicks - 1);
             // The per-division value is rounded up to a whole number, so every label can be
             // printed with the "0" format.
-            unitsPerDiv = Math.Ceiling(unitsPord);
+            unitsPerDiv = Math.Ceiling(exactUnitsPerDiv);
             decimal StopPoint = Max;
             decimal Value = Min;
             // When the range crosses zero, the step is grown until whole divisions on each side of
             // zero fit into nbrMajorTicks - 1 intervals. This makes zero fall exactly on a tick.
             if (Min.CompareTo(decimal.Zero) < 0 && Max.CompareTo(decimal.Zero) > 0)
             {
-                bool FirstAttempt;
+                bool fits;
                 do
                 {
                     // The post-increment passes the current value to Fit before raising it. As a
                     // result, unitsPerDiv always ends one past the first value that fits, and the
                     // decrement after the loop undoes that extra step.
-                    FirstAttempt = Fit(Min, Max, unitsPerDiv++,nbrMajorTicks);
-                } while (!FirstAttempt);
+                    fits = Fit(Min, Max, unitsPerDiv++,nbrMajorTicks);
+                } while (!fits);
                 unitsPerDiv--;
                 // Example: Min -3, Max 7 and 6 ticks give a first step of 2, which fits 4 + 2 = 6
                 // divisions into 5 intervals. It is then raised to 3, which fits 3 + 1 = 4. The
@@ -273,7 +273,7 @@ namespace Renrerio.ClassLibrary.DrawingChart
             // estimate.
             for (int i = 0; i < nbrMajorTicks; i++)
             {
-                Results[i] =  (string)result.ToString("0");            
+                Results[i] =  result.ToString("0");            
                 StopPoint = result;
                 result += unitsPerDiv;
             }
@@ -281,8 +281,8 @@ namespace Renrerio.ClassLibrary.DrawingChart
 
             // The results are converted back to unscaled floats, so minimum and maximum now match
             // the first and last label times the prefix scale.
-            maximum = (float)(decimal) (StopPoint * tickUnitsScale);
-            minimum = (float)(decimal)(Value * tickUnitsScale);
+            maximum = (float)(StopPoint * tickUnitsScale);
+            minimum = (float)(Value * tickUnitsScale);
             return Results;
         }
 
@@ -863,20 +863,20 @@ namespace Renrerio.ClassLibrary.DrawingChart
             }
             else if (AxisOrientation == AxisOrientations.Left || AxisOrientation == AxisOrientations.Right)
             {
-                float Height = 0;
+                float titleWidth = 0;
                 // Because titleRotate is set to true in the constructor, this branch is always
                 // taken unless it is changed. The reserved width is then the text height of the
                 // rotated title.
                 if (this.titleRotate || this.titlesStyle == TitleStyle.Rotated)
                 {
-                    Height = TitleSize.Height;
+                    titleWidth = TitleSize.Height;
                 }
                 else if (this.titlesStyle != TitleStyle.UnitPerDiv)
-                { Height = TitleSize.Width; }
+                { titleWidth = TitleSize.Width; }
                 // Side axes take a strip of title allowance, plus widest label, plus tick length,
                 // from the left or right edge. DrawRect is reassigned each time, because
                 // drawRectangle is a struct field that is changed in place.
-                this.drawRectangle.Width = Height + tickLabelSize.Width + majorTickLength; DrawRect = drawRectangle; returnVal.Width -= DrawRect.Width;
+                this.drawRectangle.Width = titleWidth + tickLabelSize.Width + majorTickLength; DrawRect = drawRectangle; returnVal.Width -= DrawRect.Width;
                 if (AxisOrientation == AxisOrientations.Left)
                 {
                     returnVal.X += this.DrawRect.Width;
@@ -994,18 +994,18 @@ namespace Renrerio.ClassLibrary.DrawingChart
                 else
                 {
                     formatString.Alignment = StringAlignment.Center;
-                    float Height;
+                    float titleWidth;
                     if (titleRotate)
                     {
-                        Height = this.axisLabelSize.Height;
+                        titleWidth = this.axisLabelSize.Height;
                         formatString.LineAlignment = StringAlignment.Far;
                     }
                     else
                     {
-                        Height = this.axisLabelSize.Width;
+                        titleWidth = this.axisLabelSize.Width;
                         formatString.LineAlignment = StringAlignment.Center;
                     }
-                    RectangleF rectTitle = new RectangleF(DrawRect.X, this.DrawRect.Y, Height, this.DrawRect.Height);
+                    RectangleF rectTitle = new RectangleF(DrawRect.X, this.DrawRect.Y, titleWidth, this.DrawRect.Height);
                     if (titleRotate)
                     {
                         this.DrawLeftRotatedTextLeft(grfx, rectTitle);
@@ -1104,18 +1104,18 @@ namespace Renrerio.ClassLibrary.DrawingChart
                 else
                 {
                     formatString.Alignment = StringAlignment.Center;
-                    float Height;
+                    float titleWidth;
                     if (titleRotate)
                     {
-                        Height = this.axisLabelSize.Height;
+                        titleWidth = this.axisLabelSize.Height;
                         formatString.LineAlignment = StringAlignment.Far;
                     }
                     else
                     {
-                        Height = this.axisLabelSize.Width;
+                        titleWidth = this.axisLabelSize.Width;
                         formatString.LineAlignment = StringAlignment.Center;
                     }
-                    RectangleF rectTitle = new RectangleF(OriginPoint.X, this.OriginPoint.Y, Height, this.DrawRect.Height);
+                    RectangleF rectTitle = new RectangleF(OriginPoint.X, this.OriginPoint.Y, titleWidth, this.DrawRect.Height);
                     formatString.Alignment = StringAlignment.Center;
                     if (titleRotate)
                     {

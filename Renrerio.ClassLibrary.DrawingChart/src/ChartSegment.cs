@@ -55,7 +55,7 @@ using static System.Math;
 			{
 				float fMin = axis.Minimum;
 				float fMax = axis.Maximum;
-				float horzScale = (float)(plotsRect.Width / (fMax - fMin));
+				float horzScale = plotsRect.Width / (fMax - fMin);
 
 				plotValueTemp = Min(this.beginPlotValue, fMax) ;
 				plotValueTemp = Max(plotValueTemp, fMin) ;
@@ -76,7 +76,7 @@ using static System.Math;
 				float fMin = axis.Minimum;
 				float fMax = axis.Maximum;
 				float yBaseReal = plotsRect.Top + plotsRect.Height;
-				float verticalScale = (float)(plotsRect.Height / (fMax - fMin));
+				float verticalScale = plotsRect.Height / (fMax - fMin);
 
 				plotValueTemp = Min(this.beginPlotValue, fMax) ;
 				plotValueTemp = Max(plotValueTemp, fMin) ;

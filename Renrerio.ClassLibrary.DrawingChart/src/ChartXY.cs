@@ -93,17 +93,17 @@ namespace Renrerio.ClassLibrary.DrawingChart
             if (this.
                 axisCollection.RightAxis != null)
             {
-                axesRect[3] = this.axisCollection.RightAxis.DrawSize(grfx, axesRect[(int)AxisIndex.Bottom]);
+                axesRect[(int)AxisIndex.Right] = this.axisCollection.RightAxis.DrawSize(grfx, axesRect[(int)AxisIndex.Bottom]);
             }
             else
             {
-                axesRect[3] = new RectangleF(axesRect[(int)AxisIndex.Bottom].Location,
+                axesRect[(int)AxisIndex.Right] = new RectangleF(axesRect[(int)AxisIndex.Bottom].Location,
                     new SizeF(axesRect[(int)AxisIndex.Bottom].Width - sz.Width, axesRect[(int)AxisIndex.Bottom].Height));
             }
             
             // set up the innerDraw with the offsets from the axesRect
-            innerDraw.Height = axesRect[3].Height;
-            innerDraw.Width = axesRect[3].Width;
+            innerDraw.Height = axesRect[(int)AxisIndex.Right].Height;
+            innerDraw.Width = axesRect[(int)AxisIndex.Right].Width;
             //***
             // now have innerDraw set with data to fill out the proper aspect on the remainder of the drawing rectangle
             //***

@@ -427,7 +427,7 @@ using Resources.Localization;
 		/// <summary>
 		/// The first pen seen is kept for all later draws; blue is used when none is given.
 		/// </summary>
-		private void IsPenExists(Pen pen)
+		private void EnsureDefaultPen(Pen pen)
 		{
 			if (this.defaultPen == null)
 			{
@@ -537,7 +537,7 @@ using Resources.Localization;
 			AxisChart yAxis=null, xAxis=null;
 
 			SetAxis(ref xAxis, ref yAxis);
-			IsPenExists(pen);
+			EnsureDefaultPen(pen);
 
 			if (plotSamples == null)
 				throw new InvalidOperationException(Language.s_AttemptDrawPlotWithoutSamples) ;
@@ -548,8 +548,8 @@ using Resources.Localization;
 			yMax = yAxis.Maximum ;
 
 			// Equal axis minimum and maximum would make these scales infinite.
-			this.xSampleScale = (float)(this.DrawRectanglePix.Width / (xMax - xMin)) ;
-			this.ySampleScale = (float)(this.DrawRectanglePix.Height / (yMax - yMin)) ;
+			this.xSampleScale = this.DrawRectanglePix.Width / (xMax - xMin) ;
+			this.ySampleScale = this.DrawRectanglePix.Height / (yMax - yMin) ;
 
 			this.samplePoints = new PointF[this.plotSamples.Length];
 			float yBaseReal = this.DrawRectanglePix.Top + this.DrawRectanglePix.Height;

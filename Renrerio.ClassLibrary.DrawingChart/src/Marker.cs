@@ -79,7 +79,7 @@ public class Marker
         float fMax = parent.Maximum;
         float yBaseReal = plotsRect.Top + plotsRect.Height;
         // Minimum equal to Maximum makes the divisor zero and the scale infinite.
-        float verticalScale = (float)(plotsRect.Height / (fMax - fMin));
+        float verticalScale = plotsRect.Height / (fMax - fMin);
         float plotValueTemp = 0;
 
         plotValueTemp = Min(plotValue, fMax);
@@ -161,7 +161,7 @@ public class Marker
     {
         float fMin = parent.Minimum;
         float fMax = parent.Maximum;
-        float horzScale = (float)(plotsRect.Width / (fMax - fMin));
+        float horzScale = plotsRect.Width / (fMax - fMin);
         float plotValueTemp = 0;
 
         plotValueTemp = Min(plotValue, fMax);
