@@ -374,7 +374,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 			{
 				if(i >= 0 && i < this.Contents_.Count)
 				{
-					return (DrawItem)this.Contents_[i];
+					return this.Contents_[i];
 				}
 
 				throw new IndexOutOfRangeException(Language.s_AttemptRetrieveContainer + 
@@ -518,7 +518,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 			//Container Containers whatever is in it
 			for(int i = 0; i < this.Contents_.Count; i++)
 			{
-			   ((DrawItem)this.Contents_[i]).Draw(grfx, drawParent);
+			   this.Contents_[i].Draw(grfx, drawParent);
 			}
 
 			//Draw border

@@ -239,8 +239,8 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
             if (pagePos > 0 && pagePos < 120 && i >= 1 && this[i] is TextItem && this[i - 1] is TextItem)
             {
                 // next line would overflow page.  Are the two lines short and could be combined?
-                TextItem nextTextItem = this[i - 1] as TextItem;
-                if (nextTextItem.PgBreakBefore && nextTextItem.Text.Length < 90)
+                TextItem prevTextItem = this[i - 1] as TextItem;
+                if (prevTextItem.PgBreakBefore && prevTextItem.Text.Length < 90)
                 {    // combine the short line with previous text item.
                     // i is incremented here, and BackupToPrevItem then decrements it at least
                     // once, so the net movement depends on how far that backup walks.

@@ -47,7 +47,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
         protected bool wantYHeight;                           // Request new line after this item (i.e. LF) - within a container only
         protected bool wantXContainer;                        // Request new page or table cell after this item (i.e. CR) - page only
         protected RectangleF drawRectangle;                   // Set by li item during layout (X, Y, Width, Height)
-        protected Font defaultFontTable;                      // Font drawer used with current settings
+        protected Font defaultFont;                           // Font drawer used with current settings
         protected Brush defaultFontBrush;                     // Font brush, e.g. use to set color
         protected Pen penDrawLine;                            // Pen drawer, e.g. used to draw an underline
         protected Brush backgroundBrush;                      // Background color or image brush
@@ -271,10 +271,10 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
                 if (defaultFontSize != value)
                 {
                     defaultFontSize = value;
-                    if (defaultFontTable != null)
+                    if (defaultFont != null)
                     {
-                        defaultFontTable.Dispose();
-                        defaultFontTable = null;
+                        defaultFont.Dispose();
+                        defaultFont = null;
                     }
                 }
             }
@@ -309,10 +309,10 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
                 if (defaultFontStyle != (int)value)
                 {
                     defaultFontStyle = (int)value;
-                    if (defaultFontTable != null)
+                    if (defaultFont != null)
                     {
-                        defaultFontTable.Dispose();
-                        defaultFontTable = null;
+                        defaultFont.Dispose();
+                        defaultFont = null;
                     }
                 }
             }
@@ -369,14 +369,14 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
                 // A shared FontDrawStyle is returned without being cached, so a style assigned
                 // later still takes effect. A font built locally stays cached until size or style
                 // changes.
-                if (defaultFontTable == null)
+                if (defaultFont == null)
                 {
                     if (optionFontDrawStyle == null)
-                        defaultFontTable = new Font(FontFace, FontSize, FontStyle);
+                        defaultFont = new Font(FontFace, FontSize, FontStyle);
                     else
                         return optionFontDrawStyle.Font;
                 }
-                return defaultFontTable;
+                return defaultFont;
             }
         }
 
@@ -458,11 +458,11 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
             // Anything else is a percentage of the width. For example, Left = 25 in a container
             // 600 wide starting at X = 100 gives X = 250.
             if (designLocation.XType == DesignUnit.Inch)
-                xGrid = (float)(container.DrawRect.X + designLocation.Left);
+                xGrid = container.DrawRect.X + designLocation.Left;
             else if (designLocation.XType == DesignUnit.InchesCurrent)
-                xGrid = (float)(container.GridPos.X + designLocation.Left);
+                xGrid = container.GridPos.X + designLocation.Left;
             else // percentage field width
-                xGrid = (float)(container.DrawRect.X + (container.DrawRect.Width * (designLocation.Left / 100f)));
+                xGrid = container.DrawRect.X + (container.DrawRect.Width * (designLocation.Left / 100f));
             return xGrid;
         }
 
@@ -477,16 +477,16 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 
             if (designLocation.YType == DesignUnit.Inch)
             {
-                yGrid = (float)(container.DrawRect.Y + designLocation.Top);
+                yGrid = container.DrawRect.Y + designLocation.Top;
                 // An absolute or percentage Y starts a new line measurement, so the running line
                 // height is reset.
                 container.LineHeight = 0f;
             }
             else if (designLocation.YType == DesignUnit.InchesCurrent)
-                yGrid = (float)(container.GridPos.Y + designLocation.Top);
+                yGrid = container.GridPos.Y + designLocation.Top;
             else // percentage field height
             {
-                yGrid = (float)(container.DrawRect.Y + (container.DrawRect.Height * (designLocation.Top / 100f)));
+                yGrid = container.DrawRect.Y + (container.DrawRect.Height * (designLocation.Top / 100f));
                 container.LineHeight = 0f;
             }
             return yGrid;
@@ -517,7 +517,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
             wantYHeight = false;     // Do not advance vertically within sequential containers.
             wantXContainer = false;  // Keep all items on the same container row.
             drawRectangle = new RectangleF(0f, 0f, 0f, 0f);
-            defaultFontTable = null;
+            defaultFont = null;
             defaultFontBrush = null;
             penDrawLine = null;
             backgroundBrush = null;
@@ -555,8 +555,8 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
             clonedItem.wantYHeight = wantYHeight;
             clonedItem.wantXContainer = wantXContainer;
             clonedItem.drawRectangle = drawRectangle;
-            if (defaultFontTable != null)
-                clonedItem.defaultFontTable = (Font)defaultFontTable.Clone();
+            if (defaultFont != null)
+                clonedItem.defaultFont = (Font)defaultFont.Clone();
             if (defaultFontBrush != null)
                 clonedItem.defaultFontBrush = (Brush)defaultFontBrush.Clone();
             if (penDrawLine != null)
@@ -734,7 +734,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
                 if (designSizeItem.XType == DesignUnit.Percentage)
                 {
                     // Set a width of text, or percentage from width container
-                    explicitWidth = (float)(container.DrawRect.Width * (designSizeItem.Width / 100f));
+                    explicitWidth = container.DrawRect.Width * (designSizeItem.Width / 100f);
                 }
                 else
                     explicitWidth = designSizeItem.Width;
@@ -759,7 +759,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
                 if (designSizeItem.XType == DesignUnit.Percentage)
                 {
                     // Set a width of text, or percentage from width container
-                    explicitWidth = (float)(containerWidth * (designSizeItem.Width / 100f));
+                    explicitWidth = containerWidth * (designSizeItem.Width / 100f);
                 }
                 else if (designSizeItem.XType == DesignUnit.InchesCurrent)
                     explicitWidth = 0f;
@@ -802,7 +802,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
                 if (designSizeItem.YType == DesignUnit.Percentage)
                 {
                     // Set a Height of text, or percentage from Height container
-                    explicitHeight = (float)(container.DrawRect.Height * (designSizeItem.Height / 100f));
+                    explicitHeight = container.DrawRect.Height * (designSizeItem.Height / 100f);
                 }
                 else
                     explicitHeight = designSizeItem.Height;

@@ -17,7 +17,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
     {
         #region Variables
         private const string CARIALFONT = "arial";
-        private const string CTIMESNROMANFOINT = "times new roman";
+        private const string CTIMESNEWROMANFONT = "times new roman";
         private string styleName;               // Name - identify group of font
         private Font font;                      // Construction window Font handle
         private Brush fontBrush;                // Color information (must work as back, fore ground if want italics
@@ -51,7 +51,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
                     this.fontFace = fontFamily.Name;
                     break;
                 }
-                if (fontFamily.Name.ToLower() == CTIMESNROMANFOINT)
+                if (fontFamily.Name.ToLower() == CTIMESNEWROMANFONT)
                 {
                     this.fontFace = fontFamily.Name;
                     break;

@@ -53,7 +53,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib {
             // Every content item is laid out again on each call, so positions follow the current
             // page rectangle.
             for (int i = 0; i < Contents_.Count; i++) {
-                DrawItem di = (DrawItem)Contents_[i];
+                DrawItem di = Contents_[i];
                 base.LayoutItem(grfx, di, this);
             }
         } // Layout()

@@ -44,7 +44,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib {
                                                          pageRect.Width, headerLength));
             // Items are laid out again inside the new header rectangle on every page layout.
             for (int i = 0; i < Contents_.Count; i++) {
-                DrawItem di = (DrawItem)Contents_[i];
+                DrawItem di = Contents_[i];
                 base.LayoutItem(grfx, di, this);
             }
         } // Layout()

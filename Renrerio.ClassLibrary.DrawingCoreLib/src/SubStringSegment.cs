@@ -471,7 +471,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
     internal PointF Draw(Graphics grfx, RectangleF rect, Brush fontBrush,
       StringFormat stringFormat, PointF cursor)
     {
-      string afterString;
+      string signalFontFace;
       int fontIndex = 0;
       char fontSignal;
       int afterIndex;
@@ -521,7 +521,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
           // Each pass draws plain text up to the next font escape and then the one signalled
           // character in the named font.
           string beforeString = GetEscFontChar(drawString, fontIndex,
-            out afterString, out fontSignal, out afterIndex);
+            out signalFontFace, out fontSignal, out afterIndex);
 
           if (beforeString.Length > 0)
           {
@@ -531,9 +531,9 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
               out lineDrawHeight);
           }
 
-          if (afterString.Length > 0)
+          if (signalFontFace.Length > 0)
           {
-            using (Font signalFont = new Font(afterString, drawFont.Size,
+            using (Font signalFont = new Font(signalFontFace, drawFont.Size,
             drawFont.Style))
             {
               // draw the fontSignal portion if there is one
@@ -610,8 +610,8 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
       stringSize.Height = (float)Math.Ceiling(stringSize.Height);
 
       int s = 0;
-      int stringSize2 = text.Length;
-      while (s >= 0 && s < stringSize2)
+      int totalLength = text.Length;
+      while (s >= 0 && s < totalLength)
       {
         string drawText = text.Substring(s);
         SizeF layoutArea = new SizeF(
@@ -655,7 +655,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
           {
             // When MeasureString reports fewer lines than characters, the line is cut back to the
             // last space so words are not split.
-            drawText = SubStringSegment.CharacterSpace(text, drawText, s, ref linefilled);
+            drawText = SubStringSegment.CutToLastSpace(text, drawText, s, ref linefilled);
             drawSize = grfx.MeasureString(drawText, font, layoutArea, stringFormat);
           }
 
@@ -692,7 +692,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
           // move text buffer to consume charFitted
           s += linefilled;
           // more text to be drawn
-          if (s < stringSize2)
+          if (s < totalLength)
           {
             cursor.X = rect.Left;
 
@@ -707,7 +707,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
             // drawn text.
             drawHeight = cursor.Y - startCursor.Y + drawSize.Height;
 
-            DrawString(rect, stringFormat, ref cursor, ssPad, layoutArea, drawSize);
+            AdvanceCursor(rect, stringFormat, ref cursor, ssPad, layoutArea, drawSize);
 
             // If less than one "G" width is left, the next segment starts on a new line.
             if (ssPad == 0 && !isSuperscript && cursor.X + stringSize.Width > rect.X + rect.Width)
@@ -743,7 +743,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
     /// Cuts drawText back to the last space before charFitted and returns the count of characters
     /// consumed, including that space.
     /// </summary>
-    private static string CharacterSpace(string text, string drawText,
+    private static string CutToLastSpace(string text, string drawText,
       int index, ref int charFitted)
     {
       // Search up line for last space, so everything fits
@@ -779,7 +779,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
     /// Moves the cursor past the drawn text; with reserved right padding on far alignment it jumps
     /// across the full layout width, clamped to the right edge of rect.
     /// </summary>
-    private static void DrawString(RectangleF rect,
+    private static void AdvanceCursor(RectangleF rect,
       StringFormat stringFormat, ref PointF cursor, int ssPad, SizeF layoutArea,
       SizeF drawSize)
     {

@@ -333,7 +333,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 		/// </summary>
 		internal bool Layout(TableSegment segment, float height)
 		{
-			float defaultHeight = 0;
+			float hgtSinceLastBreak = 0;
 			float hgtToLastBreak = 0;
 			float footerHeight = segment.FooterHeight;
 			bool hitSegmentBreak = false;
@@ -367,12 +367,12 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 				// of the rows placed before the most recent break point.
 				if (row != null && !row.NoBreak)
 				{
-					hgtToLastBreak += defaultHeight;
-					defaultHeight = 0f;
+					hgtToLastBreak += hgtSinceLastBreak;
+					hgtSinceLastBreak = 0f;
 					lastBreakIndex = i;
 				}
 				segment.DrawSize.Height += heightRows[i];
-				defaultHeight += heightRows[i];
+				hgtSinceLastBreak += heightRows[i];
 			}
 
 			// Every row fits but the footer does not, so the last row is pushed to the next
@@ -394,7 +394,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 				return hitSegmentBreak;
 			}
 			
-			CreatePrintFooter(segment, height, lastBreakIndex, lowBound, hgtToLastBreak);
+			FitFooter(segment, height, lastBreakIndex, lowBound, hgtToLastBreak);
 		 
 			return hitSegmentBreak;
 		}
@@ -421,13 +421,13 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 			{
 				if (lastBreakIndex > lowBound)
 				{
-					int occ = lastBreakIndex + 1;
-					if (occ < heightRows.Length)
+					int nextRowIndex = lastBreakIndex + 1;
+					if (nextRowIndex < heightRows.Length)
 					{
-						TableRow rowX = GetLogicalRow(occ);
-						if (rowX != null)
+						TableRow nextRow = GetLogicalRow(nextRowIndex);
+						if (nextRow != null)
 						{
-							if (rowX.NoBreak)
+							if (nextRow.NoBreak)
 							{
 								segment.UpperBound = lastBreakIndex - 1;
 								segment.DrawSize.Height = hgtToLastBreak + segment.HeaderHeight;
@@ -444,7 +444,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 		/// All rows fit. The footer is added if it fits; otherwise the segment is cut back to the
 		/// last break point, or the footer is dropped when there is no break point.
 		/// </summary>
-		private void CreatePrintFooter(TableSegment segment, float height, int lastBreakIndex, int lowBound, float hgtToLastBreak)
+		private void FitFooter(TableSegment segment, float height, int lastBreakIndex, int lowBound, float hgtToLastBreak)
 		{
 			segment.BodyHeight = segment.DrawSize.Height - segment.HeaderHeight;
 			if ((segment.FooterHeight + segment.DrawSize.Height) <= height)
@@ -682,15 +682,15 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 				}
 				// Large start value so the minimum RowSpan of the row's cells decides how far to
 				// advance. An empty logical row sets it to 1, matching RowsCount.
-				int maxRows = 99999;
+				int minRows = 99999;
 				colIndex = 0;
 				TableRow logicalRow = logicalRows[rowIndexL];
 				if (logicalRow.Count == 0)
 				{
-					maxRows = 1;
+					minRows = 1;
 				}
-				colIndex = ProcessingCellObject(logicalRow, rowIndex, colIndex, ref maxRows);
-				rowIndex += maxRows;
+				colIndex = PlaceRowCells(logicalRow, rowIndex, colIndex, ref minRows);
+				rowIndex += minRows;
 			}
 			ClearDuplicateAdjacentCell(colIndex);
 		}
@@ -700,7 +700,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 		/// spans from above. A cell that finds no free column is not placed but still moves
 		/// colIndex. minRows gets the smallest RowSpan.
 		/// </summary>
-		private int ProcessingCellObject(TableRow logicalRow, int rowIndex, int colIndex, ref int minRows)
+		private int PlaceRowCells(TableRow logicalRow, int rowIndex, int colIndex, ref int minRows)
 		{
 			for (int j = 0; j < logicalRow.Count; j++)
 			{
@@ -714,11 +714,11 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 				}
 				if (colIndex <= cellMap.GetUpperBound(1))
 				{
-					for (int cs = 0; cs < tc.RowSpan; cs++)
+					for (int rs = 0; rs < tc.RowSpan; rs++)
 					{
-						for (int rs = 0; rs < tc.ColSpan; rs++)
+						for (int cs = 0; cs < tc.ColSpan; cs++)
 						{
-							cellMap[rowIndex + cs, colIndex + rs] = tc;
+							cellMap[rowIndex + rs, colIndex + cs] = tc;
 						}
 					}
 				}

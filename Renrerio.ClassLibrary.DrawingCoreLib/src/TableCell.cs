@@ -261,9 +261,9 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib
 			{
 				if (Value.GetType().BaseType.Name == CIMAGE)
 				{
-					Image i = (Image)Value;
-					s.Width = (i.Width / (i.HorizontalResolution * grfx.PageScale));
-					s.Height = (i.Height / (i.VerticalResolution * grfx.PageScale));
+					Image img = (Image)Value;
+					s.Width = (img.Width / (img.HorizontalResolution * grfx.PageScale));
+					s.Height = (img.Height / (img.VerticalResolution * grfx.PageScale));
 				}
 				else
 				{

@@ -136,15 +136,15 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib {
 				// With a current-position width type, a line that overflows and did not start at
 				// the container's left edge is moved whole to the next line.
 				if(item.designSizeItem.XType == DesignUnit.InchesCurrent) {
-					RectangleF beginplusWitdth = GetBeginCurrentLine( item );
-					if(beginplusWitdth.X > container.Location.X) {
+					RectangleF currentLine = GetBeginCurrentLine( item );
+					if(currentLine.X > container.Location.X) {
 						item.AdvanceNextLine( container, container.LineHeight, ref layoutArea );
 						container.LineHeight = 0.0f;
 						if(this.Size.Height > layoutArea.Height) {
 							return -2;
 							}
 
-						item.RelocateStringSegments( beginplusWitdth.Location, ref layoutArea );
+						item.RelocateStringSegments( currentLine.Location, ref layoutArea );
 						this.Begin = layoutArea.Location;
 						}
 					}
@@ -354,17 +354,17 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib {
 				// Page-number and page-count escapes are replaced only when drawing onto a Page,
 				// because only then are the values known.
 				if(drawParent.GetType().Name == "Page") {
-					string temporalStr = ss.Text.Replace( ESCPAGENBR, ((Page)drawParent).PageNbr.ToString() );
-					temporalStr = temporalStr.Replace( ESCPAGESCOUNT, ((Page)drawParent).PagesCount.ToString() );
+					string pageText = ss.Text.Replace( ESCPAGENBR, ((Page)drawParent).PageNbr.ToString() );
+					pageText = pageText.Replace( ESCPAGESCOUNT, ((Page)drawParent).PagesCount.ToString() );
 
-					int charPos = temporalStr.LastIndexOf( ESCPADCHAR );
-					if(charPos >= 0 && temporalStr.Length > charPos + ESCPADCHAR.Length) {
-						string formatedStr = temporalStr.Substring( 0, charPos );
-						string pad = temporalStr.Substring( charPos + ESCPADCHAR.Length, 1 );
+					int charPos = pageText.LastIndexOf( ESCPADCHAR );
+					if(charPos >= 0 && pageText.Length > charPos + ESCPADCHAR.Length) {
+						string formatedStr = pageText.Substring( 0, charPos );
+						string pad = pageText.Substring( charPos + ESCPADCHAR.Length, 1 );
 						SubStringSegment.DrawStringPadded( grfx, ss.Font, FontBrush, ss.StrFormat, layoutPoint, lineBlock.Size, formatedStr, pad );
 						}
 					else {
-						grfx.DrawString( temporalStr, ss.Font, this.FontBrush, layoutPoint, ss.StrFormat );
+						grfx.DrawString( pageText, ss.Font, this.FontBrush, layoutPoint, ss.StrFormat );
 						}
 					}
 				else {
@@ -590,7 +590,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib {
 		/// is placed, the offset already placed when the page fills, -5000 when nothing of it fit,
 		/// or a negative code.
 		/// </summary>
-		private int MeasureSegmentString( Graphics grfx, string unset, Font font, bool isNewLine, DocContainerBase container, ref RectangleF layoutArea, out int nextPageCharIndex ) {
+		private int MeasureSegmentString( Graphics grfx, string subText, Font font, bool isNewLine, DocContainerBase container, ref RectangleF layoutArea, out int nextPageCharIndex ) {
 			StringSegment ss;
 
 			StringFormat mlStrFormat = new StringFormat( StringFormat.GenericTypographic );
@@ -599,7 +599,7 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib {
 			nextPageCharIndex = -1;
 			// Loops while MeasureString reports a partial fit; the rest starts at segStart.
 			do {
-				ss = new StringSegment( unset.Substring( segStart ), font );
+				ss = new StringSegment( subText.Substring( segStart ), font );
 				ss.IsNewLine = isNewLine;
 				charsFit = ss.MeasureString( grfx, this, container, ref layoutArea, mlStrFormat );
 
@@ -636,54 +636,54 @@ namespace Renrerio.ClassLibrary.DrawingCoreLib {
 			int charsFit = 0;
 			int segStart = 0;
 			nextPageCharIndex = -1;
-			string unset = string.Empty;
+			string subText = string.Empty;
 			if(length > 0) {
-				unset = text.Substring( startIndex, length );
+				subText = text.Substring( startIndex, length );
 				}
 			else if(length < 0) {
-				unset = text.Substring( startIndex );
-				length = unset.Length;
+				subText = text.Substring( startIndex );
+				length = subText.Length;
 				}
 			else {
 				return MeasureSegmentString(grfx, string.Empty, font, true, container, ref layoutArea, out nextPageCharIndex );
 				}
 
 			while(segStart < length) {
-				int cIni = segStart;
+				int partStart = segStart;
 				// Splits on CRLF and also on LF-CR, skipping two characters; a break at position 0
 				// is treated as no break.
-				int pos = unset.IndexOf( Environment.NewLine, segStart );
+				int pos = subText.IndexOf( Environment.NewLine, segStart );
 				if(pos < 0)
-					pos = unset.IndexOf( "\n\r", segStart );
+					pos = subText.IndexOf( "\n\r", segStart );
 
 				if(pos > 0) {
-					charsFit = MeasureSegmentString( grfx, unset.Substring( segStart, pos - segStart ), font, true, container, ref layoutArea, out nextPageCharIndex );
+					charsFit = MeasureSegmentString( grfx, subText.Substring( segStart, pos - segStart ), font, true, container, ref layoutArea, out nextPageCharIndex );
 					segStart = pos + 2;
 					}
 				else {
-					charsFit = MeasureSegmentString( grfx, unset.Substring( segStart ), font, isNewline, container, ref layoutArea, out nextPageCharIndex );
-					segStart = unset.Length;
+					charsFit = MeasureSegmentString( grfx, subText.Substring( segStart ), font, isNewline, container, ref layoutArea, out nextPageCharIndex );
+					segStart = subText.Length;
 					}
 
 				if(charsFit == -1) {
 					nextPageCharIndex = startIndex + segStart;
 					// A break point at or past the end of this string means nothing is left over,
 					// so -1 is returned instead.
-					if(nextPageCharIndex >= startIndex + unset.Length)
+					if(nextPageCharIndex >= startIndex + subText.Length)
 						nextPageCharIndex = -1;
 
 					break;
 					}
 				else if(charsFit == -2) {
-					nextPageCharIndex = startIndex + cIni;
+					nextPageCharIndex = startIndex + partStart;
 					break;
 					}
 				else if(charsFit > 0) {
-					nextPageCharIndex = startIndex + cIni + charsFit;
+					nextPageCharIndex = startIndex + partStart + charsFit;
 					return nextPageCharIndex;
 					}
 				else if(charsFit == -5000) {
-					nextPageCharIndex = startIndex + cIni;
+					nextPageCharIndex = startIndex + partStart;
 					return nextPageCharIndex;
 					}
 				}
