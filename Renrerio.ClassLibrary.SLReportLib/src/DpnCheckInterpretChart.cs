@@ -335,11 +335,11 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 GetTickMarkLocations(plotsRect);
 
                 // severe
-                PointF seventy = this.AxisY1.TransformSampleValue(1f);
+                PointF severeTop = this.AxisY1.TransformSampleValue(1f);
                 // Rectangles here hold their bottom edge in Y and grow upward, so the height is
                 // the bottom Y minus the Y of the upper edge.
                 RectangleF severeRect = new RectangleF(plotsRect.X, plotsRect.Y, plotsRect.Width,
-                    plotsRect.Y - seventy.Y);
+                    plotsRect.Y - severeTop.Y);
                 col = BkgSevereArea;
                 FillArea(grfx, severeRect, col);
 
@@ -372,7 +372,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 // Area dividers.
                 Pen dashPen = new Pen(ForegroundArea, base.Font.Size * 0.05f);
                 dashPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
-                grfx.DrawLine(dashPen, seventy, new PointF(seventy.X + severeRect.Width + 5, seventy.Y));
+                grfx.DrawLine(dashPen, severeTop, new PointF(severeTop.X + severeRect.Width + 5, severeTop.Y));
 
                 // Only draw if it's not the 0-1, which have the same divider points and line, put that in mild.
                 if(AmpLimit > 2)
@@ -384,7 +384,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 StringFormat sf = new StringFormat();
                 sf.Alignment = StringAlignment.Center;
                 sf.LineAlignment = StringAlignment.Center;
-                SolidBrush whiteBrush = new SolidBrush(Color.Black);
+                SolidBrush blackBrush = new SolidBrush(Color.Black);
 
                 float valAmp = this.AmpLeft;
                 float valCv = this.CvLeft;
@@ -425,7 +425,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 RectangleF StringSevereRect = GetLAreaLabel(grfx, severeRect, Language.s_Severe,
                     resultRects, base.Font);
 
-                grfx.DrawString(Language.s_Severe, base.Font, whiteBrush, StringSevereRect, sf);
+                grfx.DrawString(Language.s_Severe, base.Font, blackBrush, StringSevereRect, sf);
 
                 if (AmpLimit > 2)
                 {
@@ -433,20 +433,20 @@ namespace Renrerio.ClassLibrary.SLReportLib
                         resultRects, base.Font);
 
                     DrawOpaqueString(grfx, Language.s_Moderate, StringModerateRect,
-                        BkgModerateArea, base.Font, whiteBrush, sf);
+                        BkgModerateArea, base.Font, blackBrush, sf);
                 }
 
                 RectangleF StringMildRect = GetLAreaLabel(grfx, mildNeuroRect, Language.s_Mild,
                     resultRects, base.Font);
 
                 DrawOpaqueString(grfx, Language.s_Mild, StringMildRect,
-                    BkgMildArea, base.Font, whiteBrush, sf);
+                    BkgMildArea, base.Font, blackBrush, sf);
 
                 RectangleF StringNormalRect = GetLAreaLabel(grfx, normalRect, Language.s_Normal,
                     resultRects, base.Font);
 
                 DrawOpaqueString(grfx, Language.s_Normal, StringNormalRect,
-                    BkgNormalArea, base.Font, whiteBrush, sf);
+                    BkgNormalArea, base.Font, blackBrush, sf);
 
                 // Draw axes
                 AxisX1.Draw(grfx, new RectangleF(plotsRect.X - 5, 
@@ -462,24 +462,24 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 DrawResultMarkers(grfx, resultRects);
 
                 dashPen.Dispose();
-                whiteBrush.Dispose();
+                blackBrush.Dispose();
             }
 
             #endregion
         }
         #region Area methods
-        private void DrawModerateRectangle(Graphics grfx, RectangleF a2)
+        private void DrawModerateRectangle(Graphics grfx, RectangleF moderateRect)
         {
             // Lower rectangle area
             Color col = BkgModerateArea;
             if(AmpLimit > 2)
-                FillArea(grfx, a2, col);
+                FillArea(grfx, moderateRect, col);
         }
 
-        private void DrawMildNeuroBackground(Graphics grfx, RectangleF c1)
+        private void DrawMildNeuroBackground(Graphics grfx, RectangleF mildNeuroRect)
         {
             Color col = BkgMildArea;
-            FillArea(grfx, c1, col);
+            FillArea(grfx, mildNeuroRect, col);
         }
 
         private void DrawResultMarkers(Graphics grfx, RectangleF?[] rectResult)
@@ -780,39 +780,39 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 this.plotsCollection.SetMinMax();
             }
 
-            rect[0] = (axisCollection.TopAxis != null) ?
+            rect[(int)AxisIndex.Top] = (axisCollection.TopAxis != null) ?
                 axisCollection.TopAxis.DrawSize(grfx, drawRect) :
                 new RectangleF(drawRect.Location, new SizeF(drawRect.Width, textSize.Height));
 
-            rect[1] = (axisCollection.LeftAxis != null) ?
-                axisCollection.LeftAxis.DrawSize(grfx, rect[0]) :
-                new RectangleF(rect[0].Location, new SizeF(textSize.Width, rect[0].Height));
+            rect[(int)AxisIndex.Left] = (axisCollection.LeftAxis != null) ?
+                axisCollection.LeftAxis.DrawSize(grfx, rect[(int)AxisIndex.Top]) :
+                new RectangleF(rect[(int)AxisIndex.Top].Location, new SizeF(textSize.Width, rect[(int)AxisIndex.Top].Height));
 
             // sets it for all derived from it, but use for left side drawing.
-            this.PlotsRect = rect[1];
+            this.PlotsRect = rect[(int)AxisIndex.Left];
 
-            rect[2] = (axisCollection.BottomAxis != null) ?
-                axisCollection.BottomAxis.DrawSize(grfx, rect[1]) :
-                new RectangleF(rect[1].Location, new SizeF(rect[1].Width, textSize.Height));
+            rect[(int)AxisIndex.Bottom] = (axisCollection.BottomAxis != null) ?
+                axisCollection.BottomAxis.DrawSize(grfx, rect[(int)AxisIndex.Left]) :
+                new RectangleF(rect[(int)AxisIndex.Left].Location, new SizeF(rect[(int)AxisIndex.Left].Width, textSize.Height));
 
-            rect[3] = (axisCollection.RightAxis != null) ?
-                axisCollection.RightAxis.DrawSize(grfx, rect[2]) :
-                new RectangleF(rect[2].Location, new SizeF(textSize.Width, rect[2].Height));
+            rect[(int)AxisIndex.Right] = (axisCollection.RightAxis != null) ?
+                axisCollection.RightAxis.DrawSize(grfx, rect[(int)AxisIndex.Bottom]) :
+                new RectangleF(rect[(int)AxisIndex.Bottom].Location, new SizeF(textSize.Width, rect[(int)AxisIndex.Bottom].Height));
 
             // For each drawRect, rect[i] calc how many blocks wide he box need
             // to be. Take width - our drawn left width. but with the right side it is the reverse.
             // because the left axis was drawn at the left and the left, we need to shift using the width to the right
             // and not move the left point while increasing the width.
-            float width = drawRect.Width - (rect[1].X - drawRect.X) + (drawRect.Width - rect[3].Width);
+            float width = drawRect.Width - (rect[(int)AxisIndex.Left].X - drawRect.X) + (drawRect.Width - rect[(int)AxisIndex.Right].Width);
 
             // Now for the vertical heights, y axis minus y is how much we draw the left and right width by. the rect[i] for left and right
             // but vertical is reversed for top and bottom, we push x to the right based on the y axis heights but we push up from the bottom
             // So we need to subtract rather than add to get the correct height to draw the height of the box.
-            float height = drawRect.Height - (rect[0].Y - drawRect.Y) - (drawRect.Height - rect[2].Height);
+            float height = drawRect.Height - (rect[(int)AxisIndex.Top].Y - drawRect.Y) - (drawRect.Height - rect[(int)AxisIndex.Bottom].Height);
 
             // now update plotsRect to reflect the X, Y, point - which stays the same
             // but the width and height of the drawn boxes.
-            this.PlotsRect = new RectangleF(rect[1].X, rect[0].Y, width, height);
+            this.PlotsRect = new RectangleF(rect[(int)AxisIndex.Left].X, rect[(int)AxisIndex.Top].Y, width, height);
 
             DrawTickAxis();
 
@@ -828,40 +828,40 @@ namespace Renrerio.ClassLibrary.SLReportLib
             // Draw chart title
             if (!string.IsNullOrEmpty(label))
             {
-                Font f = null;
-                Brush b = null;
+                Font titleFont = null;
+                Brush titleBrush = null;
 
                 if (base.Axes.LeftAxis != null)
                 {
-                    f = base.Axes.LeftAxis.MajorTickFont;
-                    b = base.Axes.LeftAxis.Brush;
+                    titleFont = base.Axes.LeftAxis.MajorTickFont;
+                    titleBrush = base.Axes.LeftAxis.Brush;
                 }
                 else
                 {
-                    f = base.Axes.RightAxis.MajorTickFont;
-                    b = base.Axes.RightAxis.Brush;
+                    titleFont = base.Axes.RightAxis.MajorTickFont;
+                    titleBrush = base.Axes.RightAxis.Brush;
                 }
 
-                if (f == null || b == null)
+                if (titleFont == null || titleBrush == null)
                 {
                     if (base.Axes.BottomAxis != null)
                     {
-                        f = base.Axes.BottomAxis.MajorTickFont;
-                        b = base.Axes.BottomAxis.Brush;
+                        titleFont = base.Axes.BottomAxis.MajorTickFont;
+                        titleBrush = base.Axes.BottomAxis.Brush;
                     }
                     else
                     {
-                        f = base.Axes.TopAxis.MajorTickFont;
-                        b = base.Axes.TopAxis.Brush;
+                        titleFont = base.Axes.TopAxis.MajorTickFont;
+                        titleBrush = base.Axes.TopAxis.Brush;
                     }
                 }
 
-                SizeF titleTextSize = grfx.MeasureString(label, f);
+                SizeF titleTextSize = grfx.MeasureString(label, titleFont);
                 PointF titleLoc = new PointF(this.PlotsRect.X +
                     (this.PlotsRect.Width / 2 - titleTextSize.Width / 2),
                     this.PlotsRect.Y - titleTextSize.Height);
 
-                grfx.DrawString(label, f, b, titleLoc);
+                grfx.DrawString(label, titleFont, titleBrush, titleLoc);
             }
 
             // Draw grid lines

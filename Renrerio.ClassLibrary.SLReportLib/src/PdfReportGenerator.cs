@@ -965,19 +965,19 @@ namespace Renrerio.ClassLibrary.SLReportLib
             double waveformTitleWidth = 60;
             // The waveform centre line sits 125 points below the section start. The value returned
             // is that centre minus half the 140-point image height.
-            double maxWaveFormHeight = beginHeight - 125;
+            double waveformMiddleHeight = beginHeight - 125;
 
             //Waveform Guild Title
-            double waveformTitleTop = maxWaveFormHeight - 15;
+            double waveformTitleTop = waveformMiddleHeight - 15;
             double waveformTitleLeft = BORDER;
-            double waveformTitleBottom = maxWaveFormHeight + 15;
+            double waveformTitleBottom = waveformMiddleHeight + 15;
             double waveformTitleRight = waveformTitleLeft + waveformTitleWidth;
 
             //Waveform Guild
             
             double waveformBodyLeft = waveformTitleLeft + waveformTitleWidth;
 
-            int maxWaveFormWidth = 140;
+            int waveformHeight = 140;
             int waveformWidth = 225;
             
             // Add Waveform title
@@ -999,7 +999,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
             {
                 string waveFormLabel = Language.s_Left;
                 hasTest = true;
-                DrawWaveform(LeftTest, page, waveFormLabel, contents, waveformWidth, maxWaveFormWidth, waveformBodyLeft, maxWaveFormHeight);
+                DrawWaveform(LeftTest, page, waveFormLabel, contents, waveformWidth, waveformHeight, waveformBodyLeft, waveformMiddleHeight);
                 // The right waveform is shifted by one waveform width only when a left waveform
                 // was drawn. Otherwise it takes the left slot.
                 waveformBodyLeft += waveformWidth;
@@ -1007,14 +1007,14 @@ namespace Renrerio.ClassLibrary.SLReportLib
             if (RightTest != null && (RightTest.WaveResultStatus != WaveResultsStatus.NotValid))
             {
                 string waveFormLabel = Language.s_Right;
-                DrawWaveform(RightTest, page, waveFormLabel, contents, waveformWidth, maxWaveFormWidth, waveformBodyLeft, maxWaveFormHeight);
+                DrawWaveform(RightTest, page, waveFormLabel, contents, waveformWidth, waveformHeight, waveformBodyLeft, waveformMiddleHeight);
             }
             else if (!hasTest)
             {
                 throw new Exception(string.Empty);
             }
 
-            return maxWaveFormHeight - (double)maxWaveFormWidth / 2;
+            return waveformMiddleHeight - (double)waveformHeight / 2;
         }
 
         private double RenderInterpretation(PdfPage page, double beginHeight)
@@ -1023,7 +1023,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
 
 
             double defInterpTop = beginHeight - 25;
-            double defInterpHeight = 75;
+            double defInterpLabelWidth = 75;
             double defInterpLeft = BORDER;
             double defInterpFont = 10;
 
@@ -1058,16 +1058,16 @@ namespace Renrerio.ClassLibrary.SLReportLib
             // Each width is the space to advance after the option at the same index. The first
             // option starts 75 points right of the label.
             double[] interpWidth = new double[] { BORDER, 60, 80, 70, 60 };
-            double enableInterpostionCircle = defInterpLeft;
+            double optionLeft = defInterpLeft;
 
-            contents.DrawText(fontBold, defInterpFont, enableInterpostionCircle, defInterpTop, interpretationLabel);
-            enableInterpostionCircle += defInterpHeight;
+            contents.DrawText(fontBold, defInterpFont, optionLeft, defInterpTop, interpretationLabel);
+            optionLeft += defInterpLabelWidth;
 
             for (int i = 0; i < interpretations.Length; ++i)
             {
                 DrawInterpretationElement(contents, interpretations[i], ClinicianInterpretation == codes[i],
-                                          enableInterpostionCircle, defInterpTop);
-                enableInterpostionCircle += interpWidth[i];
+                                          optionLeft, defInterpTop);
+                optionLeft += interpWidth[i];
             }
 
             return defInterpTop;
@@ -1201,8 +1201,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 // against limits that are used as PDF units.
                 if (GetFormattedTextWidth(tempResult.ToString() + name[i].ToString(), font) >= maxWidth)
                 {
-                    string stringToAdd = tempResult.ToString();
-                    result.Add(stringToAdd);
+                    result.Add(tempResult.ToString());
                     tempResult.Clear();
                     if (result.Count >= maxLines)
                     {
@@ -1339,7 +1338,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 contents.DrawLine(left, bottom + size, left + size, bottom, linesStyle);
             }
         }
-        private void DrawWaveform(SensoryContainer sensory, PdfPage page, string label, PdfContents contents, int waveformWidth, int waveFormHeight, double beginWaveformWidth, double waveFormsMiddleHeight)
+        private void DrawWaveform(SensoryContainer sensory, PdfPage page, string label, PdfContents contents, int waveformWidth, int waveFormHeight, double waveformLeft, double waveFormsMiddleHeight)
         {
 
 
@@ -1358,12 +1357,12 @@ namespace Renrerio.ClassLibrary.SLReportLib
             PdfImage pdfImage = new PdfImage(doc);
             pdfImage.LoadImage(chartImage);
 
-            contents.DrawImage(pdfImage, beginWaveformWidth, waveFormsBeginHeight, waveformWidth, waveFormHeight);
+            contents.DrawImage(pdfImage, waveformLeft, waveFormsBeginHeight, waveformWidth, waveFormHeight);
 
             //LOCATION TOP WAVEFORM TITLE
-            double topTitleLeft = beginWaveformWidth;
+            double topTitleLeft = waveformLeft;
             double topTitleBottom = waveFormsBeginHeight + waveFormHeight;
-            double topTitleRight = beginWaveformWidth + waveformWidth;
+            double topTitleRight = waveformLeft + waveformWidth;
             double topTitleTop = waveFormsBeginHeight + waveFormHeight + 15;
 
             PdfTable table = new PdfTable(page, contents, null, 9);
@@ -1389,7 +1388,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 return;
             }
             DpnCheckInterpretChart chart;
-            chart = SetIChartStyle(leftChartAmpLimit, leftChartCvLimit);
+            chart = CreateInterpretChart(leftChartAmpLimit, leftChartCvLimit);
             FillChartByTests(LeftTest, ref chart, RightTest);
             Bitmap reportChart = chart.ReportChart;
             PdfImage pdfImage = new PdfImage(doc);
@@ -1499,7 +1498,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 
             }
         }
-        private DpnCheckInterpretChart SetIChartStyle(float ampLimit, float cvLimit)
+        private DpnCheckInterpretChart CreateInterpretChart(float ampLimit, float cvLimit)
         {
             // The bitmap is rendered at six times its placed width so it stays sharp when scaled
             // into the PDF. The font is scaled by the same factor, at 3.4% of the bitmap side.
@@ -1535,7 +1534,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 {
                     prevDateRow.Add(string.Empty);
                 }
-                var dateSymbol = string.Empty;
+                var ampSymbol = string.Empty;
                 float amp;
                 // An undetectable wave counts as zero amplitude, so a prior positive value of P
                 // gives a down arrow whenever 0 < P/2, which holds for any positive P.
@@ -1564,8 +1563,8 @@ namespace Renrerio.ClassLibrary.SLReportLib
                         {
                             prevAmp = recs.ParamValue;
                         }
-                        dateSymbol = GetAmpChangeSymbol(amp, prevAmp);
-                        if (dateSymbol.Length > 0)
+                        ampSymbol = GetAmpChangeSymbol(amp, prevAmp);
+                        if (ampSymbol.Length > 0)
                         {
                             hasSymbol = true;
                         }
@@ -1588,7 +1587,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                     }
                 }
                 prevAmpRow.Add(prevAmpValue);
-                var firstSymbol = string.Empty;
+                var cvSymbol = string.Empty;
                 float currCv;
                 if (test.WaveResultStatus == WaveResultsStatus.Absent)
                 {
@@ -1617,8 +1616,8 @@ namespace Renrerio.ClassLibrary.SLReportLib
                         {
                             prevCv = recs.ParamValue;
                         }
-                        firstSymbol = GetCvChangeSymbol(currCv, prevCv);
-                        if (firstSymbol.Length > 0)
+                        cvSymbol = GetCvChangeSymbol(currCv, prevCv);
+                        if (cvSymbol.Length > 0)
                         {
                             hasSymbol = true;
                         }
@@ -1655,7 +1654,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                         {
                             endSign = string.Empty;
                         }
-                        ampRow.Add(test.AmpPeakToPeak.ToString("0") + endSign + " " + dateSymbol);
+                        ampRow.Add(test.AmpPeakToPeak.ToString("0") + endSign + " " + ampSymbol);
                     }
                     else
                     {
@@ -1672,7 +1671,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                         {
                             endSign = string.Empty;
                         }
-                        cvRow.Add((test.ReportCV).ToString("0") + endSign + " " + firstSymbol);
+                        cvRow.Add((test.ReportCV).ToString("0") + endSign + " " + cvSymbol);
                         isCvResult = true;
                     }
                     else
