@@ -76,7 +76,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
         static private string deviceCOMPort = String.Empty;
         static private List<byte[]> bufferRead = new List<byte[]>();
         static private int bufferReadBytes = 0;
-        static private byte[] bufferWrite = new byte[(int)0];
+        static private byte[] bufferWrite = new byte[0];
         static private int bufferWriteBytes = 0;
         static private uint deviceVID = 0;
         static private uint devicePID = 0;
@@ -240,7 +240,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
                 // With nothing read this returns null, not an empty array.
                 if (bufferLength > 0)
                 {
-                    buffer = new byte[(int)bufferLength];
+                    buffer = new byte[bufferLength];
                     byteArray.CopyTo(buffer);
                 }
 
@@ -414,12 +414,12 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
 
                 if (e.ByteLength > 0)
                 {
-                    string testString = System.Text.Encoding.ASCII.GetString(e.Buffer);
+                    string devicePath = System.Text.Encoding.ASCII.GetString(e.Buffer);
                     // The VID, PID and serial number are parsed from the device path. VID and PID
                     // are read as hex and kept for the registry key that ToggleSerialEnumeration
                     // builds.
                     Regex regexValue = new Regex("vid_(?<vid>[a-zA-z0-9]+)&Pid_(?<pid>[a-zA-z0-9]+)#(?<serial>[0-9]+)#", RegexOptions.IgnoreCase);
-                    Match myMatch = regexValue.Match(testString);
+                    Match myMatch = regexValue.Match(devicePath);
                     
                     if (myMatch.Success)
                     {
@@ -597,7 +597,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
         {
             bufferRead.Clear();
             bufferReadBytes = 0;
-            bufferWrite = new byte[(int)0];
+            bufferWrite = new byte[0];
             bufferWriteBytes = 0;
             deviceCOMPort = string.Empty;
             // The serial-number array is replaced rather than cleared, because
@@ -760,7 +760,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
             if (expectedBytes > 0)
             {
                 int readNoBytes = 0;
-                byte[] readRXBuffer = new byte[(int)(expectedBytes)];
+                byte[] readRXBuffer = new byte[expectedBytes];
                 serialCOM.Read(readRXBuffer, out readNoBytes);
                 bufferReadBytes = readNoBytes;
                 // On a short read only the bytes actually received are stored, so BufferRead
@@ -768,7 +768,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
                 // not a running total.
                 if (expectedBytes > readNoBytes)
                 {
-                    byte[] readRXBuffer2 = new byte[(int)readNoBytes];
+                    byte[] readRXBuffer2 = new byte[readNoBytes];
                     Array.Copy(readRXBuffer, readRXBuffer2, readNoBytes);
                     bufferRead.Add(readRXBuffer2);
                 }
@@ -1052,7 +1052,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
             // 0 and WaitForRXBuffer reads nothing.
             while (errorsCounter <= 3)
             {
-                byte[] readRXBuffer = new byte[(int)(2)];
+                byte[] readRXBuffer = new byte[2];
                 int readNoBytes = 0;
                 if (devGen == 1)
                 {
@@ -1084,7 +1084,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
         static private int CheckDeviceSerialNumber()
         {
             int devGen = first_version_device;
-            byte[] readRXBuffer = new byte[(int)(30)];
+            byte[] readRXBuffer = new byte[30];
             int readNoBytes = 0;
 
             SignalDevice("SERIALR");
@@ -1121,7 +1121,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
             // as None, just as no reply at all is.
             while (errorsCounter <= 3)
             {
-                byte[] readRXBuffer = new byte[(int)(1)];
+                byte[] readRXBuffer = new byte[1];
                 int readNoBytes = 0;
 
                 SignalDevice("T");
@@ -1170,7 +1170,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
 
                 while (errorsCounter <= 3)
                 {
-                    byte[] readRXBuffer = new byte[(int)(1)];
+                    byte[] readRXBuffer = new byte[1];
                     int readNoBytes = 0;
 
                     int noWrittenBytes = 0;
@@ -1225,7 +1225,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
 
             while (errorsCounter <= 3)
             {
-                byte[] readRXBuffer = new byte[(int)(2)];
+                byte[] readRXBuffer = new byte[2];
                 int readNoBytes = 0;
                 serialCOM.Read(readRXBuffer, out readNoBytes);
 
@@ -1296,7 +1296,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
             string originalComPort = "-1";
             int connectedDevices = 0;
 
-            IntPtr pHandleCP210X_PTR = (IntPtr)(-1);
+            IntPtr pHandleCP210X_PTR = (IntPtr)MyAPI.INVALID_HANDLE_VALUE;
 
             SerialCom com = new SerialCom();
 
@@ -1321,16 +1321,16 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
                     DeviceString = new byte[(2 * 63)];
 
 
-                    if (pHandleCP210X_PTR != (IntPtr)(-1))
+                    if (pHandleCP210X_PTR != (IntPtr)MyAPI.INVALID_HANDLE_VALUE)
                     {
-                        if (MyAPI.CP210xRT_GetDeviceProductString(pHandleCP210X_PTR, DeviceString, ref bufferLength, true) == 0)
+                        if (MyAPI.CP210xRT_GetDeviceProductString(pHandleCP210X_PTR, DeviceString, ref bufferLength, true) == MyAPI.CP210x_SUCCESS)
                         {
                             System.Threading.Thread.Sleep(60);
 
                             // A port counts only when its CP210x product string matches "NCSTAT
                             // DPNCHECK" ignoring case and its serial number can be read.
                             if ((String.Compare(System.Text.Encoding.ASCII.GetString(DeviceString).Trim(), "NCSTAT DPNCHECK", true) == 0) &&
-                                (MyAPI.CP210xRT_GetDeviceSerialNumber(pHandleCP210X_PTR, DeviceSerialNoString, ref bufferLength, true) == 0))
+                                (MyAPI.CP210xRT_GetDeviceSerialNumber(pHandleCP210X_PTR, DeviceSerialNoString, ref bufferLength, true) == MyAPI.CP210x_SUCCESS))
                             {
                                 System.Threading.Thread.Sleep(60);
                                 // The serial-number length comes back through bufferLength, which
@@ -1346,7 +1346,7 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
                         }
 
                         com.Dispose();
-                        pHandleCP210X_PTR = (IntPtr)(-1);
+                        pHandleCP210X_PTR = (IntPtr)MyAPI.INVALID_HANDLE_VALUE;
                     }
                     if (connectedDevices > 1)
                         break;
@@ -1412,11 +1412,11 @@ namespace Renrerio.ClassLibrary.SLVerifyDevice
             {
                 // This releases the port if an exception left a probe handle open mid-loop. On the
                 // normal path the handle was already reset to -1.
-                if (pHandleCP210X_PTR != (IntPtr)(-1))
+                if (pHandleCP210X_PTR != (IntPtr)MyAPI.INVALID_HANDLE_VALUE)
                 {
                     defaultLogger.Info("DPNCHECK: Finally ptr " + pHandleCP210X_PTR.ToString());
                     com.Dispose();
-                    pHandleCP210X_PTR = (IntPtr)(-1);
+                    pHandleCP210X_PTR = (IntPtr)MyAPI.INVALID_HANDLE_VALUE;
                 }
 
             }
