@@ -352,11 +352,11 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
             double[] latencyArray = GetLatencies();
             if (latencyArray != null)
             {
-                double percentile = StudyContainer.Percentile(latencyArray, 95);
-                double percentile1 = StudyContainer.Percentile(latencyArray, 5);
-                if (!(double.IsNaN(percentile)) && !(double.IsNaN(percentile1)))
+                double percentile95 = StudyContainer.Percentile(latencyArray, 95);
+                double percentile5 = StudyContainer.Percentile(latencyArray, 5);
+                if (!(double.IsNaN(percentile95)) && !(double.IsNaN(percentile5)))
                 {
-                    chronodispersion = percentile - percentile1;
+                    chronodispersion = percentile95 - percentile5;
                 }
             }
             ChronoDispersion = (float)chronodispersion;

@@ -497,11 +497,11 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
                     {
                         theMotorRecord = motorContainerRecord;
                     }
-                    else if (((int)theMotorRecord.Flags & 16) != 16 && ((int)motorContainerRecord.Flags & 16) != 16)
+                    else if ((theMotorRecord.Flags & EndUsersFlags.SupramaximalAmplitude) != EndUsersFlags.SupramaximalAmplitude && (motorContainerRecord.Flags & EndUsersFlags.SupramaximalAmplitude) != EndUsersFlags.SupramaximalAmplitude)
                     {
                         theMotorRecord = motorContainerRecord;
                     }
-                    else if (((int)theMotorRecord.Flags & 16) == 16)
+                    else if ((theMotorRecord.Flags & EndUsersFlags.SupramaximalAmplitude) == EndUsersFlags.SupramaximalAmplitude)
                     {
                         theMotorRecord = motorContainerRecord;
                     }

@@ -355,7 +355,7 @@ namespace Renrerio.ClassLibrary.StudyContainerLib
                 SortArray(ref dataArray, true);
 
                 percentile = Math.Min(100, Math.Max(0, percentile)) / 100;
-                double index = (double)percentile * (double)(count - 1);
+                double index = percentile * (double)(count - 1);
                 int lo = (int)index;
                 int hi = (int)Math.Ceiling(index);
 

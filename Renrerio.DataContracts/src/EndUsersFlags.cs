@@ -17,7 +17,7 @@ namespace Renrerio.DataContracts
 		EditedByEU = (short)0x0001, //euReportEdited -- this will always be treated as True. 1. DetectReport always sets it to True. 2. CloneForReport always sets it False.
 		// Unused...
 		Exclude = (short)0x0010,	 //euExclude
-		SupramaximalAmplitude = (short)0x0010, // the bit MotorContainer.FindBestTest tests as 16
+		SupramaximalAmplitude = (short)0x0010, // the bit MotorContainer.FindBestTest tests
 		/// <summary>
 		/// short.MaxValue is 0x7FFF, which has every non-sign bit set and so covers all flags.
 		/// </summary>
