@@ -9,8 +9,8 @@ namespace Renrerio.ClassLibrary.InstallerCustomAction {
         }
 
         public static bool Is64BitProc(this Process p) {
-            bool retVal;
-            return DoesWin32MethodExist("kernel32.dll", "IsWow64Process") && MyApi.IsWow64Process(p.Handle, out retVal) && retVal;
+            bool isWow64;
+            return DoesWin32MethodExist("kernel32.dll", "IsWow64Process") && MyApi.IsWow64Process(p.Handle, out isWow64) && isWow64;
         }
 
         private static bool DoesWin32MethodExist(string moduleName, string methodName) {

@@ -106,8 +106,8 @@ namespace Renrerio.ClassLibrary.Unlock
         {
             // Searches every subfolder, so each copy of the config under the local folder gets its
             // counter reset.
-            IEnumerable<string> appDirectories = Directory.GetFiles(GetLocalFolderPath(), "GARVOTIASecure.config", SearchOption.AllDirectories);
-            foreach (string path in appDirectories)
+            IEnumerable<string> configFiles = Directory.GetFiles(GetLocalFolderPath(), "GARVOTIASecure.config", SearchOption.AllDirectories);
+            foreach (string path in configFiles)
             {
                 UnlockReporter(new XmlDocument(), path);
             }

@@ -128,18 +128,18 @@ namespace Renrerio.ClassLibrary.HL7MessageHandler.V231
             //START COMMENTS NTE FROM CHECKER TEST RESULTS
             string bigresult_amp_value = RESULTS_NORMAL;  //default to normal until we determine otherwise
             string normresult_stmt = RESULTS_STATEMENT_1;
-            int amptalk;
+            int ampValue;
             foreach (EMRExportData.Observation observ in EMRDataObject.Data.Observations)
             {
                 string obslocst = observ.Site.ToString().ToLower();  //yielded value is either Median or Ulnar (server safe strings don't have any spaces)
                 bool bWasUnDetectableAmp = false;
                 // An amplitude that fails to parse adds no amplitude sentence. The conduction
                 // sentence below is still tried.
-                if (int.TryParse(observ.Amplitude.Value, out amptalk))  //TRICKY:  EMR Site can be Left or Right but amplitude and conduction are tracked individually for Median and Ulnar sites because a single can test those independently
+                if (int.TryParse(observ.Amplitude.Value, out ampValue))  //TRICKY:  EMR Site can be Left or Right but amplitude and conduction are tracked individually for Median and Ulnar sites because a single can test those independently
                 {
                     // A zero amplitude reports the site as undetectable and suppresses its
                     // conduction sentence, even when a conduction value is present.
-                    if (amptalk == 0)  //amplitude is undetectable so emit a specific message for this
+                    if (ampValue == 0)  //amplitude is undetectable so emit a specific message for this
                     {
                         normresult_stmt += " " + RESULTS_ARTICLE + " " + obslocst + " " + RESULTS_UNDETECTABLE;
                         bWasUnDetectableAmp = true;
@@ -149,7 +149,7 @@ namespace Renrerio.ClassLibrary.HL7MessageHandler.V231
                         bigresult_amp_value = RESULTS_NORMAL;
                         // A value equal to the limit counts as normal. Example: with a limit of 4,
                         // an amplitude of 4 is normal and 3 is outside normal limits.
-                        if (amptalk < EMRDataObject.Data.AmpNormalLimit)
+                        if (ampValue < EMRDataObject.Data.AmpNormalLimit)
                         {
                             bigresult_amp_value = RESULTS_ABNORMAL;
                         }
@@ -157,13 +157,13 @@ namespace Renrerio.ClassLibrary.HL7MessageHandler.V231
                     }
                 }
                 string bigresult_cv_value = RESULTS_NORMAL;  //default to normal until we determine otherwise
-                int cvtalk;
+                int cvValue;
                 // Conduction is judged only if the amplitude was not zero, the value parses as an
                 // integer, and a positive limit exists.
-                if (bWasUnDetectableAmp == false && int.TryParse(observ.CV.Value, out cvtalk) && EMRDataObject.Data.CVNormalLimit > 0)
+                if (bWasUnDetectableAmp == false && int.TryParse(observ.CV.Value, out cvValue) && EMRDataObject.Data.CVNormalLimit > 0)
                 {
                     bigresult_cv_value = RESULTS_NORMAL;
-                    if (cvtalk < EMRDataObject.Data.CVNormalLimit)
+                    if (cvValue < EMRDataObject.Data.CVNormalLimit)
                     {
                         bigresult_cv_value = RESULTS_ABNORMAL;
                     }
@@ -277,7 +277,7 @@ namespace Renrerio.ClassLibrary.HL7MessageHandler.V231
             int obrobx_cntr = 0;  //must be tracked per OBX, or as per HL7 spec, there will be HL7 spec violation from use of a single OBR with multiple OBX
             // This is reused by both TryParse calls. After the conduction parse it holds the
             // conduction value, not the amplitude.
-            int crappyvalue;
+            int parsedValue;
             foreach (EMRExportData.Observation observ in EMRDataObject.Data.Observations)
             {
                 ORU_R01_OBSERVATION obrobx = obrparenthier.GetOBSERVATION(obrobx_cntr);
@@ -295,7 +295,7 @@ namespace Renrerio.ClassLibrary.HL7MessageHandler.V231
                 // This stays zero when the amplitude fails to parse, so no range or flag is
                 // written for that OBX. The OBX is still emitted with no value.
                 int normalval = 0;
-                if (int.TryParse(observ.Amplitude.Value, out crappyvalue))
+                if (int.TryParse(observ.Amplitude.Value, out parsedValue))
                 {
                     NM hl7num = new NM(message);
                     hl7num.Value = observ.Amplitude.Value;
@@ -314,10 +314,10 @@ namespace Renrerio.ClassLibrary.HL7MessageHandler.V231
                     obxseg.ReferencesRange.Value = thresh;
                     // An integer below the limit gets abnormal flag "L" (low). Equal or higher
                     // values get no flag.
-                    if (crappyvalue < normalval)
+                    if (parsedValue < normalval)
                     {
-                        ID xforms = obxseg.GetAbnormalFlags(0);
-                        xforms.Value = "L";
+                        ID abnormalFlag = obxseg.GetAbnormalFlags(0);
+                        abnormalFlag.Value = "L";
                     }
                 }
                 obxseg.ObservationResultStatus.Value = "F";
@@ -331,7 +331,7 @@ namespace Renrerio.ClassLibrary.HL7MessageHandler.V231
                 }
 
                 //START BUT ONLY IF CONDUCTION WAS TESTED
-                if (int.TryParse(observ.CV.Value, out crappyvalue))
+                if (int.TryParse(observ.CV.Value, out parsedValue))
                 {
                     // The counter is advanced here so the conduction OBX lands in the next
                     // observation group after the amplitude OBX.
@@ -360,10 +360,10 @@ namespace Renrerio.ClassLibrary.HL7MessageHandler.V231
                     {
                         thresh = ">" + (normalval - 1).ToString();
                         obxseg.ReferencesRange.Value = thresh;
-                        if (crappyvalue < normalval)
+                        if (parsedValue < normalval)
                         {
-                            ID xforms = obxseg.GetAbnormalFlags(0);
-                            xforms.Value = "L";
+                            ID abnormalFlag = obxseg.GetAbnormalFlags(0);
+                            abnormalFlag.Value = "L";
                         }
                     }
                     obxseg.ObservationResultStatus.Value = "F";
@@ -374,7 +374,7 @@ namespace Renrerio.ClassLibrary.HL7MessageHandler.V231
                 obrobx_cntr++;  //must be tracked per OBX, or as per HL7 spec, there will be HL7 spec violation from use of a single OBR with multiple OBX
             }
 
-            //Add the PDF Report.  SLIMTD-17 (support new embedded PDF in OBX segment feature)
+            //Add the PDF Report, embedded in an OBX segment.
             //TRICKY:  This does not look like a typical OBX Structure.  Good news is that this seems integrate-able/copyable without issue.  It likely requires special consideration by recieving system - but other messages approximate this approach with the PDF - so that makes sense.
             ORU_R01_OBSERVATION lastobrobx = obrparenthier.GetOBSERVATION(obrobx_cntr);
             OBX lastpdf = lastobrobx.OBX;

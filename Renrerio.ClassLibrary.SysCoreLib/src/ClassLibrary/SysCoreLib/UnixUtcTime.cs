@@ -33,9 +33,9 @@ namespace Renrerio.ClassLibrary.SysCoreLib
             DateTime epoch = new DateTime(1970, 1, 1);
             // Splits seconds into hours, minutes and seconds; 3725 becomes 1 h, 2 min, 5 s.
             int sec = unixDateTime % 60;
-            int tempMinutes = unixDateTime / 60;
-            int hours = tempMinutes / 60;
-            int minutes = tempMinutes % 60;
+            int totalMinutes = unixDateTime / 60;
+            int hours = totalMinutes / 60;
+            int minutes = totalMinutes % 60;
 
             var span = new TimeSpan(hours, minutes, sec);
             var dt = epoch.Add(span);
