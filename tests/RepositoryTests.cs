@@ -6,6 +6,8 @@ using DPNCheck.Repository;
 using DPNCheck.Repository.Models;
 using DPNCheck.Repository.Repositories;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
 using Xunit;
 
 namespace DPNCheck.Tests
@@ -38,6 +40,16 @@ namespace DPNCheck.Tests
             repository.UpdateStudyUpload(study);
             Assert.Empty(repository.GetStudiesNeedingUpload());
             Assert.Equal(42, repository.GetStudyUploadByMapInstanceId("map-1").CloudId);
+
+            // A row stored before the migration that added StudyDate is still read after it.
+            var options = new DbContextOptionsBuilder<DataContext>().UseSqlite("Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db"));
+            using (var context = new DataContext(options.Options))
+            {
+                context.GetService<IMigrator>().Migrate("20220413190145_UpdateStudyUploadRecords");
+                context.Database.ExecuteSqlRaw("INSERT INTO StudyUploads (MapInstanceId, UploadStatus) VALUES ({0}, {1})", "old", 0);
+                context.Database.Migrate();
+            }
+            Assert.Equal(DateTime.MinValue, new StudyUploadRepository(options).GetStudyUploadByMapInstanceId("old").StudyDate);
         }
 
         [Fact]

@@ -5,8 +5,8 @@ namespace DPNCheck.Repository.Migrations
     public partial class AddsMissingFields : Migration
     {
         /// <summary>
-        /// Adds the eight columns as nullable, so rows already in StudyUploads keep their data and
-        /// hold NULL in each new column until a later write sets it.
+        /// Adds the eight columns, so rows already in StudyUploads keep their data and hold NULL in
+        /// each new column but StudyDate until a later write sets it.
         /// </summary>
         protected override void Up(MigrationBuilder migrationBuilder)
         {
@@ -36,12 +36,13 @@ namespace DPNCheck.Repository.Migrations
                 table: "StudyUploads",
                 nullable: true);
 
-            // The model snapshot maps StudyDate to a SQLite TEXT column. Existing rows get NULL
-            // here rather than a default date.
-            migrationBuilder.AddColumn<System.DateTime?>(
+            // The model snapshot maps StudyDate to a non-nullable SQLite TEXT column. Existing
+            // rows get DateTime.MinValue, the model's unset value, so they can still be read.
+            migrationBuilder.AddColumn<System.DateTime>(
                 name: "StudyDate",
                 table: "StudyUploads",
-                nullable: true);
+                nullable: false,
+                defaultValue: System.DateTime.MinValue);
 
             migrationBuilder.AddColumn<uint?>(
                 name: "TotalTestCountLeft",
