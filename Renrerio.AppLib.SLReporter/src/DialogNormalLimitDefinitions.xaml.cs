@@ -190,11 +190,10 @@ public partial class DialogNormalLimitDefinitions : Window
                     MessageBoxButton.OK, MessageBoxImage.Asterisk)
                 .ShowDialog();
             btnSave.IsEnabled = true;
+            // Only a set that passed is marked as checked; a set that fails stays pending, so
+            // Save checks it again and is blocked by it.
+            btnCvValidate.IsEnabled = false;
         }
-
-        // The set is marked as checked whether or not it passed, so a set that fails stops
-        // blocking Save until it is edited again.
-        btnCvValidate.IsEnabled = false;
     }
 
     private void BtnAmpValidate_Click(object sender, RoutedEventArgs e)
@@ -207,9 +206,8 @@ public partial class DialogNormalLimitDefinitions : Window
                     MessageBoxButton.OK, MessageBoxImage.Asterisk).
                 ShowDialog();
             btnSave.IsEnabled = true;
+            btnAmpValidate.IsEnabled = false;
         }
-
-        btnAmpValidate.IsEnabled = false;
     }
 
     private bool ValidateCvLLN(out ParameterNormalLimit lln, out float nl)
