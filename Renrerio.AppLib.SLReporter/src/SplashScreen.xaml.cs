@@ -110,9 +110,10 @@ namespace Renrerio.AppLib.SLReporter
             }
             catch (Exception ex)
             {
-                string title = $"{"DPNCheckReporter"} {this.FindResource("m_Exception")}";
+                // FindResource needs the window's own thread, so the title is built there too.
                 Application.Current.Dispatcher.Invoke(() =>
                 {
+                    string title = $"{"DPNCheckReporter"} {this.FindResource("m_Exception")}";
                     new PopupInformation($"{this.FindResource("m_UnhandledException")} - {ex.Message}", title, MessageBoxButton.OK, MessageBoxImage.Error).ShowDialog();
                     this.DialogResult = false;
                     this.Close();
