@@ -178,6 +178,11 @@ namespace DPNCheck.Tests
             Assert.Equal(new[] { (Limb.Left, 12f), (Limb.Right, 7f) }, study.SensoryCollection.Select(s => (s.Limb, s.AmpPeakToPeak)));
             // The samples under the filter correction (0.2 ms, 2 samples at 0.1 ms) are left out of the wave.
             Assert.Equal(new[] { 2f, 3f, 4f, 5f, 6f, 7f, 8f, 9f }, study.SensoryCollection[0].VoltSamples);
+            Assert.Equal((int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMinutes, study.Settings.DevUTCDiff);
+            // A test without a location packet has no distance and no temperature.
+            map[1].PktLocation = null;
+            var right = DataManager.FillStudyContainer(map, true).SensoryCollection[1];
+            Assert.Equal((float.NaN, float.NaN), (right.SRDistance, right.Temperature));
         }
 
         [Fact]

@@ -95,6 +95,9 @@ namespace DPNCheck.Tests
             Assert.True(results.AmpLeft < results.AmpNormalLimit && results.CVLeft > results.CVNormalLimit);
             // Firmware 1 on the left: a CV limit under the constant cutoff 90 warns, though no right test resets the cutoff.
             Assert.True(results.IsWarningConstantCutoff);
+            // A left test without a device packet still gives its values.
+            map[0].PktDevice = null;
+            Assert.Equal(45f, new PktResults(map, new ParameterNormalLimit(true), new ParameterNormalLimit(true)).CVLeft);
         }
 
         [Fact]

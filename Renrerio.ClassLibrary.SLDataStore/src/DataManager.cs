@@ -251,7 +251,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
 
 			tmpExamRecord.Timestamp = null;
 			DateTime now = DateTime.Now;
-			tmpExamRecord.Settings.DevUTCDiff = now.Subtract(now.ToUniversalTime()).Minutes;
+			tmpExamRecord.Settings.DevUTCDiff = (int)now.Subtract(now.ToUniversalTime()).TotalMinutes;
 			tmpExamRecord.Settings.FwaveParams = AdvFwaveParamOptions.Null;
 			tmpExamRecord.Settings.FwaveTraceSpread = Single.NaN;
 			tmpExamRecord.Settings.HReflexParams = AdvHReflexParamOptions.Null;
@@ -333,7 +333,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 test.Parent = examRecord;
                 test.SensoryRecord = new StudySensoryRecord();
                 test.StudyId = examRecord.StudyId;
-                test.Temperature = pktTest.PktLocation.Temperature;
+                test.Temperature = pktTest.PktLocation?.Temperature ?? Single.NaN;
                 test.TestNbr = ++segmentNbr;
                 // Tid is the key UpdateSensoryCollection uses to find this test again.
                 test.Tid = (UInt64)(pktTest.PktDevice.Odometer1 + pktTest.PktDevice.Odometer2);
@@ -350,7 +350,7 @@ namespace Renrerio.ClassLibrary.SLDataStore
                 {
 					test.SensoryRecord.StimLocation = StimLocale.None;
 					test.SensoryRecord.DetectLocation = DetectLocale.None;
-					test.SensoryRecord.SRDistance = pktTest.PktLocation.StimRecDistance;
+					test.SensoryRecord.SRDistance = Single.NaN;
 				}
 
 				test.SensoryRecord.CvSegOnset = Single.NaN;
@@ -610,7 +610,8 @@ namespace Renrerio.ClassLibrary.SLDataStore
 			CountOfExportFailures = 0;
 
 			// BlockingCollection lets the parallel workers add items concurrently. It is sorted
-			// newest first once all of them finish.
+			// newest first once all of them finish. It is also the lock for ExceptionCollection,
+			// a plain list that the workers fill.
 			using (BlockingCollection<SearchData> threadSafeList = new BlockingCollection<SearchData>())
 			{
 				System.Threading.Tasks.Parallel.For(0, files.Count(), i =>
@@ -624,10 +625,13 @@ namespace Renrerio.ClassLibrary.SLDataStore
 					{
 						if (FileHelper.CheckDirectoryExists(directoryPath))
 						{
-							if (ExceptionCollection == null)
-								ExceptionCollection = new List<Exception>();
+							lock (threadSafeList)
+							{
+								if (ExceptionCollection == null)
+									ExceptionCollection = new List<Exception>();
 
-							this.ExceptionCollection.Add(ex);
+								this.ExceptionCollection.Add(ex);
+							}
 						}
 						else
 							throw new DirectoryNotFoundExtendedException(String.Format(Resources.Localization.Language.s_AccessToPathIsDenied, directoryPath), directoryPath);
@@ -637,10 +641,13 @@ namespace Renrerio.ClassLibrary.SLDataStore
 						if (!FileHelper.CheckDirectoryExists(directoryPath))
 							throw new DirectoryNotFoundExtendedException(String.Format(Resources.Localization.Language.s_AccessToPathIsDenied, directoryPath), directoryPath);
 
-						if (ExceptionCollection == null)
-							ExceptionCollection = new List<Exception>();
+						lock (threadSafeList)
+						{
+							if (ExceptionCollection == null)
+								ExceptionCollection = new List<Exception>();
 
-						this.ExceptionCollection.Add(ex);
+							this.ExceptionCollection.Add(ex);
+						}
 					}
 				});
 

@@ -211,17 +211,20 @@ namespace Renrerio.ClassLibrary.SLPacketLib
 
 			if (leftTest != null)
 			{
-				// Check version
-				if (leftTest.PktDevice.GetGenDevice == GenDevice.Two || leftTest.PktDevice.FwRevMajor >= 2)
+				// Check version; a test without device gets no exclusion data
+				if (leftTest.PktDevice != null)
 				{
-					// constant upper limit
-					upperLimit = 89.9999F;
-				}
-				else
-				{
-					// constant cutoff if version <2
-					// Set the constant cutoff lower limit independent of CV logic
-					lowerLimit = CCONSTANTCUTOFFLIMIT;
+					if (leftTest.PktDevice.GetGenDevice == GenDevice.Two || leftTest.PktDevice.FwRevMajor >= 2)
+					{
+						// constant upper limit
+						upperLimit = 89.9999F;
+					}
+					else
+					{
+						// constant cutoff if version <2
+						// Set the constant cutoff lower limit independent of CV logic
+						lowerLimit = CCONSTANTCUTOFFLIMIT;
+					}
 				}
 
 				// flag set to an empty SensorAttribute is enough to indicate an absent track

@@ -423,8 +423,9 @@ namespace Renrerio.ClassLibrary.SLPacketLib {
             get {
                 var buttonResult = WaveResultsStatus.NotValid;
                 // Only the low four bits of the minor are used and the shift is cut to a byte, so
-                // a major of 16 or more wraps around.
-                if ((Byte)((pktDevice.FwRevMajor << 4) | (pktDevice.FwRevMinor & 0x0F)) <= 0x14 &&
+                // a major of 16 or more wraps around. A test without a device packet is rated as
+                // older firmware, as the results packet's correction factor is.
+                if ((pktDevice == null || (Byte)((pktDevice.FwRevMajor << 4) | (pktDevice.FwRevMinor & 0x0F)) <= 0x14) &&
                     (TestStatus == TestStatus.Ok || TestStatus == TestStatus.OkLowStimCount)) {
                     // On older firmware with an OK status, a missing or NaN amplitude keeps the
                     // rating at Yellow; otherwise 1.5 or more is Green.
