@@ -159,7 +159,7 @@ namespace Renrerio.AppLib.SLReporter.Services
 
             // Only model and packet end come from the add; the returned id is the one resolved
             // here, since the add always returns null for Id.
-            newTestModelResult = await this.AddTestToStudyAsync(dlgId, createdOn, buffer, lifetimeTestNbr, modelDevice, indexPacketEnd, studyServiceHelper).ConfigureAwait(false);
+            newTestModelResult = await this.AddTestToStudyAsync(dlgId, id, createdOn, buffer, lifetimeTestNbr, modelDevice, indexPacketEnd, studyServiceHelper).ConfigureAwait(false);
 
             return new NewTestModel
             {
@@ -422,7 +422,7 @@ namespace Renrerio.AppLib.SLReporter.Services
             return map;
         }
 
-        private async Task<NewTestModel> AddTestToStudyAsync(DialogDeviceTest dlgId, DateTime createdOn, byte[] buffer, int lifetimeTestNbr, ModelDevice modelDevice, int indexPacketEnd, IStudyServiceHelper studyServiceHelper)
+        private async Task<NewTestModel> AddTestToStudyAsync(DialogDeviceTest dlgId, string id, DateTime createdOn, byte[] buffer, int lifetimeTestNbr, ModelDevice modelDevice, int indexPacketEnd, IStudyServiceHelper studyServiceHelper)
         {
             var app = this.applicationService;
             _ = app.MainWindow.PageTestMgr;
@@ -432,7 +432,9 @@ namespace Renrerio.AppLib.SLReporter.Services
             var subjectId = string.Empty;
             var limb = Limb.Unknown;
 
-            subjectId = dlgId.txtSubjectId.Text.Trim();
+            // The id resolved by CreateNewTestAsync: the typed one for DPN Check, the caller's for
+            // DPNA, whose dialog is never shown.
+            subjectId = id;
             {
                 if (dlgId.rbRight.IsChecked == true)
                 {
