@@ -29,13 +29,8 @@ namespace DPNCheck.Tests
             return doc;
         }
 
-        [Fact]
-        public void Main_ResetsEveryLoginCounterAndLogs()
+        private static int RunTool(string root, out string log)
         {
-            string root = Path.Combine(Path.GetTempPath(), "unlock-" + Guid.NewGuid().ToString("N"));
-            string first = WriteConfig(root, "DPNCheckReporter.exe_Url_a");
-            string second = WriteConfig(root, "Other.exe_Url_b");
-
             var start = new ProcessStartInfo("mono", "\"" + typeof(Renrerio.ClassLibrary.Unlock.Logger).Assembly.Location + "\"")
             {
                 UseShellExecute = false,
@@ -49,14 +44,30 @@ namespace DPNCheck.Tests
             {
                 string errors = process.StandardError.ReadToEnd();
                 Assert.True(process.WaitForExit(60000));
-                Assert.True(process.ExitCode == 0, errors);
+                string file = Path.Combine(root, @"C:\DPNCheck\DPNCheckLogfile.txt");
+                log = File.Exists(file) ? File.ReadAllText(file) : errors;
+                return process.ExitCode;
             }
+        }
+
+        [Fact]
+        public void Main_ResetsEveryLoginCounterAndLogs()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "unlock-" + Guid.NewGuid().ToString("N"));
+            string first = WriteConfig(root, "DPNCheckReporter.exe_Url_a");
+            string second = WriteConfig(root, "Other.exe_Url_b");
+            Assert.True(RunTool(root, out string log) == 0, log);
 
             Assert.Equal("0", Value(first, "TryToLoginCount"));
             Assert.Equal("0", Value(second, "TryToLoginCount"));
             Assert.Equal("True", Value(first, "IsUserSecurityOn"));
-            string log = Path.Combine(root, @"C:\DPNCheck\DPNCheckLogfile.txt");
-            Assert.Contains("Unlocked User account", File.ReadAllText(log));
+            Assert.Contains("Unlocked User account", log);
+
+            // A config without the counter is not reset, and the account is not logged as unlocked.
+            File.WriteAllText(second, "<settings />");
+            File.Delete(Path.Combine(root, @"C:\DPNCheck\DPNCheckLogfile.txt"));
+            Assert.NotEqual(0, RunTool(root, out log));
+            Assert.DoesNotContain("Unlocked User account", log);
         }
     }
 }

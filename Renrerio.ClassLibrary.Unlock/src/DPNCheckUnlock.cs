@@ -64,22 +64,33 @@ namespace Renrerio.ClassLibrary.Unlock
         private const string TAG_NAME = "setting";
         private const string UNLOCKED_USER_ACCOUNT = "Unlocked User account";
         private const string FORMAT_DATE = "yyyy/MM/dd hh:mm:ss.fff";
-        private static void UnlockReporter(XmlDocument document, string configPath)
+        private static bool UnlockReporter(XmlDocument document, string configPath)
         {
             try
             {
                 document.Load(configPath);              
                 var tryToLoginCount = LoadNode(document, NODE_NAME);
                 // Assumes the setting element exists and has a child; if it does not, the
-                // resulting exception is swallowed below and the file is left unchanged.
+                // resulting exception is caught below, the file is left unchanged and false is
+                // returned.
                 tryToLoginCount.FirstChild.InnerText = "0";
                 // Saving over a hidden file fails on .NET Framework, so the hidden flag is cleared
-                // first and set again after the save.
+                // first and set again after the save, also when the save fails.
                 RemoveHidden(configPath);
-                document.Save(configPath);
-                SetHidden(configPath);
+                try
+                {
+                    document.Save(configPath);
+                }
+                finally
+                {
+                    SetHidden(configPath);
+                }
+                return true;
             }
-            catch { }
+            catch
+            {
+                return false;
+            }
         }
         private static void SetHidden(string configPath)
         {
@@ -107,11 +118,19 @@ namespace Renrerio.ClassLibrary.Unlock
             // Searches every subfolder, so each copy of the config under the local folder gets its
             // counter reset.
             IEnumerable<string> configFiles = Directory.GetFiles(GetLocalFolderPath(), "GARVOTIASecure.config", SearchOption.AllDirectories);
+            bool isUnlocked = true;
             foreach (string path in configFiles)
             {
-                UnlockReporter(new XmlDocument(), path);
+                isUnlocked &= UnlockReporter(new XmlDocument(), path);
             }
-           
+
+            // A file that could not be reset ends the run with exit code 1 and nothing logged.
+            if (!isUnlocked)
+            {
+                ExitCode = 1;
+                return;
+            }
+
             // Written once after the loop, whether zero, one or many files were reset.
             Logger.Info($"{MachineName.ToLower()}; " +
                 $"{DateTime.Now.ToString(FORMAT_DATE)}; " +
