@@ -17,6 +17,7 @@ namespace Renrerio.AppLib.SLReporter
     using System.Diagnostics.CodeAnalysis;
     using System.Drawing;
     using System.Linq;
+    using System.Runtime.InteropServices;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Data;
@@ -62,6 +63,9 @@ namespace Renrerio.AppLib.SLReporter
         /// Font size that will be used when it is not defined on 'CommonTextStyles'.
         /// </summary>
         private const float DefaultFontSize = 14.0F;
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         #region Instance members
 
@@ -674,7 +678,7 @@ namespace Renrerio.AppLib.SLReporter
                 leftAmp = 0;
                 leftCv = 0;
             }
-            else if (leftLimb != null && leftLimb.GetStudyPktTest().TestStatus == TestStatus.OkAmplitudeOnly)
+            else if (leftLimb != null && leftLimb.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly)
             {
                 // An amplitude-only test has no measured velocity, so a fixed velocity of 20 is
                 // used to place the point on the chart.
@@ -692,7 +696,7 @@ namespace Renrerio.AppLib.SLReporter
                 rightAmp = 0;
                 rightCv = 0;
             }
-            else if (rightLimb != null && rightLimb.GetStudyPktTest().TestStatus == TestStatus.OkAmplitudeOnly)
+            else if (rightLimb != null && rightLimb.GetStudyPktTest()?.TestStatus == TestStatus.OkAmplitudeOnly)
             {
                 rightCv = 20;
                 rightAmp = rightLimb.AmpPeakToPeak;
@@ -749,9 +753,17 @@ namespace Renrerio.AppLib.SLReporter
         {
             if (bmp != null)
             {
-                // The HBITMAP handle returned by GetHbitmap is a GDI object that is not released
-                // here.
-                return Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                // The HBITMAP handle returned by GetHbitmap is a GDI object; the BitmapSource holds
+                // its own copy, so the handle is released here.
+                IntPtr hBitmap = bmp.GetHbitmap();
+                try
+                {
+                    return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
             }
 
             return null;
@@ -910,8 +922,10 @@ namespace Renrerio.AppLib.SLReporter
         private void DeselectPhysician()
         {
             this.cmbPhysician.SelectedIndex = -1;
-            // Puts the study's stored name back as free text once no profile item is selected.
+            // Puts the study's stored name back as free text once no profile item is selected,
+            // and lets the physician fields be edited again.
             this.cmbPhysician.Text = this.study.TestPhysician;
+            this.cmbPhysician.IsReadOnly = this.txtNPI.IsReadOnly = this.txtAddress1.IsReadOnly = this.txtAddress2.IsReadOnly = this.txtPractice.IsReadOnly = false;
         }
 
         private void Technicians_PropertyChanged(object sender, PropertyChangedEventArgs e)

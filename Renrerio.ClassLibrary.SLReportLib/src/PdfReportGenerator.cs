@@ -1453,7 +1453,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                     // -1 is used for both axes to mark an undetectable result on the chart.
                     iChart.AmpLeft = iChart.CvLeft = -1;
                 }
-                else if(leftTest.GetStudyPktTest().TestStatus != TestStatus.OkAmplitudeOnly)
+                else if(leftTest.GetStudyPktTest()?.TestStatus != TestStatus.OkAmplitudeOnly)
                 {
                     iChart.AmpLeft = leftTest.AmpPeakToPeak;
                     iChart.CvLeft = leftTest.ReportCV;
@@ -1467,7 +1467,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 }
                 // This check runs after the branches above, so a too-much-shock test status always
                 // forces CV to 0 even when a measured CV was set.
-                if (leftTest.GetStudyPktTest().TestStatus == TestStatus.OkNR)
+                if (leftTest.GetStudyPktTest()?.TestStatus == TestStatus.OkNR)
                 {
                     iChart.CvLeft = 0;
                 }
@@ -1480,7 +1480,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                 {
                     iChart.AmpRight = iChart.CvRight = -1;
                 }
-                else if (rightTest.GetStudyPktTest().TestStatus != TestStatus.OkAmplitudeOnly)
+                else if (rightTest.GetStudyPktTest()?.TestStatus != TestStatus.OkAmplitudeOnly)
                 {
                     iChart.AmpRight = rightTest.AmpPeakToPeak;
                     iChart.CvRight = rightTest.ReportCV;
@@ -1490,7 +1490,7 @@ namespace Renrerio.ClassLibrary.SLReportLib
                     iChart.AmpRight = rightTest.AmpPeakToPeak;
                     iChart.CvRight = 20;
                 }
-                if (rightTest.GetStudyPktTest().TestStatus == TestStatus.OkNR)
+                if (rightTest.GetStudyPktTest()?.TestStatus == TestStatus.OkNR)
                 {
                     iChart.CvRight = 0;
                 }
