@@ -247,12 +247,14 @@ namespace Renrerio.AppLib.SLReporter
                 }
             }
 
-            catch
+            catch (Exception ex)
             {
                 // The plain file name goes only to the unsafe log. The safe log gets the name
-                // through EncryptFileName.
+                // through EncryptFileName. The user is told through the Dispatcher, as the export
+                // may have ended off the UI thread.
                 unsafeLogger.Info($"Study File Name {exportedMap?.FileName}, Export is failed");
                 safeLogger.Info($"Study File Name {LogHelper.EncryptFileName(exportedMap?.FileName)}, Export is failed");
+                Application.Current.Dispatcher.Invoke(() => new PopupInformation($"{FindResource("m_WriteFileFailed")} - {ex.Message}", btnExport.Content.ToString(), MessageBoxButton.OK, MessageBoxImage.Error).ShowDialog());
             }
         }
 
